@@ -1,0 +1,83 @@
+// Stand-in for the Unity engine's art and data assets (Sprite, Texture, Texture2D, AudioClip, Material, Font,
+// TextAsset, RuntimeAnimatorController): blank holders, since the project ships no art; internal constructors
+// serve the placeholders that Resources hands out.
+namespace UnityEngine {
+	public class Texture : Object {
+		internal Texture() { }
+
+		public int width { get; set; }
+		public int height { get; set; }
+	}
+
+	public class Texture2D : Texture {
+		internal Texture2D() { }
+	}
+
+	public class Sprite : Object {
+		internal Sprite() { }
+
+		public Texture2D texture { get; private set; }
+		internal Rect rect;
+
+		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) {
+			return new Sprite { texture = texture, rect = rect };
+		}
+	}
+
+	public class AudioClip : Object {
+		internal AudioClip() { }
+	}
+
+	public class Material : Object {
+		internal Material() { }
+
+		public Texture mainTexture { get; set; }
+	}
+
+	public class Font : Object {
+		internal Font() { }
+
+		public static Font CreateDynamicFontFromOSFont(string fontname, int size) { return new Font { name = fontname }; }
+	}
+
+	public class TextAsset : Object {
+		internal TextAsset() { }
+
+		public string text { get; internal set; } = "";
+	}
+
+	public class RuntimeAnimatorController : Object {
+		internal RuntimeAnimatorController() { }
+	}
+}
+
+namespace UnityEngine {
+	// A downloaded bundle: its contents can't be read here, so each art asset asked for is a blank one of the asked
+	// type; a prefab (GameObject or component) is not found (null).
+	public class AssetBundle : Object {
+		internal AssetBundle() { }
+
+		public AssetBundleRequest LoadAssetAsync(string name, System.Type type) {
+			Object asset = null;
+			if (type != typeof(GameObject) && !typeof(Component).IsAssignableFrom(type)) {
+				asset = (Object)System.Activator.CreateInstance(type, true);
+				asset.name = name;
+			}
+			return new AssetBundleRequest(asset);
+		}
+
+		// For the asset-bundle loader stand-in (Plugins): a blank asset has no sub-assets.
+		public AssetBundleRequest LoadAssetWithSubAssetsAsync(string name, System.Type type) { return LoadAssetAsync(name, type); }
+	}
+
+	public class AssetBundleRequest : AsyncOperation {
+		internal AssetBundleRequest(Object asset) {
+			this.asset = asset;
+			allAssets = asset == null ? new Object[0] : new Object[] { asset };
+			m_done = true;
+		}
+
+		public Object asset { get; }
+		public Object[] allAssets { get; }  // for the asset-bundle loader stand-in (Plugins)
+	}
+}

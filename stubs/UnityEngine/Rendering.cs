@@ -1,0 +1,91 @@
+// Stand-in for the Unity engine's Renderer, SpriteRenderer, ParticleSystem(Renderer), Camera, RectTransformUtility,
+// Canvas and the 2D colliders: plain holders, nothing is drawn. A particle system has no particles; it plays for a placeholder
+// second of game time after its start delay, then stops.
+namespace UnityEngine {
+	public class Renderer : Component {
+		Material[] mats = new Material[0];
+
+		public bool enabled { get; set; } = true;
+		public int sortingOrder { get; set; }
+		public string sortingLayerName { get; set; } = "Default";
+
+		// Reading the material of a renderer that has none gives it a blank one.
+		public Material material {
+			get { if (mats.Length == 0) mats = new Material[] { new Material() }; return mats[0]; }
+			set { if (mats.Length == 0) mats = new Material[] { value }; else mats[0] = value; }
+		}
+
+		public Material[] materials { get { return mats; } set { mats = value ?? new Material[0]; } }
+	}
+
+	public class SpriteRenderer : Renderer {
+		public Sprite sprite { get; set; }
+	}
+
+	public class ParticleSystemRenderer : Renderer { }
+
+	public class ParticleSystem : Component {
+		const float Duration = 1f;
+		float elapsed;      // seconds since Play, the start delay included
+		float stamp = -1f;  // Time.time when elapsed was last brought up to date; -1 while not running
+
+		public float startDelay { get; set; }
+		public Color startColor { get; set; } = Color.white;
+
+		void Advance() {
+			if (stamp < 0f) return;
+			elapsed += Time.time - stamp;
+			stamp = Time.time;
+			if (elapsed >= startDelay + Duration) { stamp = -1f; elapsed = 0f; }
+		}
+
+		public bool isPlaying { get { Advance(); return stamp >= 0f; } }
+
+		// Playback position, the start delay not counted.
+		public float time {
+			get { Advance(); return elapsed > startDelay ? elapsed - startDelay : 0f; }
+			set { Advance(); elapsed = startDelay + value; }
+		}
+
+		// Resumes after Pause, starts over after Stop or the end.
+		public void Play() { if (stamp < 0f) stamp = Time.time; }
+		public void Pause() { Advance(); stamp = -1f; }
+		public void Stop() { stamp = -1f; elapsed = 0f; }
+	}
+
+	public class Camera : Behaviour {
+		public Color backgroundColor { get; set; }
+		public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
+
+		// The first camera found among the active objects of the loaded scenes, or null.
+		public static Camera main { get { return FindObjectOfType(typeof(Camera)) as Camera; } }
+
+		// Orthographic, one world unit per screen pixel: the centre of the camera's viewport maps to the camera's
+		// position, and z is the distance in front of the camera.
+		public Vector3 ScreenToWorldPoint(Vector3 position) {
+			Rect r = rect;
+			Vector3 c = transform.position;
+			return new Vector3(c.x + position.x - (r.x + r.width / 2f) * Screen.width,
+				c.y + position.y - (r.y + r.height / 2f) * Screen.height, c.z + position.z);
+		}
+	}
+
+	public static class RectTransformUtility {
+		// The screen point (through the camera, or as is with none) in the rect's local space, on the rect's plane.
+		public static bool ScreenPointToLocalPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector2 localPoint) {
+			Vector3 w = cam != null ? cam.ScreenToWorldPoint(screenPoint) : (Vector3)screenPoint;
+			Quaternion r = rect.rotation;
+			Vector3 l = Quaternion.Rotate(new Quaternion(-r.x, -r.y, -r.z, r.w), w - rect.position), s = rect.lossyScale;
+			localPoint = new Vector2(s.x == 0f ? 0f : l.x / s.x, s.y == 0f ? 0f : l.y / s.y);
+			return true;
+		}
+	}
+
+	public class Canvas : Behaviour {
+		public int sortingOrder { get; set; }
+	}
+
+	public class Collider2D : Behaviour { }
+
+	public class CircleCollider2D : Collider2D { }
+}
