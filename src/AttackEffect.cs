@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.Experimental.Director;
 
 /// <summary>
 /// Attack animation played on a shared image under a parent, hidden until Play is called.

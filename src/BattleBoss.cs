@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.Experimental.Director;
 
 /// <summary>
 /// Boss enemy: drops in from above, runs a looping table of wait/move actions, and rotates a

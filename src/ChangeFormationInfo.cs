@@ -10,6 +10,8 @@ public class ChangeFormationInfo
 		CHANGE,
 
 		MAKE_CHANGE,
+
+		NONE,
 	}
 
 	public ChangeFormationInfo.Type		type = ChangeFormationInfo.Type.SWAP;

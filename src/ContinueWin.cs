@@ -1,6 +1,5 @@
 using UnityEngine;
 using SE.NetClient;
-using JsonFx.Json;
 using UnityEngine.UI;
 
 public class ContinueWin : MonoBehaviour {
@@ -409,10 +408,10 @@ public class ContinueWin : MonoBehaviour {
 
 		Debug.Log("playstore:"+purchasedata_class.skus_android[ jewelShopData.social_money_shop_id -1 ]);
 
-		if( PurchaseManager.Instance.IsInitialized() ) {
-			if( PurchaseManager.Instance.IsEnablePurchase() ) {
+		if( PM.PurchaseManager2.Instance.IsInitialized() ) {
+			if( PM.PurchaseManager2.Instance.IsEnablePurchase() ) {
 				Debug.Log("PurchaseManager:ok");
-				PurchaseManager.Instance.Buy(purchasedata_class.skus_android[ jewelShopData.social_money_shop_id -1 ]);
+				PM.PurchaseManager2.Instance.Buy(purchasedata_class.skus_android[ jewelShopData.social_money_shop_id -1 ]);
 			}
 			else {
 				Debug.Log("PurchaseManager:no");

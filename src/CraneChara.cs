@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
-using SE.Sound;
 
 /// <summary>
 /// クレーンの移動とか作品の取り出しを行うクラス

@@ -4,7 +4,6 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using DataBase;
 using SE.NetClient;
-using Message;
 
 /// <summary>
 /// Drives the draw flow as a frame-by-frame state machine in Update. The flow leaves NONE only

@@ -974,7 +974,7 @@ public class DefenceManager
 			{
 				// The enemy-line move counts as finished once the camera's move mode leaves
 				// TARGET_INERTIA_POS.
-				if( this.split_camera.GetMoveMode( 1 ) != SplitCamera.MoveMode.TARGET_INERTIA_POS )
+				if( split_camera.GetMoveMode( 1 ) != SplitCamera.MoveMode.TARGET_INERTIA_POS )
 				{
 					this.is_cam_move_enemy_line = false;
 				}

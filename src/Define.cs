@@ -245,6 +245,25 @@ public class Define
 		{10000,15000, 20000, 30000,   0}
 	};
 
+	/// <summary>
+	/// Item types as the server numbers them (see ITEM_TYPE_*).
+	/// </summary>
+	public enum ITEM_TYPE {
+		CONSUME		= 1,		// 回復薬など
+		RECAST_KEY	= 14,		// ジュエル（無料）
+		MAT			= 15,		// 資材
+		ORB			= 16,		// 成長のカギ
+	}
+
+	/// <summary>
+	/// Ids of the ITEM_TYPE.CONSUME items.
+	/// </summary>
+	public class ITEM {
+		public const int	EXP_POTION	= 1;	// 回復薬
+		public const int	SPIN		= 2;	// ルーレットチケット
+		public const int	AP_POTION	= 3;	// AP回復薬
+	}
+
 	public enum MOBILE : int
 	{
 		IPHONE	= 1,

@@ -1,7 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using P31RestKit;
-using JsonFx.Json;
 using UnityEngine.SceneManagement;
 
 /** ダイアログの制御 */

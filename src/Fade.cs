@@ -22,6 +22,14 @@ public class Fade : MonoBehaviour
         OUT,
         OUT_END,
     }
+
+    /// <summary>
+    /// SetFadeMode's modes: 0 fades the black image, any other wipes.
+    /// </summary>
+    public class FadeMode
+    {
+        public const int BLACK = 0;
+    }
     public static Image image;
     public GameObject rootObj;
     /// <summary>

@@ -9,6 +9,13 @@ public class FontManager : MonoBehaviour {
 
     private const string PREFAB_PATH = "Prefab/FontNum32x64";
 
+    /// <summary>
+    /// Names for SetFontColor's color_mode (an index of fontColorNameTbl).
+    /// </summary>
+    public class FONT_COLOR {
+        public const int DARK_BLUE = 3;
+    }
+
     private GameObject prefab_resource;
 
 	public GameObject content_obj;

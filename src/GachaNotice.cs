@@ -3,7 +3,6 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using DataBase;
 using SE.NetClient;
-using Message;
 
 /// <summary>
 /// A "not enough currency" popup that scales in, holds, scales out and then reports END. The caller

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
-using SE.Sound;
 
 /// <summary>
 /// 番頭のクラス

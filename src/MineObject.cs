@@ -24,6 +24,20 @@ public class MineObject : MonoBehaviour
 	private bool is_exe_stop = false;
 	private TouchMine touchMine;
 
+	/// <summary>
+	/// A mine's attribute: its id, the 1-based index of its colour in Define.attrNameTbl (FIRE is
+	/// BLUE ... LIGHT is VIOLET, as the sounds ServentChara plays for them tell); NONE is no colour.
+	/// </summary>
+	public enum Attribute
+	{
+		NONE,
+		FIRE,
+		WATER,
+		EARTH,
+		WIND,
+		LIGHT,
+	}
+
 	public enum State
 	{
 		NONE,

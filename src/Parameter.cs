@@ -82,6 +82,17 @@ public class Parameter : MonoBehaviour {
         OLD_APP_VERSION_DIALOG_WAIT,
     }
 
+    /// <summary>
+    /// MstCharacter.param_type: the kind of worker (TemotteManager.MakeTemotte picks its class).
+    /// </summary>
+    public enum TemotteType {
+        SERVENT = 0,
+        COLLECT = 1,
+        IMPROVE = 2,
+        CRANE   = 3,
+        CONTENA = 4,
+    }
+
     private void Awake() {
         Initialize();
     }

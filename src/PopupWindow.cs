@@ -1,4 +1,3 @@
-using SE.Data;
 using SE.Utility;
 using SE.NetClient;
 using UnityEngine;
@@ -26,6 +25,26 @@ public class PopupWindow : MonoBehaviour {
         USR_ERASE_OUT       = 12,
         SCENE_END           = 13
     }
+
+    // Names for Initialize's arguments. status (what OnBackButtonClick reports): 1 on the
+    // confirming popups, 0 otherwise. button_mode 3: OK only. disp_mode 0: text only.
+    public class PopupType {
+        public const int OK     = 0;
+        public const int OkOnly = 1;
+    }
+    public class DISP_TYPE {
+        public const int ONE_BUTTON = 1;
+    }
+    public enum YOTPES { OK = 0 }
+    public class PopupButtonType {
+        public const int Arrow = 3;
+    }
+    public class Message_ID {
+        public const int INFOMATION = 3;
+    }
+    public enum Direction { VERTICAL = 3 }
+    public enum FRAME { ERROR = 3 }
+    public enum Sentence { LEFT = 0 }
     
     /// <summary>
     /// Passed to MovePosition as the length of the scale animation.

@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using System.Collections.Generic;
 using System.Reflection;
 using DataBase;
-using SE.DataBase.Util;
 using SE.NetClient;
 using SE.Utility;
 
@@ -1943,10 +1942,10 @@ public class SceneDefence : SceneBase
 			return;
 		}
 		Debug.Log ("playstore:" + purchasedata_class.skus_android[jewelShopData.social_money_shop_id - 1]);
-		if (PurchaseManager.Instance.IsInitialized ()) {
-			if (PurchaseManager.Instance.IsEnablePurchase ()) {
+		if (PM.PurchaseManager2.Instance.IsInitialized ()) {
+			if (PM.PurchaseManager2.Instance.IsEnablePurchase ()) {
 				Debug.Log ("PurchaseManager:ok");
-				PurchaseManager.Instance.Buy (purchasedata_class.skus_android [jewelShopData.social_money_shop_id - 1]);
+				PM.PurchaseManager2.Instance.Buy (purchasedata_class.skus_android [jewelShopData.social_money_shop_id - 1]);
 			}else{
 				Debug.Log("PurchaseManager:no");
 			}

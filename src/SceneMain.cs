@@ -2246,10 +2246,10 @@ public class SceneMain : SceneBase {
 		}
 		else {
 			Debug.Log("playstore:"+purchasedata_class.skus_android[jewelShopData.social_money_shop_id-1]);
-			if (PM.PurchaseManager.Instance.IsInitialized()) {
-				if (PM.PurchaseManager.Instance.IsEnablePurchase()) {
+			if (PM.PurchaseManager2.Instance.IsInitialized()) {
+				if (PM.PurchaseManager2.Instance.IsEnablePurchase()) {
 					Debug.Log("PurchaseManager:ok");
-					PM.PurchaseManager.Instance.Buy(purchasedata_class.skus_android[jewelShopData.social_money_shop_id-1]);
+					PM.PurchaseManager2.Instance.Buy(purchasedata_class.skus_android[jewelShopData.social_money_shop_id-1]);
 				}
 				else {
 					Debug.Log("PurchaseManager:no");

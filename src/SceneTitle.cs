@@ -122,7 +122,7 @@ public class SceneTitle : SceneBase {
 	protected override void onUpdate() {
 		switch(state) {
 			case State.NONE:{
-					if(Fade.IsCanUseFade() && Fade.FadeState == Fade.Type.NONE) {
+					if(Fade.IsCanUseFade() && Fade.FadeState == Fade.State.NONE) {
 						state = State.FADE_IN;
 						Fade.FadeIn();
 					}
@@ -353,7 +353,7 @@ public class SceneTitle : SceneBase {
 					// When checkAllData returns true, voice data is loaded first and the fade-out
 					// waits until IsLoadData reports it finished.
 					if(SE.NetClient.loadData.Instance.checkAllData()) {
-						SE.NetClient.loadData.Instance.setVoiceData(waitFlg: true);
+						SE.NetClient.loadData.Instance.setVoiceData(nowloadingDispFlag: true);
 						state = State.TITLE_END_WAIT;
 					}else 
 					{

@@ -150,7 +150,7 @@ public class ServentChara : TemotteBase
     {
         // Effect group 3 holds every effect this class creates, including water drop, note and
         // dust.
-        EffectManager.GetInstance().ReleaseEffectGroup(3);
+        EffectManager.GetInstance().ReleaseEffectGroup(3, true);
 
         ReleaseTalkBalloon();
 

@@ -17,6 +17,15 @@ public class ServentContent : MonoBehaviour {
 	GameObject   prefab_form_resource;
 	private bool moveFlag = false;
 
+	/// <summary>
+	/// setStatus's values: which status mark shows.
+	/// </summary>
+	public enum State {
+		NORMAL	= 0,	// none
+		TIRED	= 1,	// statusObj[0]
+		MATCH	= 2,	// statusObj[1]
+	}
+
 	public delegate void ContentClick(ServentContent sc);
 	public ContentClick cc_method=null;
 

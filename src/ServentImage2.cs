@@ -1,8 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
-using SE.DataBank;
 using SE;
-using SE.DataBank.MessageForm;
 
 /**
  * サーヴェントイメージ

@@ -140,7 +140,7 @@ public class ServentDetail : MonoBehaviour
     {
         this.srvId = serventId;
 
-        mstCharacter = DataBase.Parameter.Instance.GetCharacter(serventId);
+        mstCharacter = Parameter.Instance.GetCharacter(serventId);
 
         if (myObject != null)
         {

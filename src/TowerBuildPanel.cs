@@ -303,8 +303,8 @@ public class TowerBuildPanel : MonoBehaviour
     build_temottes = new TemotteBase[2];
     // 通常型作成
     // IDは固定
-    build_temottes[0] = TemotteManager.MakeTemotte(false, 30, 1);
-    build_temottes[1] = TemotteManager.MakeTemotte(false, 31, 2);
+    build_temottes[0] = TemotteManager.MakeTemotte(false, 30, 1, null, null);
+    build_temottes[1] = TemotteManager.MakeTemotte(false, 31, 2, null, null);
 
     UpdateTemottePos();
   }

@@ -475,7 +475,7 @@ public class TowerManager
                     }
                     TemotteManager.PlayersSave();
 
-                    UserParameterEntry upe = UserParameter.Instance.GetEntry();
+                    UsrEntry upe = UserParameter.Instance.GetEntry();
                     // The tutorial only moves from 3 to 4 on the build that completes an island.
                     if(upe.tutorial_id == 3 && upe.tower_num == 0)
                     {

@@ -2,8 +2,6 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using Holoville.HOTween;
-using Holoville.HOTween.Core;
 
 public class TutorialPageNo : MonoBehaviour {
 

@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using SE.NetClient;
 using DataBase;
-using SE.NetInterface;
 using SE.Utility;
 
 /* ユーザＩＤ引き継ぎ成功ウィンドウ */

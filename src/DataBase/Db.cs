@@ -1,6 +1,5 @@
 namespace DataBase
 {
-    using JsonFx.Json;
     using SE.Extensions;
     using System;
     using UnityEngine;

@@ -5,12 +5,8 @@ using System.Collections.Generic;
 using UnityEngine;
 
 using SE;
-using SE.Sound;
-using SE.Game;
-using SE.GSM;
 using SE.NetClient;
 using SE.Utility;
-using SE.Utility.UnityStrings;
 using System.Security.Cryptography;
 using Prime31;
 
@@ -75,6 +71,7 @@ public class PurchaseManager2 : MonoBehaviour {
     /// </summary>
     private bool    buy_success         = false;
     private bool    is_buy_cancel  = false;
+    private bool    billing_supported = false;
 
     private DataBase.PurchaseChargingMoney_Res pcm_res = null;
 
@@ -143,6 +140,13 @@ public class PurchaseManager2 : MonoBehaviour {
 	public bool IsInitialized() {
 		return initialized;
 	}
+
+	/// <summary>
+	/// True once billing has reported that it is supported (billingSupportedEvent).
+	/// </summary>
+	public bool IsEnablePurchase() {
+        return billing_supported;
+    }
 
 	public bool	IsRunning() {
         if( state != State.NONE ) return true;
@@ -378,6 +382,7 @@ public class PurchaseManager2 : MonoBehaviour {
     private void billingSupportedEvent()
     {
         UnityEngine.Debug.Log( "-> billingSupportedEvent()" );
+        billing_supported = true;
         state = State.GET_ITEM_LIST;
     }
 

@@ -1,0 +1,59 @@
+// Stand-in: the host's part, playing the engine for the start. Starts the game server stand-in on a
+// loopback port, points the proxy setting at it, loads "boot" and runs frames, printing the log, until
+// the game calls Application.Quit() or the frame count from the command line (default 3000) is reached.
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+static class Program {
+	static int Main(string[] args) {
+		int frames = args.Length > 0 ? int.Parse(args[0]) : 3000;
+		if (Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH") == null) {
+			Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(Directory.GetCurrentDirectory(), "playerdata"));
+		}
+		TcpListener l = new TcpListener(IPAddress.Loopback, 0);
+		l.Start();
+		int port = ((IPEndPoint)l.LocalEndpoint).Port;
+		l.Stop();
+		using (GameServer.Server server = GameServer.Server.Start(port)) {
+			Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:" + port);
+			Define.server_dir = 1;
+			Define.voice_server_dir = 1;
+			Define.ab_server_dir = 1;
+			Console.WriteLine("[player] game server stand-in on 127.0.0.1:" + port + ", data in " + Application.persistentDataPath);
+
+			Scenes.RegisterAll();
+			SceneManager.LoadScene("boot");
+			string shown = null;
+			int frame = 0;
+			while (frame < frames && !Host.QuitRequested) {
+				Host.RunFrame();
+				frame++;
+				string now = SceneState();
+				if (now != shown) {
+					Console.WriteLine("[player] frame " + frame + ": " + now);
+					shown = now;
+				}
+			}
+			Console.WriteLine("[player] " + (Host.QuitRequested ? "the game quit" : "stopped") + " after " + frame + " frames");
+		}
+		return 0;
+	}
+
+	// The active scene's name and the state of its "script" object's scene class.
+	static string SceneState() {
+		Scene scene = SceneManager.GetActiveScene();
+		foreach (GameObject obj in scene.GetRootGameObjects()) {
+			SceneBase script = obj.name == "script" ? obj.GetComponent<SceneBase>() : null;
+			FieldInfo f = script == null ? null : script.GetType().GetField("state", BindingFlags.Instance | BindingFlags.NonPublic);
+			if (f != null) {
+				return scene.name + " " + f.GetValue(script);
+			}
+		}
+		return scene.name;
+	}
+}

@@ -1,0 +1,91 @@
+using System.IO;
+using System.Linq;
+using SE.NetClient;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The game's server calls (ServerControl, Parameter, UserParameter) against the server stand-in.
+/// </summary>
+public class ServerTests
+{
+	static int MasterRequests()
+	{
+		lock (TestEnv.Server) {
+			return TestEnv.Server.Requests.Count(r => r["api"] == "GetMasterTable");
+		}
+	}
+
+	[Fact]
+	public void MasterDataLoadsSavesAndIsNotFetchedAgainWhenVersionsAreUnchanged()
+	{
+		TestEnv.Begin();
+		Parameter param = new GameObject("param").AddComponent<Parameter>();
+		int before = MasterRequests();
+
+		param.LoadMaster();
+		Assert.True(Host.RunUntil(() => param.IsLoadEnd(), 300));
+
+		Assert.Equal("Pick", param.GetCharacter(1).name);
+		Assert.Equal(new[] { 101, 102, 103 }, param.GetBattleStageByMapIdAll(1).Select(s => s.stage_id));
+		Assert.Equal(10, param.GetGachaItem(1).Length);
+		Assert.Null(param.GetMasterLoadError());
+		for (int i = 1; i <= 6; i++) {
+			Assert.True(File.Exists(Path.Combine(TestEnv.DataPath, "gr0" + i + ".bin")));
+		}
+		Assert.Equal(6, MasterRequests() - before);
+
+		// A new start reads the saved groups; only the version header is fetched.
+		Host.Reset();
+		param = new GameObject("param").AddComponent<Parameter>();
+		before = MasterRequests();
+		param.LoadMaster();
+		Assert.True(Host.RunUntil(() => param.IsLoadEnd(), 300));
+		Assert.Equal(1, MasterRequests() - before);
+		Assert.Equal("Pick", param.GetCharacter(1).name);
+	}
+
+	[Fact]
+	public void ServerErrorGoesToErrorCallbackOnly()
+	{
+		TestEnv.Begin();
+		DataBase.DB_Result error = null;
+		bool success = false;
+		ServerControl.Instance.SetErrorCallBack(res => error = res);
+
+		ServerControl.Instance.TakeOverExe("nobody", "wrong", "2000/01/01 00:00:00", null, text => success = true);
+		Assert.True(Host.RunUntil(() => error != null, 100));
+
+		Assert.Equal(6, error.rc);
+		Assert.Equal("E-0064", error.err);
+		Assert.False(success);
+		Assert.True(ServerControl.Instance.isConnect());
+	}
+
+	[Fact]
+	public void CreatedUserIsLoadedIntoUserParameter()
+	{
+		TestEnv.Begin();
+		UserParameter user = new GameObject("user").AddComponent<UserParameter>();
+		string created = null;
+		ServerControl.Instance.CreateUserID("Taro", string.Empty, text => created = text);
+		Assert.True(Host.RunUntil(() => created != null, 100));
+		int uid = SE.Utility.Json.Deserialize<DataBase.DB_Result>(created).uid;
+		SaveDataUser su = new SaveDataUser();
+		su.userId = uid;
+		user.UserData = su;
+
+		bool loaded = false;
+		ServerControl.Instance.GetUserInfo(new int[] { user.UserID }, 1104899u, string.Empty, text => {
+			user.SetUserParameter(text);
+			loaded = true;
+		});
+		Assert.True(Host.RunUntil(() => loaded, 100));
+
+		Assert.Equal(uid, user.GetEntry().user_id);
+		Assert.Equal("Taro", user.GetEntry().user_name);
+		Assert.Equal(100, user.GetOption().bgm_volume);
+		Assert.Equal(4, user.GetFormationAll().Length);
+		Assert.Equal("Taro", (string)TestEnv.Server.Users[uid].Entry["user_name"]);
+	}
+}

@@ -1,0 +1,34 @@
+using System.IO;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+public class StartTests
+{
+	// The start as the Player runs it: boot's logo, the title, master data from the server, and the
+	// title waiting at its start button.
+	[Fact]
+	public void BootReachesTitleMainLoopWithMasterDataSaved()
+	{
+		TestEnv.Begin();
+		Scenes.RegisterAll();
+		SceneManager.LoadScene("boot");
+
+		Assert.True(Host.RunUntil(() => TitleState() == "MAIN_LOOP", 1000));
+		Assert.Equal("title", SceneManager.GetActiveScene().name);
+		Assert.False(SceneManager.GetSceneByName("boot").IsValid());
+		for (int i = 1; i <= 6; i++) {
+			Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "gr0" + i + ".bin")));
+		}
+	}
+
+	static string TitleState()
+	{
+		SceneTitle title = (SceneTitle)Object.FindObjectOfType(typeof(SceneTitle));
+		if (title == null) {
+			return null;
+		}
+		return typeof(SceneTitle).GetField("state", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(title).ToString();
+	}
+}
