@@ -7,7 +7,7 @@ using DataBase;
 /// over drop area k (the k-th formation card), it puts its player into slot k+1 of formation 0,
 /// and the player who was there into the slot the dragged one came from (formId; 0 for a unit out
 /// of the formation, who simply takes the place). Then the hidden original shows again and the copy
-/// goes.
+/// goes. Both kinds of drag drop alike, so mode is not kept.
 /// </summary>
 public class DragDropObject : MonoBehaviour {
 	private int formId;

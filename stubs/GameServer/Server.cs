@@ -108,7 +108,7 @@ namespace GameServer
 		}
 
 		/// <summary>Runs one API call and returns its reply: the reply class's lists and rc, err, err_p, uid, server_time.</summary>
-		public JObject Call(Dictionary<string, string> f)
+		JObject Call(Dictionary<string, string> f)
 		{
 			JObject res;
 			lock (this) {
@@ -404,10 +404,7 @@ namespace GameServer
 				while (k >= prizes.Length || rates[k] == 0) k--;
 				JToken p = prizes[k];
 				Give(u, (int)p["item_type"], (int)p["item_id"], (int)p["gacha_output_num"]);
-				drawn.Add(new JObject {
-					["gacha_item_id"] = gachaId, ["item_type"] = p["item_type"], ["item_id"] = p["item_id"],
-					["gacha_ratio"] = rates[k], ["gacha_output_num"] = p["gacha_output_num"], ["rare_level"] = k / 2,
-				});
+				drawn.Add(new JObject { ["gacha_item_id"] = gachaId, ["item_type"] = p["item_type"], ["item_id"] = p["item_id"], ["gacha_output_num"] = p["gacha_output_num"] });
 			}
 			u.Entry["tutorial_id"] = Int(f, "tutorial_id");
 			return new JObject {

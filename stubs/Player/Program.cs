@@ -1,8 +1,8 @@
 // Stand-in: the host's part, playing the engine for the start. Starts the game server stand-in on a
 // loopback port, points the proxy setting at it, loads "boot" and runs frames, printing the log, until
 // the game calls Application.Quit() or the frame count from the command line (default 3000) is reached.
+// Saved data stays in UNITY_PERSISTENT_DATA_PATH (the engine stand-in's default if unset) between runs.
 using System;
-using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
@@ -12,14 +12,11 @@ using UnityEngine.SceneManagement;
 static class Program {
 	static int Main(string[] args) {
 		int frames = args.Length > 0 ? int.Parse(args[0]) : 3000;
-		if (Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH") == null) {
-			Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(Directory.GetCurrentDirectory(), "playerdata"));
-		}
 		TcpListener l = new TcpListener(IPAddress.Loopback, 0);
 		l.Start();
 		int port = ((IPEndPoint)l.LocalEndpoint).Port;
 		l.Stop();
-		using (GameServer.Server server = GameServer.Server.Start(port)) {
+		using (GameServer.Server.Start(port)) {
 			Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:" + port);
 			Define.server_dir = 1;
 			Define.voice_server_dir = 1;
@@ -27,7 +24,7 @@ static class Program {
 			Console.WriteLine("[player] game server stand-in on 127.0.0.1:" + port + ", data in " + Application.persistentDataPath);
 
 			Scenes.RegisterAll();
-			SceneManager.LoadScene("boot");
+			SceneManager.LoadSceneAsync("boot", LoadSceneMode.Single);
 			string shown = null;
 			int frame = 0;
 			while (frame < frames && !Host.QuitRequested) {

@@ -60,7 +60,8 @@ namespace UnityEngine {
 		public AssetBundleRequest LoadAssetAsync(string name, System.Type type) {
 			Object asset = null;
 			if (type != typeof(GameObject) && !typeof(Component).IsAssignableFrom(type)) {
-				asset = (Object)System.Activator.CreateInstance(type, true);
+				// The bundles hold art: a load as plain Object gives the blank texture.
+				asset = (Object)System.Activator.CreateInstance(type == typeof(Object) ? typeof(Texture2D) : type, true);
 				asset.name = name;
 			}
 			return new AssetBundleRequest(asset);

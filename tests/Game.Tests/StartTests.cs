@@ -13,7 +13,7 @@ public class StartTests
 	{
 		TestEnv.Begin();
 		Scenes.RegisterAll();
-		SceneManager.LoadScene("boot");
+		SceneManager.LoadSceneAsync("boot", LoadSceneMode.Single);
 
 		Assert.True(Host.RunUntil(() => TitleState() == "MAIN_LOOP", 1000));
 		Assert.Equal("title", SceneManager.GetActiveScene().name);
