@@ -173,7 +173,7 @@ public class PurchaseManager2 : MonoBehaviour {
 
     public void RegistPurchaseConnect(){
         if( sm == null ) return;
-        if( !sm.savedata.finish ) return;
+        if( sm.savedata.finish ) return;
 
         state = State.MY_SERVER_CONNECT;
         next_state = State.NONE;

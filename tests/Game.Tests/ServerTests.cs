@@ -50,15 +50,17 @@ public class ServerTests
 	{
 		TestEnv.Begin();
 		DataBase.DB_Result error = null;
-		bool success = false;
 		ServerControl.Instance.SetErrorCallBack(res => error = res);
 
-		ServerControl.Instance.TakeOverExe("nobody", "wrong", "2000/01/01 00:00:00", null, text => success = true);
+		// No master group 9: the server answers rc 3.
+		ServerControl.Instance.GetMasterTable(9, "Master9");
+		ServerControl.Instance.GetMasterTable(2, "Master2");
 		Assert.True(Host.RunUntil(() => error != null, 100));
 
-		Assert.Equal(6, error.rc);
-		Assert.Equal("E-0064", error.err);
-		Assert.False(success);
+		Assert.Equal(3, error.rc);
+		Assert.False(ServerControl.Instance.IsConnectEnd("Master9"));
+		// The queue goes on: the next request still gets its reply.
+		Assert.True(Host.RunUntil(() => ServerControl.Instance.IsConnectEnd("Master2"), 100));
 		Assert.True(ServerControl.Instance.isConnect());
 	}
 

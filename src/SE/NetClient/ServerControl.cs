@@ -12,8 +12,8 @@ namespace SE.NetClient {
 	/// <summary>
 	/// Every call to the game server. Each API method queues a form POST (field "api" is the
 	/// method's name, then its arguments; user_id where the call needs one); requests go out one
-	/// at a time. A reply with rc 0 goes to the call's callback, or is kept under its key for
-	/// GetMasterTable; a failed request or rc != 0 goes to the error callback instead.
+	/// at a time. A reply with rc 0 or 6 goes to the call's callback, or is kept under its key for
+	/// GetMasterTable; a failed request or another rc goes to the error callback instead.
 	/// </summary>
 	public class ServerControl : MonoBehaviour {
 		private class Request {
@@ -242,7 +242,9 @@ namespace SE.NetClient {
 			if(res != null && !string.IsNullOrEmpty(res.server_time)) {
 				serverOffset = DateTime.Parse(res.server_time) - DateTime.Now;
 			}
-			if(res == null || res.rc != 0) {
+			// rc 6 (a refusal with its err code, e.g. E-0064 for a wrong take-over password) is the
+			// call's to handle: its callback tells it apart (UsrIdWin, PurchaseManager2).
+			if(res == null || res.rc != 0 && res.rc != 6) {
 				Debug.Log("ServerControl: " + (www.error ?? www.text));
 				if(errorCB != null) {
 					errorCB(res);
