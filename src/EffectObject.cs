@@ -53,7 +53,7 @@ public class EffectObject : MonoBehaviour
                 }
                 else if(is_auto_destroy)
                 {
-                    Destroy(this.gameObject);
+                    Object.Destroy(this.gameObject);
                     return;
                 }
             }
@@ -63,7 +63,7 @@ public class EffectObject : MonoBehaviour
             // 自動破棄
             if (is_auto_destroy)
             {
-                Destroy(this.gameObject);
+                Object.Destroy(this.gameObject);
                 return;
             }
         }
@@ -139,7 +139,7 @@ public class EffectObject : MonoBehaviour
     {
         if (is_force)
         {
-            Destroy(this.gameObject);
+            Object.Destroy(this.gameObject);
         }
         else
         {

@@ -14,7 +14,8 @@ namespace UnityEngine {
 	}
 
 	public class Sprite : Object {
-		internal Sprite() { }
+		// A sprite always has a texture: a blank one for a placeholder.
+		internal Sprite() { texture = new Texture2D(); }
 
 		public Texture2D texture { get; private set; }
 		internal Rect rect;

@@ -17,6 +17,11 @@ namespace UnityEngine {
 		// prefab; an art type: one placeholder per path and type, named after the file.
 		public static Object Load(string path, Type systemTypeInstance) {
 			Type type = systemTypeInstance;
+			// Untyped, a path that no prefab holds is art of the kind the game keeps in its folder.
+			if (type == typeof(Object) && Engine.Prefab(path) == null) {
+				if (path.StartsWith("images/")) type = typeof(Texture2D);
+				else if (path.StartsWith("Animation/")) type = typeof(RuntimeAnimatorController);
+			}
 			if (IsPrefabType(type)) {
 				GameObject prefab = Engine.Prefab(path);
 				if (prefab == null || type == typeof(Object) || type == typeof(GameObject)) return prefab;

@@ -1,0 +1,592 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using GameServer;
+using Newtonsoft.Json.Linq;
+using SE.NetClient;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+// The defence battle (SceneDefence) and the small scenes (opening, configure, settings), each from
+// its entry through the game's own classes against the server stand-in.
+public class DefenceTests
+{
+	// --- the small scenes ------------------------------------------------------------------------
+
+	// The opening scrolls its picture strip and fades its illustrations in turn, then starts the
+	// episode; the skip button starts it at once.
+	[Fact]
+	public void OpeningScrollsItsPicturesThenStartsEpisodeOrAtOnceOnSkip()
+	{
+		TestEnv.Begin();
+		Scenes.RegisterAll();
+		SceneOpening op = null;
+		Host.RegisterScene("opening", () => {
+			op = Script<SceneOpening>();
+			op.rt_img = Rt(Obj("Strip", null));
+			op.image = Obj<Image>("Picture", null);
+			op.appear_sp = new Sprite[] { Resources.Load<Sprite>("images/Opening/op01"), Resources.Load<Sprite>("images/Opening/op02") };
+			op.appear_value = new int[] { 0, 1500 };
+			op.appear_wait = new int[] { 60, 60 };
+		});
+		SceneManager.LoadSceneAsync("opening", LoadSceneMode.Single);
+		Host.RunFrame();
+		Assert.True(Host.RunUntil(() => op.image.sprite == op.appear_sp[1], 2000));
+		Assert.True(op.rt_img.anchoredPosition.y > 1500);
+		Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == "episode", 1500));
+		Assert.Equal(3408f, op.rt_img.anchoredPosition.y, 1);
+
+		SceneManager.LoadSceneAsync("opening", LoadSceneMode.Single);
+		Host.RunFrame();
+		Assert.True(Host.RunUntil(() => (bool)Get(op, "isCreated") && op.image.color.a > 0, 100));
+		op.SkipButton();
+		Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == "episode", 60));
+	}
+
+	// The configure scene switches SE and BGM off and on in the saved option and the sound
+	// manager, and its back button returns to the main scene.
+	[Fact]
+	public void ConfigureTogglesSeAndBgmThenReturnsToMain()
+	{
+		TestEnv.Begin();
+		Scenes.RegisterAll();
+		SceneConfigure conf = null;
+		Host.RegisterScene("configure", () => conf = Script<SceneConfigure>());
+		SceneManager.LoadSceneAsync("configure", LoadSceneMode.Single);
+		Host.RunFrame();
+		Assert.True(Host.RunUntil(() => (bool)Get(conf, "isCreated") && Fade.IsInEnd(), 100));
+		// The user's saved option: both on.
+		UserParameter.Instance.SetOption(new DataBase.UsrOption { se_volume = 100, bgm_volume = 100 });
+
+		conf.SEButtonClick();
+		conf.BGMButtonClick();
+		Assert.Equal(0, UserParameter.Instance.GetOption().se_volume);
+		Assert.Equal(0, UserParameter.Instance.GetOption().bgm_volume);
+		Assert.Equal(0f, SoundManager.Instance.seGlobalVolume);
+		Assert.Equal(0f, SoundManager.Instance.bgmGlobalVolume);
+		conf.SEButtonClick();
+		Assert.Equal(100, UserParameter.Instance.GetOption().se_volume);
+		Assert.Equal(1f, SoundManager.Instance.seGlobalVolume);
+
+		conf.BackButtonClick();
+		Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == "main", 60));
+	}
+
+	// The settings scene opens the name entry once the fade ends; OK takes the typed name.
+	[Fact]
+	public void SettingsOpensInputNameAndEndsWithTheName()
+	{
+		TestEnv.Begin();
+		Scenes.RegisterAll();
+		SceneSettings settings = null;
+		InputName input = null;
+		Host.RegisterScene("settings", () => {
+			settings = Script<SceneSettings>();
+			input = Obj<InputName>("InputName", null);
+			input.inputNameObj = new GameObject[] { Obj("Window", input.transform), Obj("Back", input.transform, typeof(Button)), Obj("Exec", input.transform, typeof(Button)) };
+			input.inputNameText = new Text[] { Obj<Text>("Name", input.transform) };
+			input.inputFieldObj = new InputField[] { Obj<InputField>("Field", input.transform) };
+			settings.inputNameObj = input;
+		});
+		SceneManager.LoadSceneAsync("settings", LoadSceneMode.Single);
+		Host.RunFrame();
+		Assert.True(Host.RunUntil(() => Get(input, "state").ToString() == "INPUT_NAME", 100));
+		Button exec = input.inputNameObj[InputName.EXEC_BUTTON].GetComponent<Button>();
+		Assert.False(exec.interactable);
+
+		input.inputNameText[0].text = "Hanako";
+		Host.RunFrame();
+		Assert.True(exec.interactable);
+		input.OnExecButtonClick();
+		Assert.True(Host.RunUntil(() => Get(settings, "state").ToString() == "SCENE_END", 60));
+		Assert.True(input.IsSuccess());
+		Assert.Equal("Hanako", input.getUserName());
+	}
+
+	// --- the battle ----------------------------------------------------------------------------------
+
+	// Stage 203: one wave of one enemy, then the boss. The formation's worker and the stage's wave
+	// come from master data; the worker comes out once its gauge is full, a swipe sends it, it beats
+	// the enemy, whose chest is collected; after the last wave the boss lands and its battle starts.
+	[Fact]
+	public void BattleSpawnsTheUnitBeatsTheWaveCollectsItsChestThenTheBossComes()
+	{
+		Resident("1111111111", 0);
+		SceneDefence sd = LoadDefence(203);
+		Assert.True(Host.RunUntil(() => Units(sd) != null, 10));
+		BattleServent unit = Units(sd).FindServentFromIdx(0);
+		Assert.Equal(1, unit.GetId());
+		Assert.False(unit.IsVisible());
+		DataBase.MstBattleWave[] waves = (DataBase.MstBattleWave[])Get(Manager(sd), "mstBattleWave");
+		Assert.Equal(3, Assert.Single(waves).enemy_id);
+
+		Assert.True(Host.RunUntil(() => unit.IsVisible(), 600));
+		Assert.Equal(100000, ((int[])Get(sd, "faceWaitParam"))[0]);
+		Assert.True(Play(sd, true, null, () => ChestManager.Instance.GetExistsChestArray() != null, 600));
+		Assert.Null(Units(sd).FindEnemyFromIdx(0));
+		Assert.True(Play(sd, false, null, () => (bool)Get(sd, "is_boss_battle"), 300));
+		// The chest's bonus (type 1) follows the first-clear bonus (type 0) among the items got.
+		Assert.Equal(2, Get(sd, "getItemCount"));
+		Assert.Equal(1, ((int[])Get(sd, "treasureCount"))[1]);
+		Assert.True(Play(sd, false, null, () => Manager(sd).IsStart(), 600));
+		Assert.True(Manager(sd).IsBossBattle());
+		Assert.True(Units(sd).FindBossFromIdx(0).IsAppearLanding());
+	}
+
+	// Stage 202: one wave, no boss, cleared for the first time. BattleResult carries the first-clear
+	// bonus of 20 orbs and the chest's 10 jewels; the server and UserParameter have them and the
+	// stage's clear mark, the result banner names the bonus and the item list shows both items; its
+	// OK button returns to the map.
+	[Fact]
+	public void WonBattleSendsItsItemsAndFirstClearBonusAndShowsThem()
+	{
+		User u = Resident("1111111111", 0);
+		SceneDefence sd = LoadDefence(202);
+		Assert.True(Play(sd, true, null, () => Get(sd, "state").ToString() == "RESULT_WIN_WAIT", 1500));
+
+		Dictionary<string, string> sent;
+		lock (TestEnv.Server) {
+			sent = TestEnv.Server.Requests.FindLast(r => r["api"] == "BattleResult");
+		}
+		Assert.Equal("202", sent["stage_id"]);
+		Assert.Equal(JObject.Parse("{it_tp1:'16',it_id1:'0',it_nm1:'20',it_lv1:'0',it_ex1:'0',it_tp2:'14',it_id2:'0',it_nm2:'10',it_lv2:'0',it_ex2:'0'}"), JObject.Parse(sent["item_list"]), JToken.EqualityComparer);
+		Assert.Equal(20, (int)u.Entry["game_orb"]);
+		Assert.Equal(10, (int)u.Entry["game_jewel"]);
+		Assert.Equal(2, (int)u.BattleMaps[0]["stage_clear"]);
+		Assert.Equal(20, UserParameter.Instance.GetEntry().game_orb);
+		Assert.Equal(10, UserParameter.Instance.GetEntry().game_jewel);
+		Assert.Equal(2, UserParameter.Instance.GetBattleMap2().map_id);
+		Assert.Equal(2, UserParameter.Instance.GetBattleMap2().stage_clear);
+		Assert.Equal("初防衛ボーナス　成長のカギ×20", sd.resultMsg.subObj[4].GetComponent<Text>().text);
+		GetItemList list = (GetItemList)Get(sd, "resultGetItemList");
+		Assert.Equal(new[] { "成長のカギ", "ジュエル" }, Array.ConvertAll(list.contentObj.GetComponentsInChildren<ResultGetItemIcon>(), i => i.subObj[2].GetComponent<Text>().text));
+
+		Assert.True(Host.RunUntil(() => Get(list, "state").ToString() == "GET_ITEM", 30));
+		list.OkButton();
+		Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == "map", 60));
+	}
+
+	// The first-clear bonus is queued at the start only while the stage (202, second of map 2) is not
+	// cleared: no battle map, or one where fewer stages of map 2 are cleared; not when map 2 has
+	// both stages cleared or a later map is reached.
+	[Fact]
+	public void FirstClearBonusIsQueuedOnlyForAStageNotYetCleared()
+	{
+		int?[][] cases = { new int?[] { null, null, 1 }, new int?[] { 2, 1, 1 }, new int?[] { 2, 2, 0 }, new int?[] { 3, 0, 0 } };
+		foreach (int?[] c in cases) {
+			Resident("1111111111", 0, c[0] == null ? null : new JObject { ["user_id"] = 0, ["world_id"] = 1, ["map_id"] = c[0], ["stage_clear"] = c[1] });
+			SceneDefence sd = LoadDefence(202);
+			Assert.True(Host.RunUntil(() => Units(sd) != null, 10));
+			Assert.Equal(c[2], Get(sd, "getItemCount"));
+		}
+	}
+
+	// Stage 202 with nobody sent out: the enemy passes the dead line and the battle is lost. The
+	// continue window takes 50 jewels (SetContinue) and the wave starts again; lost again with no
+	// jewels left, continue is disabled and giving up returns to the map.
+	[Fact]
+	public void LostBattleContinuesForFiftyJewelsOrGivesUpToTheMap()
+	{
+		User u = Resident("1111111111", 50);
+		SceneDefence sd = LoadDefence(202);
+		Assert.True(Play(sd, false, null, () => ContinueAsks(sd), 900));
+		Assert.True(Manager(sd).IsGameOver());
+		Assert.False((bool)Get(sd, "winFlag"));
+		ContinueWin win = (ContinueWin)Get(sd, "continueWin");
+		Assert.True(win.subObj[2].GetComponent<Button>().interactable);
+
+		win.OkButton();
+		Assert.True(Host.RunUntil(() => (bool)Get(sd, "is_start_action"), 120));
+		Assert.Equal(0, (int)u.Entry["game_jewel"]);
+		Assert.Equal(0, UserParameter.Instance.GetEntry().game_jewel);
+		Assert.False(Manager(sd).IsGameOver());
+		Assert.Equal(3, Units(sd).FindEnemyFromIdx(0).GetId());
+
+		Assert.True(Play(sd, false, null, () => ContinueAsks(sd), 900));
+		win = (ContinueWin)Get(sd, "continueWin");
+		Assert.False(win.subObj[2].GetComponent<Button>().interactable);
+		win.CancelButton();
+		PopupWindow question = null;
+		Assert.True(Host.RunUntil(() => (question = (PopupWindow)Get(win, "popupObject")) != null, 10));
+		question.OnBackButtonExec();
+		Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == "map", 120));
+	}
+
+	// With the battle flags 4-9 unset, each battle tutorial opens once in its turn (start, gauge,
+	// first unit out, first unit sent, first fight, win) and the flags are saved on the server.
+	[Fact]
+	public void BattleTutorialsOpenOnceEachAndTheirFlagsAreSaved()
+	{
+		User u = Resident("1111000000", 0);
+		SceneDefence sd = LoadDefence(202);
+		List<int> opened = new List<int>();
+		Assert.True(Play(sd, true, opened, () => Get(sd, "state").ToString() == "RESULT_WIN_WAIT", 2500));
+		Assert.Equal(new[] { 500, 510, 520, 530, 540, 550 }, opened);
+		Assert.Equal("1111111111", (string)u.Entry["tutorial_flag_list"]);
+		Assert.Equal("1111111111", UserParameter.Instance.GetEntry().tutorial_flag_list);
+	}
+
+	static DefenceManager Manager(SceneDefence sd)
+	{
+		return (DefenceManager)Get(sd, "defence_manager");
+	}
+
+	static BattleCharaManager Units(SceneDefence sd)
+	{
+		return Manager(sd) == null ? null : Manager(sd).getBattleCharaManager();
+	}
+
+	// The continue window is open and asks.
+	static bool ContinueAsks(SceneDefence sd)
+	{
+		ContinueWin win = (ContinueWin)Get(sd, "continueWin");
+		return win != null && Get(win, "state").ToString() == "CONTINUE";
+	}
+
+	// Runs the battle until done() (true) or maxFrames (false), doing the player's part: with fight,
+	// once the first worker is out and the enemy on the field, a swipe sends the worker (again if a
+	// tutorial cut it short); each tutorial page that opens is read and closed, its id noted.
+	static bool Play(SceneDefence sd, bool fight, List<int> tutorials, Func<bool> done, int maxFrames)
+	{
+		for (int i = 0; i < maxFrames && !done(); i++) {
+			Host.RunFrame();
+			TutorialWin tw = (TutorialWin)Get(sd, "TutorialWinObject");
+			if (tw != null && Get(tw, "state").ToString() == "TUTORIAL") {
+				tutorials.Add((int)Get(tw, "tutorialId"));
+				tw.onOkButton();
+			}
+			BattleServent unit = Units(sd).FindServentFromIdx(0);
+			if (fight && Get(sd, "state").ToString() == "NONE" && unit != null && unit.IsAppear() && Units(sd).FindEnemyFromIdx(0) != null) {
+				Swipe(sd, unit);
+				fight = unit.GetState() != BattleCharaBase.State.GO;
+			}
+		}
+		return done();
+	}
+
+	// A swipe to the right on the worker (on the left screen, camera A): it goes out along its lane.
+	static void Swipe(SceneDefence sd, BattleServent unit)
+	{
+		Transform cam = sd.main_canvas.transform.Find("ScrollArea/Main Camera");
+		Transform t = unit.GetGameObject().transform;
+		Vector3 w = (t.Find("dot1").position + t.Find("dot2").position) * 0.5f;
+		Vector3 p = new Vector3(w.x - cam.position.x + 0.165f * Screen.width, w.y - cam.position.y + Screen.height / 2f, 0);
+		Input.SetMousePosition(p);
+		Input.SetMouseButton(0, true);
+		Host.RunFrame();
+		Input.SetMousePosition(p + new Vector3(60, 0, 0));
+		Host.RunFrame();
+		Input.SetMouseButton(0, false);
+		Host.RunFrame();
+	}
+
+	// --- the host's part ---------------------------------------------------------------------------
+
+	// The resident scene, master data from the server, and a user made as the title makes one
+	// (CreateUserID, then GetUserInfo into UserParameter). The store gives the user first a worker
+	// of character 1 in the formation's first slot, quick for a short battle (its offsets), and the
+	// tutorial flags, jewels and battle map asked for.
+	static User Resident(string flags, int jewels, JObject battleMap = null)
+	{
+		TestEnv.Begin();
+		Scenes.RegisterAll();
+		SceneManager.LoadSceneAsync("modules", LoadSceneMode.Single);
+		Assert.True(Host.RunUntil(Module.IsLoaded, 20));
+		Parameter.Instance.LoadMaster();
+		string reply = null;
+		ServerControl.Instance.CreateUserID("Taro", string.Empty, t => reply = t);
+		Assert.True(Host.RunUntil(() => reply != null && Parameter.Instance.IsLoadEnd(), 300));
+		SaveDataUser su = new SaveDataUser();
+		su.userId = (int)JObject.Parse(reply)["uid"];
+		UserParameter.Instance.UserData = su;
+		User u = TestEnv.Server.Users[su.userId];
+		lock (TestEnv.Server) {
+			u.Players.Add(new JObject { ["player_id"] = 1, ["user_id"] = u.Id, ["character_id"] = 1, ["hp"] = 100, ["hp_max"] = 100,
+				["move_level"] = 1, ["work_level"] = 1, ["stamina_level"] = 1, ["recovery_level"] = 1, ["temo_level"] = 1,
+				["move_offset"] = 250, ["temo_offset"] = 29 });
+			u.Formations[0]["player_id_1"] = 1;
+			u.Entry["tutorial_flag_list"] = flags;
+			u.Entry["game_jewel"] = jewels;
+			if (battleMap != null) {
+				u.BattleMaps.Add(battleMap);
+			}
+		}
+		reply = null;
+		ServerControl.Instance.GetUserInfo(new int[] { u.Id }, 0, string.Empty, t => reply = t);
+		Assert.True(Host.RunUntil(() => reply != null, 100));
+		UserParameter.Instance.SetUserParameter(reply);
+		return u;
+	}
+
+	// The battle on map 2's stage as the map scene leaves it: the stage in the suspend parameter,
+	// then the defence scene loaded over the resident one.
+	static SceneDefence LoadDefence(int stageId)
+	{
+		SuspendParam sp = UserParameter.Instance.GetSuspendParameter();
+		sp.battleMapId = 2;
+		sp.battleStageId = stageId;
+		UserParameter.Instance.SetSuspendParameter(sp);
+		RegisterPrefabs();
+		SceneDefence sd = null;
+		Host.RegisterScene("defence", () => sd = BuildDefence());
+		SceneManager.LoadSceneAsync("defence", LoadSceneMode.Additive);
+		Host.RunFrame();
+		SceneManager.SetActiveScene(SceneManager.GetSceneByName("defence"));
+		return sd;
+	}
+
+	// The defence scene: its script with the objects that its serialized fields name, the battle
+	// field under the main canvas (two cameras, the lanes and the lists that characters go in) and
+	// the UI canvas (pointer, radar, boss gauge, scroll buttons).
+	static SceneDefence BuildDefence()
+	{
+		Transform canvas;
+		SceneDefence sd = Script<SceneDefence>(out canvas);
+		sd.main_canvas = Obj<Canvas>("MainCanvas", canvas);
+		Transform area = Obj("ScrollArea", sd.main_canvas.transform).transform;
+		Obj("Main Camera", area, typeof(Camera));
+		Obj("Sub Camera", area, typeof(Camera));
+		Transform s1 = Obj("SortingCanvas1", area, typeof(Canvas)).transform;
+		Transform s2 = Obj("SortingCanvas2", area, typeof(Canvas)).transform;
+		Kids(Obj("SortingCanvas3", area, typeof(Canvas)).transform, "EffectList");
+		Kids(s1, "ChestList", "AttributeList", "EffectList");
+		Obj("Wall", s1, typeof(Image));
+		Kids(s2, "BossList", "GuideList", "CharaList", "HpGageList");
+		GameObject[] lines = Kids(Obj("Lines", s1).transform, "Line1", "Line2", "Line3", "Line4", "StartLine", "DeadLine");
+		for (int i = 0; i < 4; i++) {
+			Rt(lines[i]).anchoredPosition = new Vector2(0, 400 - 100 * i);
+		}
+		Rt(lines[4]).anchoredPosition = new Vector2(100, 0);
+		Rt(lines[5]).anchoredPosition = new Vector2(200, 0);
+
+		sd.ui_canvas = Obj<Canvas>("UICanvas", canvas);
+		Transform ui = sd.ui_canvas.transform;
+		// A screen-space canvas: the size of the screen, centred on it.
+		Rt(ui.gameObject).sizeDelta = new Vector2(Screen.width, Screen.height);
+		ui.localPosition = new Vector3(Screen.width / 2f, Screen.height / 2f, 0);
+		Kids(ui, "CamSeparator");
+		Obj("PointerCursor", ui, typeof(Animator));
+		Kids(Obj("Gage", Obj("RaderGage", ui).transform).transform, "MarkList");
+		Kids(Obj("BossHPGage", ui).transform, "gage");
+		sd.scrollButtonObj = new GameObject[] { ScrollButton("ScrollRight", ui), ScrollButton("ScrollLeft", ui) };
+		sd.ui_chest_list_rt = Rt(Obj("ChestBox", ui));
+		sd.ui_chest_collect_ankers = Array.ConvertAll(Kids(sd.ui_chest_list_rt, "1", "2", "3", "4", "5"), Rt);
+
+		sd.MenuObj = Kids(canvas, "Menu1", "Menu2", "Menu3");
+		sd.UnitMenuObj = Kids(canvas, "UnitMenu");
+		sd.faceContentObj = Obj("Faces", canvas);
+		sd.hp_mod = Obj<HeaderPanel>("Header", canvas);
+		sd.hp_mod.orb_text_obj = Obj("Orb", sd.hp_mod.transform);
+		sd.hp_mod.jewel_text_obj = Obj("Jewel", sd.hp_mod.transform);
+		sd.getItemPanel = Obj<GetItemPanel>("GetItemPanel", canvas);
+		sd.rootObj = Obj("Root", canvas);
+		sd.effectMsgRoot = Obj("EffectMsgRoot", canvas);
+		sd.weak_object = Obj("Weak", canvas);
+		sd.resultMsg = Obj<ResultMsg>("ResultMsg", canvas);
+		sd.resultMsg.subObj = Kids(sd.resultMsg.transform, "Mine", "Win", "Lose", "Bonus", "BonusText");
+		sd.resultMsg.subObj[4].AddComponent<Text>();
+		sd.resultGetItem = Obj("ResultGetItem", canvas);
+		sd.configMask = Obj("ConfigMask", canvas);
+		sd.shopGameObject = Kids(canvas, "Shop0", "JewelShop");
+		return sd;
+	}
+
+	// A scroll button with the three corners of its triangle.
+	static GameObject ScrollButton(string name, Transform parent)
+	{
+		scrollMenu b = Obj(name, parent, typeof(Image), typeof(scrollMenu)).GetComponent<scrollMenu>();
+		b.pointObj = Kids(b.transform, "A", "B", "C");
+		Rt(b.pointObj[0]).anchoredPosition = new Vector2(1000, 1000);
+		Rt(b.pointObj[1]).anchoredPosition = new Vector2(1100, 1000);
+		Rt(b.pointObj[2]).anchoredPosition = new Vector2(1000, 1100);
+		return b.gameObject;
+	}
+
+	// The prefabs that the battle instantiates, each with the children and fields the code uses.
+	static void RegisterPrefabs()
+	{
+		Host.RegisterPrefab("Prefab/FontNum32x64", () => Obj("Num", null, typeof(Image)));
+		Host.RegisterPrefab("Prefab/FontText", () => Font("FontText"));
+		Host.RegisterPrefab("Prefab/MetreLine", () => Font("MetreLine"));
+		for (int i = 1; i <= 4; i++) {
+			Host.RegisterPrefab("Prefab/UNIT_" + i, () => Obj("Unit", null, typeof(Image)));
+		}
+		Host.RegisterPrefab("Prefab/ServentIcon", () => {
+			ServentContent sc = Obj("Icon", null, typeof(Image), typeof(ServentContent)).GetComponent<ServentContent>();
+			sc.formObj = Obj("Form", sc.transform);
+			sc.battleMaskObj = Kids(sc.transform, "Mask0", "Mask1", "Mask2");
+			return sc.gameObject;
+		});
+		Host.RegisterPrefab("Prefab/GetItemIcon", () => {
+			GetItemIcon gi = Obj("GetItemIcon", null, typeof(Image), typeof(GetItemIcon)).GetComponent<GetItemIcon>();
+			gi.subObj = Kids(gi.transform, "Item", "Num");
+			gi.itemSprite = new Sprite[5];
+			return gi.gameObject;
+		});
+		// A character: its picture (with the sprite the animation shows) and animator.
+		Func<GameObject> chara = () => {
+			GameObject c = Obj("Chara", null);
+			Obj("Image", c.transform, typeof(Image), typeof(Animator)).GetComponent<Image>().sprite = Resources.Load<Sprite>("images/Defence/chara");
+			return c;
+		};
+		Host.RegisterPrefab("Prefab/Temotte", chara);
+		Host.RegisterPrefab("Prefab/Enemy", chara);
+		// The boss has no animator (it names no controller).
+		Host.RegisterPrefab("Prefab/Boss", () => {
+			GameObject c = Obj("Boss", null);
+			Obj("Image", Obj("Mask", c.transform).transform, typeof(Image));
+			return c;
+		});
+		Host.RegisterPrefab("Prefab/HpGage", () => { GameObject g = Obj("HpGage", null); Obj("gage", g.transform, typeof(Image)); return g; });
+		Host.RegisterPrefab("Prefab/AttackEffect", () => Obj("AttackEffect", null, typeof(Image), typeof(Animator)));
+		Host.RegisterPrefab("Prefab/GuideArrow", () => { GameObject g = Obj("GuideArrow", null); foreach (GameObject d in Kids(g.transform, "far", "front", "near", "back")) d.AddComponent<Image>(); return g; });
+		Host.RegisterPrefab("Prefab/eff_dust", () => Obj("Dust", null));
+		Host.RegisterPrefab("Prefab/WeakPoint", () => Obj("WeakPoint", null));
+		Host.RegisterPrefab("Prefab/BossBarrier", () => {
+			BossBarrier b = Obj<BossBarrier>("BossBarrier", null);
+			b.barrierObj = Kids(b.transform, "B0", "B1", "B2", "B3", "B4", "B5");
+			foreach (GameObject o in b.barrierObj) o.AddComponent<Image>();
+			b.weakPointObj = Kids(b.transform, "Weak");
+			return b.gameObject;
+		});
+		Host.RegisterPrefab("Prefab/EffectMsg", () => {
+			EffectMsg m = Obj<EffectMsg>("EffectMsg", null);
+			m.subObj = Kids(m.transform, "Start", "Wave", "Boss");
+			m.startObj = Kids(m.subObj[0].transform, "Text");
+			m.waveObj = Kids(m.subObj[1].transform, "Text", "W1", "W2", "W3", "W4", "W5", "Final");
+			m.bossObj = Kids(m.subObj[2].transform, "Boss", "Warning0", "Warning1", "XUp", "XDown");
+			return m.gameObject;
+		});
+
+		// The windows of the result: the item list, the continue window with its help, the popup
+		// (fifteen parts; the give-up question shows a title and a text), the tutorial window.
+		Host.RegisterPrefab("Prefab/GetItemList", () => {
+			GetItemList l = Obj<GetItemList>("GetItemList", null);
+			l.subObj = Kids(l.transform, "Window");
+			l.contentObj = Obj("Content", l.subObj[0].transform);
+			return l.gameObject;
+		});
+		Host.RegisterPrefab("Prefab/ResultGetItemIcon", () => {
+			ResultGetItemIcon r = Obj<ResultGetItemIcon>("ResultGetItemIcon", null);
+			r.subObj = Kids(r.transform, "Mine", "Treasure", "Name", "Unused", "Num", "Item");
+			r.subObj[1].AddComponent<Image>();
+			r.subObj[2].AddComponent<Text>();
+			r.subObj[4].AddComponent<Text>();
+			r.subObj[5].AddComponent<Image>();
+			r.itemSprite = new Sprite[6];
+			return r.gameObject;
+		});
+		Host.RegisterPrefab("Prefab/ContinueWin", () => {
+			ContinueWin w = Obj<ContinueWin>("ContinueWin", null);
+			w.subObj = Kids(w.transform, "Window", "Jewels", "Ok", "GiveUp");
+			w.subObj[2].AddComponent<Button>();
+			w.subObj[3].AddComponent<Button>();
+			return w.gameObject;
+		});
+		Host.RegisterPrefab("Prefab/ContinueHelp", () => {
+			ContinueHelp h = Obj<ContinueHelp>("ContinueHelp", null);
+			h.subObj = Kids(h.transform, "Window", "Text");
+			h.subObj[1].AddComponent<Text>();
+			return h.gameObject;
+		});
+		Host.RegisterPrefab("Prefab/PopUpWins", () => {
+			PopupWindow w = Obj<PopupWindow>("PopUpWins", null);
+			w.popupObj = Kids(w.transform, "Window", "Back", "Exec", "Title", "Title2", "Ok", "Title3", "Text2", "Item", "Text", "OkL", "BackR", "Title4", "Title5", "Title6");
+			w.popupText = new Text[] { w.popupObj[PopupWindow.TEXT_OBJ].AddComponent<Text>(), w.popupObj[PopupWindow.TEXT2_OBJ].AddComponent<Text>() };
+			return w.gameObject;
+		});
+		Host.RegisterPrefab("Prefab/TapMask", () => Obj("TapMask", null, typeof(Button)));
+		Host.RegisterPrefab("Prefab/TutorialWin", () => {
+			TutorialWin w = Obj<TutorialWin>("TutorialWin", null);
+			w.tutorialWinObj = Kids(w.transform, "Small", "Large");
+			Func<string, Type, GameObject[]> two = (n, c) => Array.ConvertAll(w.tutorialWinObj, o => Obj(n, o.transform, c));
+			w.tutorialTitleObj = two("Title", typeof(Image));
+			w.tutorialTextObj = two("Text", typeof(Text));
+			w.tutorialButtonObj = two("Next", typeof(Button));
+			w.tutorialPageObj = two("Pages", typeof(RectTransform));
+			w.tutorialImageObj = new GameObject[] { Obj("Illust", w.tutorialWinObj[0].transform, typeof(Image)) };
+			return w.gameObject;
+		});
+		Host.RegisterPrefab("Prefab/TutorialPageNo", () => {
+			TutorialPageNo n = Obj<TutorialPageNo>("TutorialPageNo", null);
+			n.baseObj = Kids(n.transform, "Off", "On");
+			n.fontObj = Obj("Font", n.transform);
+			return n.gameObject;
+		});
+		Host.RegisterPrefab("Prefab/FingerObj", () => {
+			FingerObj f = Obj<FingerObj>("FingerObj", null);
+			f.positions = new Vector3[9];
+			return f.gameObject;
+		});
+	}
+
+	// A number in images: FontManager and the object its digits go under.
+	static GameObject Font(string name)
+	{
+		FontManager fm = Obj<FontManager>(name, null);
+		fm.content_obj = Obj("Content", fm.transform);
+		return fm.gameObject;
+	}
+
+	// A scene's "script" object with its scene class, and the Canvas that SceneBase looks for.
+	static T Script<T>() where T : SceneBase
+	{
+		Transform canvas;
+		return Script<T>(out canvas);
+	}
+
+	static T Script<T>(out Transform canvas) where T : SceneBase
+	{
+		canvas = new GameObject("Canvas", typeof(Canvas)).transform;
+		return new GameObject("script").AddComponent<T>();
+	}
+
+	// UI objects (on RectTransforms) under parent, by name.
+	static GameObject[] Kids(Transform parent, params string[] names)
+	{
+		return Array.ConvertAll(names, n => Obj(n, parent));
+	}
+
+	static RectTransform Rt(GameObject obj)
+	{
+		return (RectTransform)obj.transform;
+	}
+
+
+	// A UI object (on a RectTransform) under parent.
+	static GameObject Obj(string name, Transform parent, params Type[] components)
+	{
+		List<Type> types = new List<Type>(components);
+		types.Insert(0, typeof(RectTransform));
+		GameObject obj = new GameObject(name, types.ToArray());
+		if (parent != null) {
+			obj.transform.SetParent(parent, false);
+		}
+		return obj;
+	}
+
+	static T Obj<T>(string name, Transform parent) where T : Component
+	{
+		return Obj(name, parent, typeof(T)).GetComponent<T>();
+	}
+
+	const BindingFlags Any = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+
+	// A private field, declared on the object's class or a base.
+	static FieldInfo Field(object obj, string name)
+	{
+		for (Type t = obj.GetType(); ; t = t.BaseType) {
+			FieldInfo f = t.GetField(name, Any | BindingFlags.DeclaredOnly);
+			if (f != null) {
+				return f;
+			}
+		}
+	}
+
+	static object Get(object obj, string field)
+	{
+		return Field(obj, field).GetValue(obj);
+	}
+}
