@@ -169,6 +169,9 @@ public class SceneUnit : MonoBehaviour {
 
 		case State.MENU_IN_WAIT:
 			if (windowMove.IsMoveEnd()) {
+				if (mode == 1) {
+					SetDropAreas();
+				}
 				SetButtonEnable(true);
 				state = State.MENU;
 			}
@@ -248,16 +251,22 @@ public class SceneUnit : MonoBehaviour {
 			unitList.SetMakeServentIcon(i, players[i].character_id, players[i].player_id, FormationSlot(formation, players[i].player_id));
 		}
 
-		// Card i is drop area i, for the list and for every card.
+		foreach (FormationWin fw in cards) {
+			fw.gameObject.SetActive(true);
+			fw.SetDragEnable(true);
+		}
+		ShowFormation();
+	}
+
+	// Card i is drop area i, for the list and for every card; taken once the window has grown to
+	// full size (it opens from scale 0, so the cards' corners are only then where they show).
+	private void SetDropAreas() {
 		for (int i = 0; i < cards.Count; i++) {
-			cards[i].gameObject.SetActive(true);
-			cards[i].SetDragEnable(true);
 			unitList.SetDropPosition(i, cards[i].GetLUPos(), cards[i].GetRDPos());
 			foreach (FormationWin fw in cards) {
 				fw.SetDropPosition(i, cards[i].GetLUPos(), cards[i].GetRDPos());
 			}
 		}
-		ShowFormation();
 	}
 
 	// 編成の表示

@@ -1,6 +1,6 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
 using GameServer;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
@@ -12,47 +12,315 @@ using Xunit;
 // inquiry, screenshot and share, and the windows that nothing opens.
 public class MainWindowTests
 {
+	// 8. The last tutorial step (14) opens the tutorial 120 window from master data; its two pages
+	// are turned with taps on the mask, the jewel popup closes with a tap, and the step goes to 99
+	// at the server with the 300 tutorial jewels, held here too, and the header comes back.
 	[Fact]
-	public void Probe()
+	public void TutorialEndsAtStep99WithJewels()
 	{
-		StreamWriter log = new StreamWriter("/tmp/main2-probe.txt");
-		TextWriter old = Console.Out;
-		Console.SetOut(log);
-		try {
-			User u = Boot(e => e["tutorial_id"] = 99);
-			LoadMain();
-			Host.RunFrames(30);
-		} finally {
-			Console.SetOut(old);
-			log.Close();
+		User user = Boot(u => u.Entry["tutorial_id"] = 14);
+		SceneMain main = LoadMain();
+		TutorialWin tw = null;
+		Assert.True(Host.RunUntil(() => (tw = Find<TutorialWin>()) != null, 60));
+		Text text = tw.tutorialTextObj[0].GetComponent<Text>();
+		Assert.Equal("Workers in the team dig for you.", text.text);
+		Button mask = GameObject.Find("TapMask(Clone)").GetComponent<Button>();
+		Host.RunFrames(12);
+		mask.onClick.Invoke();
+		Assert.Equal("That is all: here are 300 jewels.", text.text);
+		mask.onClick.Invoke();
+		Host.RunFrames(20);
+		Assert.Equal("300ジュエルを入手しました", Find<PopupWindow>(w => w.transform.parent == main.rootObj.transform).popupText[0].text);
+		Tap();
+		Assert.True(Host.RunUntil(() => (int)user.Entry["tutorial_id"] == 99, 60));
+		Host.RunFrames(2);
+		Assert.Equal(300, (int)user.Entry["game_jewel"]);
+		Assert.Equal(300, UserParameter.Instance.GetEntry().game_jewel);
+		Assert.Null(Find<TutorialWin>());
+		Assert.True(main.hp_mod.gameObject.activeSelf);
+	}
+
+	// 9. From the second floor on the battle window shows BP (3 of 5 pips lit) and the time to the
+	// next one; its button sends the material and players (SetPlayerAndEntry) and goes to the
+	// battle map, marked as entered from the main scene.
+	[Fact]
+	public void BPWinShowsBPAndItsButtonGoesToTheMap()
+	{
+		string edit = DateTime.Now.AddSeconds(-125).ToString("yyyy-MM-dd HH:mm:ss");
+		User user = Boot(u => { u.Entry["island_id_max"] = 12; u.Entry["tower_num"] = 2; u.Entry["bp"] = 3; u.Entry["last_bp_edit"] = edit; });
+		SceneMain main = LoadMain();
+		Host.RunFrames(2);
+		BPWin bp = Find<BPWin>();
+		for (int i = 0; i < 5; i++) {
+			Assert.Equal(i < 3, bp.bpWinObj[BPWin.BPWIN_BP1 + i * 2].activeSelf);
+			Assert.Equal(i >= 3, bp.bpWinObj[BPWin.BPWIN_BP1 + i * 2 + 1].activeSelf);
 		}
+		Assert.Matches("^回復 07:5[4-6]$", bp.bpWinTimerObj[BPWin.BPWIN_TIMER_TEXT].GetComponent<Text>().text);
+
+		int sent = TestEnv.Server.Requests.Count;
+		bp.onButtonClick();
+		Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == "map", 120));
+		Assert.Contains(TestEnv.Server.Requests.GetRange(sent, TestEnv.Server.Requests.Count - sent), r => r["api"] == "SetPlayerAndEntry" && r["user_id"] == user.Id.ToString());
+		Assert.True(UserParameter.Instance.GetSuspendParameter().BattleMapFlag);
+		Assert.Equal("main", UserParameter.Instance.GetSuspendParameter().BattleMapBack);
+	}
+
+	// 10. The unit menu lists the players (Pick in slot 1, Shovel out of the team); the second time
+	// it opens (from scale 0, where the cards' drop areas once collapsed), Shovel dragged onto the
+	// second card joins slot 2, and once the menu has closed the island makes his worker and sends
+	// it off with Pick's.
+	[Fact]
+	public void UnitMenuDragChangesFormationAndSendsTheWorker()
+	{
+		Boot(u => u.Formations[0]["player_id_1"] = u.Players[0]["player_id"], 1, 2);
+		SceneMain main = LoadMain();
+		main.unitMenuButton();
+		Host.RunFrames(20);
+		ServentContent[] icons = main.ssv[0].content_obj.GetComponentsInChildren<ServentContent>();
+		Assert.Equal(new[] { "1:1", "2:0" }, Array.ConvertAll(icons, c => c.id + ":" + c.formId));
+		main.unitMenuButton();
+		Host.RunFrames(20);
+		main.unitMenuButton();
+		Host.RunFrames(20);
+
+		ServentContent shovel = Find<ServentContent>(c => c.id == 2 && c.transform.parent == main.ssv[0].content_obj.transform);
+		Drag(shovel.transform.position, main.SubObj[1].transform.position);
+		DataBase.UsrFormation f = UserParameter.Instance.GetFormation(0);
+		Assert.Equal(UserParameter.Instance.GetPlayer(2).player_id, f.player_id_2);
+		Assert.Null(TemotteManager.FindServentChara(2));
+		main.unitMenuButton();
+		Assert.True(Host.RunUntil(() => TemotteManager.GetDepartureServentNum() == 2, 120));
+		Assert.NotNull(TemotteManager.FindServentChara(2));
+	}
+
+	// 11. The config button's window opens the user info, which shows the name, material, workers
+	// and items; back in the config window, the inquiry opens a mail to support that carries the
+	// name and the inquiry id (the user id in ten digits).
+	[Fact]
+	public void UserInfoShowsTheUserAndInquiryMailsSupport()
+	{
+		User user = Boot(u => {
+			u.Entry["game_material_"] = "12345";
+			foreach (int[] it in new[] { new[] { 1, 3 }, new[] { 3, 2 } }) {
+				u.Items.Add(new JObject { ["user_id"] = u.Id, ["item_id"] = it[0], ["item_num"] = it[1] });
+			}
+		}, 1);
+		SceneMain main = LoadMain();
+		main.configButton();
+		ConfigWin config = null;
+		Assert.True(Host.RunUntil(() => (config = Find<ConfigWin>()) != null, 10));
+		Host.RunFrames(12);
+		config.OnUsrInfoButtonClick();
+		UsrInfoWin info = null;
+		Assert.True(Host.RunUntil(() => (info = Find<UsrInfoWin>()) != null, 30));
+		Assert.Equal("Tester", info.textObj[UsrInfoWin.TEXT_OBJ_NAME].GetComponent<Text>().text);
+		Assert.Equal("12,345", Digits(info.textObj[UsrInfoWin.TEXT_OBJ_MATERIAL]));
+		Assert.Equal("1", Digits(info.textObj[UsrInfoWin.TEXT_OBJ_KENKI]));
+		Assert.Equal("3", Digits(info.textObj[UsrInfoWin.TEXT_OBJ_DRINK]));
+		Assert.Equal("0", Digits(info.textObj[UsrInfoWin.TEXT_OBJ_ROULETTE]));
+		Assert.Equal("2", Digits(info.textObj[UsrInfoWin.TEXT_OBJ_AP]));
+		Host.RunFrames(12);
+		info.OnBackButtonClick();
+		Assert.True(Host.RunUntil(() => Find<UsrInfoWin>() == null, 40));
+		Host.RunFrames(12);
+
+		config.OnInquiryButtonClick();
+		MailWin mail = null;
+		Assert.True(Host.RunUntil(() => (mail = Find<MailWin>()) != null, 30));
+		Host.RunFrames(12);
+		mail.OnTowerButton();
+		string url = Host.LastOpenedURL;
+		Assert.StartsWith("mailto:support@mailhost.example?subject=【Android】タワー&body=", url);
+		Assert.Contains("\nプレイヤー名：Tester\nお問い合わせＩＤ：" + user.Id.ToString("D10") + "\n", url);
+	}
+
+	// 12. The capture button clears the screen and takes the shot; in the capture menu, sharing
+	// with no app installed says so over the error mask, and saving stores the picture, closes the
+	// menu and the game goes on.
+	[Fact]
+	public void CaptureSharesWithNoAppAndSavesThePicture()
+	{
+		Boot();
+		SceneMain main = LoadMain();
+		main.CaptureButton();
+		Assert.True(Host.RunUntil(() => main.CaptureMenuObj.activeSelf, 30));
+		Assert.True(SceneMain.IsGameStop());
+		Assert.True(File.Exists(SNSCapture.Instance.GetScreenshotFilePath()));
+		CaptureMenu menu = main.CaptureMenuObj.GetComponent<CaptureMenu>();
+		Host.RunFrames(12);
+		menu.OnTwitterkButtonClick();
+		Host.RunFrames(12);
+		PopupWindow popup = Find<PopupWindow>(w => w.transform.parent == menu.root_obj.transform);
+		Assert.Equal(Define.notInstallTW, popup.popupText[0].text);
+		Assert.True(main.CaptureMenuMask.activeSelf);
+		popup.OnBackButtonClick();
+		Assert.True(Host.RunUntil(() => !main.CaptureMenuMask.activeSelf, 30));
+
+		menu.OnPictureButtonClick();
+		Assert.True(Host.RunUntil(() => !SceneMain.IsGameStop(), 60));
+		Assert.Single(Directory.GetFiles(Path.Combine(Application.persistentDataPath, "Pictures"), "*.png"));
+	}
+
+	// 13. The login bonus window on the second login: the calendar has each day's bonus from
+	// master data (material, keys, items, jewels), the first day checked and today marked; the get
+	// button tells today's item, and the window closes after the popup.
+	[Fact]
+	public void LoginWinShowsCalendarAndTodaysItem()
+	{
+		Boot();
+		LoginWin w = Ui("LoginWin", null, typeof(LoginWin)).GetComponent<LoginWin>();
+		w.loginObj = new GameObject[] { Ui("Mine", w.transform), Ui("Back", w.transform, typeof(Button)), Ui("Count", w.transform) };
+		string[] parts = { "Mat", "Orb", "Jewel", "Mats", "Orbs", "Jewels", "Check", "Check2", "Item", "Items" };
+		w.partsObj = Array.ConvertAll(parts, n => Ui(n, w.transform));
+		foreach (GameObject part in w.partsObj) part.SetActive(false);
+		DataBase.GetLoginBonus_Res res = new DataBase.GetLoginBonus_Res();
+		res.login_item_list = new[] { new DataBase.item_list { item_type = (int)Define.ITEM_TYPE.ORB, item_num = 10 } };
+		w.Initialize(res, 1);
+		string[] cells = Array.ConvertAll(w.loginObj[0].GetComponentsInChildren<RectTransform>(), t => t.name);
+		Assert.Equal(new[] { "Mine", "Mat(Clone)", "Check(Clone)", "Orb(Clone)", "Check2(Clone)", "Item(Clone)", "Item(Clone)", "Mat(Clone)", "Orb(Clone)", "Jewel(Clone)" }, cells);
+		Assert.Equal("2", Digits(w.loginObj[2]));
+		Assert.True(w.partsObj[LoginWin.PARTS_OBJ_ORBS].activeSelf);
+		Host.RunFrames(12);
+		w.OnGetButtonClick();
+		Host.RunFrames(2);
+		PopupWindow popup = w.loginObj[0].GetComponentInChildren<PopupWindow>();
+		Assert.Equal("2日目のログインボーナスとして\n『成長のカギ』を\n10個を\n入手しました", popup.popupText[0].text);
+		Host.RunFrames(12);
+		popup.OnBackButtonClick();
+		Assert.True(Host.RunUntil(() => !w.IsActiveAndEnabled(), 40));
+	}
+
+	// 13. Side episodes: episode 101 wants Pick in the collection, so it unlocks for a player who
+	// has him and not for one who has only Shovel; its list entry shows NEW and a tap hands the
+	// episode on.
+	[Fact]
+	public void ExepisodeUnlocksByCollectionAndItsIconHandsItOn()
+	{
+		Boot(null, 2);
+		SE.Utility.Exepisode ex = new SE.Utility.Exepisode();
+		UserParameter up = UserParameter.Instance;
+		ex.Initialize(Parameter.Instance.GetExepisodeAll(), up.GetPlayerAll(), null, up.GetCollectionAll(), new DataBase.UsrExepisode[0]);
+		Assert.Empty(ex.GetEnableExepisode());
+		DataBase.UsrCollection pick = new DataBase.UsrCollection { item_type = 2, item_id = 1 };
+		ex.Initialize(Parameter.Instance.GetExepisodeAll(), up.GetPlayerAll(), null, new[] { pick }, new DataBase.UsrExepisode[0]);
+		DataBase.MstExepisode[] open = ex.GetEnableExepisode();
+		Assert.Equal(new[] { 101 }, Array.ConvertAll(open, e => e.episode_id));
+
+		EpisodeItemIcon icon = Ui("Episode", null, typeof(EpisodeItemIcon)).GetComponent<EpisodeItemIcon>();
+		icon.textObj = new[] { Ui("Name", icon.transform, typeof(Text)).GetComponent<Text>() };
+		icon.otherObj = new[] { Ui("Base", icon.transform), Ui("Frame", icon.transform), Ui("Button", icon.transform, typeof(Button)), Ui("New", icon.transform) };
+		icon.episodeId = open[0].episode_id;
+		string tapped = null;
+		icon.Initialize(1, "Episode 101", (id, flag) => tapped = id + ":" + flag);
+		icon.RewriteButton();
+		Assert.Equal("Episode 101", icon.textObj[0].text);
+		Assert.True(icon.otherObj[3].activeSelf);
+		icon.otherObj[2].GetComponent<Button>().onClick.Invoke();
+		Assert.Equal("101:1", tapped);
+	}
+
+	// 13. The stage window of map 1 for a player who has cleared its first stage: three stages
+	// from master data, the first two open and the boss stage shut, each with its distance and BP,
+	// no way up yet, the team's leader shown; a tap on a stage hands its id on.
+	[Fact]
+	public void StageWinShowsMapStagesAndWhichAreOpen()
+	{
+		Boot(u => {
+			u.Formations[0]["player_id_1"] = u.Players[0]["player_id"];
+			u.BattleMaps.Add(new JObject { ["user_id"] = u.Id, ["world_id"] = 1, ["map_id"] = 1, ["stage_clear"] = 1 });
+		}, 1);
+		StageWin w = Ui("StageWin", null, typeof(StageWin)).GetComponent<StageWin>();
+		w.stageObj = new[] { Ui("Name", w.transform, typeof(Text)), Ui("Thum", w.transform, typeof(Image)), Ui("Up", w.transform, typeof(Image)), Ui("Down", w.transform) };
+		w.content_obj = Ui("Stages", w.transform);
+		w.contentObj = Ui("Faces", w.transform);
+		w.thumSp = new Sprite[2];
+		int chosen = 0;
+		w.Initialize(UserParameter.Instance.GetEntry(), 1, id => chosen = id);
+		Assert.Equal("Meadow 1", w.stageObj[0].GetComponent<Text>().text);
+		StageIcon[] stages = w.content_obj.GetComponentsInChildren<StageIcon>();
+		Assert.Equal(new[] { 101, 102, 103 }, Array.ConvertAll(stages, i => i.stageId));
+		Assert.Equal(new[] { true, true, false }, Array.ConvertAll(stages, i => i.iconObj[StageIcon.OBJ_ACTIVE].activeSelf));
+		Assert.True(stages[2].iconObj[StageIcon.OBJ_BOSS_OFF].activeSelf);
+		Assert.True(stages[2].iconObj[StageIcon.OBJ_BP2_OFF].activeSelf && !stages[2].iconObj[StageIcon.OBJ_BP3_OFF].activeSelf);
+		Assert.Equal("700", Digits(stages[1].iconObj[StageIcon.OBJ_RANGE]));
+		Assert.False(w.stageObj[2].activeSelf);
+		Assert.True(w.stageObj[3].activeSelf);
+		Assert.Equal(new[] { 1, 0, 0, 0 }, Array.ConvertAll(w.contentObj.GetComponentsInChildren<ServentContent>(), c => c.id));
+		stages[1].OnButtonClick();
+		Assert.Equal(102, chosen);
+	}
+
+	// 13. A servant's detail once the voices are loaded (as the title loads them): name, nickname
+	// and text from master data, and the voice button plays one of the servant's lines.
+	[Fact]
+	public void ServentDetailShowsTextsAndPlaysAVoice()
+	{
+		Boot();
+		SE.NetClient.loadData voices = SE.NetClient.loadData.Instance;
+		voices.Initialize();
+		voices.setLoadData();
+		Assert.True(Host.RunUntil(() => !voices.IsLoadData(), 100));
+		voices.setVoiceData(false);
+		Assert.True(Host.RunUntil(voices.IsAlreadyVoiceLoad, 100));
+
+		ServentDetail d = Ui("Detail", null, typeof(ServentDetail)).GetComponent<ServentDetail>();
+		d.myObject = new[] { Ui("Mine", d.transform), Ui("Back", d.transform), Ui("Voice", d.transform, typeof(Button)) };
+		d.subObject = Objs("Sub", d.transform, 5);
+		d.serventObj = Ui("Servent", d.transform);
+		d.servent_img = d.serventObj.AddComponent<Image>();
+		Text[] texts = Array.ConvertAll(new[] { "Detail", "Name", "Name2", "Nick" }, n => Ui(n, d.transform, typeof(Text)).GetComponent<Text>());
+		d.detail_text = texts[0]; d.name_text = texts[1]; d.name_text2 = texts[2]; d.nick_name_text = texts[3];
+		d.textGameObj = Objs("TextObj", d.transform, 3);
+		d.nameObject = new[] { Ui("Attr", d.transform, typeof(Image)), Ui("Rare", d.transform, typeof(Image)) };
+		Host.RunFrame();
+		d.DispOn(1);
+		Host.RunFrames(10);
+		Assert.Equal(new[] { "Ready to dig!", "Pick", "Pick", "Pick the digger" }, Array.ConvertAll(texts, t => t.text));
+		Assert.True(d.myObject[2].GetComponent<Button>().interactable);
+		d.OnVoiceButtonClick();
+		AudioSource voice = Array.Find(SoundManager.Instance.GetComponents<AudioSource>(), a => a.isPlaying);
+		Assert.Contains(voice.clip.name, new[] { "Vo001_001", "Vo001_004" });
+		d.OnBackButtonClick();
+		Assert.True(Host.RunUntil(() => !d.IsDisp(), 20));
 	}
 
 	// --- the host's part -----------------------------------------------------------------------
 
 	// The resident scene, master data from the server, and a new user made as the title makes one
-	// (CreateUserID, then GetUserInfo into UserParameter); edit sets the user's records first.
-	static User Boot(Action<JObject> edit = null)
+	// (CreateUserID, then GetUserInfo into UserParameter), past the tutorial, with the characters
+	// given by the server (GetItem) as players; edit changes the user's records first.
+	static User Boot(Action<User> edit = null, params int[] characters)
 	{
 		TestEnv.Begin();
 		Scenes.RegisterAll();
+		Prefabs();
 		SceneManager.LoadSceneAsync("modules", LoadSceneMode.Single);
 		Assert.True(Host.RunUntil(Module.IsLoaded, 20));
+		CommonObject.Instance.temoMarkSprite = CommonObject.Instance.RareMarkSprite = CommonObject.Instance.AttrMarkSprite = new Sprite[6];
 		Parameter.Instance.LoadMaster();
 		Assert.True(Host.RunUntil(() => Parameter.Instance.IsLoadEnd(), 200));
-		string reply = null;
-		SE.NetClient.ServerControl.Instance.CreateUserID("Tester", string.Empty, t => reply = t);
-		Assert.True(Host.RunUntil(() => reply != null, 200));
+		string reply = Call(cb => SE.NetClient.ServerControl.Instance.CreateUserID("Tester", string.Empty, cb));
 		SaveDataUser su = new SaveDataUser();
 		su.userId = (int)JObject.Parse(reply)["uid"];
 		UserParameter.Instance.UserData = su;
 		User u = TestEnv.Server.Users[su.userId];
-		if (edit != null) edit(u.Entry);
-		reply = null;
-		SE.NetClient.ServerControl.Instance.GetUserInfo(new int[] { su.userId }, 0, string.Empty, t => reply = t);
-		Assert.True(Host.RunUntil(() => reply != null, 200));
-		UserParameter.Instance.SetUserParameter(reply);
+		u.Entry["tutorial_id"] = 99;
+		for (int i = 0; i < characters.Length; i++) {
+			Dictionary<string, string> item = new Dictionary<string, string> { { "it_tp1", "2" }, { "it_id1", characters[i].ToString() }, { "it_nm1", "1" } };
+			Call(cb => SE.NetClient.ServerControl.Instance.GetItem(0, 0, 1, item, null, cb));
+		}
+		if (edit != null) edit(u);
+		UserParameter.Instance.SetUserParameter(Call(cb => SE.NetClient.ServerControl.Instance.GetUserInfo(new int[] { su.userId }, 0, string.Empty, cb)));
 		return u;
+	}
+
+	// One server call through ServerControl, waited for; its reply.
+	static string Call(Action<Action<string>> send)
+	{
+		string reply = null;
+		send(t => reply = t);
+		Assert.True(Host.RunUntil(() => reply != null, 200));
+		return reply;
 	}
 
 	static SceneMain LoadMain()
@@ -73,15 +341,21 @@ public class MainWindowTests
 		m.rootObj = root.gameObject;
 		m.cam = new GameObject("Main Camera", typeof(Camera)).GetComponent<Camera>();
 		m.BackGroundSprite = new Sprite[1];
+		m.ui_canvas = canvas.GetComponent<Canvas>();
 		m.scroll_rect_obj = Ui("Scroll", canvas, typeof(ScrollRect)).GetComponent<ScrollRect>();
 		m.scroll_bg_obj = Ui("Content", m.scroll_rect_obj.transform);
 		Transform bg = m.scroll_bg_obj.transform;
-		m.ground_obj = Ui("Ground", bg, typeof(Image));
-		m.effect_add_canvases = new Canvas[5];
 		m.temo_hasigo_rt = Rt("Hasigo", bg);
 		m.hasigo_obj = Rt("HasigoObj", bg);
 		m.tower_rt = Rt("Towers", bg);
-		m.tower_build_panel = Ui("BuildPanel", bg, typeof(TowerBuildPanel)).GetComponent<TowerBuildPanel>();
+		TowerBuildPanel tbp = Ui("BuildPanel", bg, typeof(TowerBuildPanel)).GetComponent<TowerBuildPanel>();
+		tbp.rt = (RectTransform)tbp.transform;
+		tbp.next_rt = Rt("Next", tbp.rt);
+		tbp.build_rt = Rt("Build", tbp.rt);
+		tbp.fm = Fm("Number", tbp.next_rt);
+		tbp.number_fm = Fm("BuildNumber", tbp.build_rt);
+		tbp.gage = Rt("Gage", tbp.build_rt);
+		m.tower_build_panel = tbp;
 		m.island_parent_rt = Rt("Islands", bg);
 		m.tower_add_panel_rt = Rt("AddPanel", bg);
 		m.tower_leave_rt = Rt("Leave", bg);
@@ -96,9 +370,9 @@ public class MainWindowTests
 		m.crane_normal = Ui("CraneNormal", bg, typeof(Image), typeof(CraneObject));
 		m.crane_rare = Ui("CraneRare", bg, typeof(Image), typeof(CraneObject));
 		m.finger_ball = Ui("FingerBall", canvas, typeof(Image));
-		m.boost_img = Ui("Boost", canvas, typeof(Image), typeof(FontManager)).GetComponent<Image>();
-		m.boost_img.GetComponent<FontManager>().content_obj = m.boost_img.gameObject;
+		m.boost_img = Fm("Boost", canvas, typeof(Image)).GetComponent<Image>();
 		HeaderPanel hp = Ui("Header", canvas, typeof(HeaderPanel)).GetComponent<HeaderPanel>();
+		hp.jewel_panel = Ui("JewelPanel", hp.transform, typeof(Button));
 		hp.orb_text_obj = Ui("Orb", hp.transform);
 		hp.jewel_text_obj = Ui("Jewel", hp.transform);
 		m.hp_mod = hp;
@@ -107,15 +381,200 @@ public class MainWindowTests
 		m.ump_mod = ump;
 		m.gachaBarRootObj = Ui("GachaBar", canvas);
 		m.gachaExecRootObj = Ui("GachaExec", canvas);
-		m.UnitMenuObj = new GameObject[] { Ui("Unit0", canvas), Ui("Unit1", canvas), Ui("Unit2", canvas, typeof(Image)) };
-		m.HeadderObj = new GameObject[] { Ui("Config", canvas, typeof(Image), typeof(Button), typeof(ConfigButton)), Ui("Capture", canvas),
-			Ui("Ad", canvas), Ui("Roulette", canvas, typeof(Image), typeof(Button), typeof(RouletteButton)) };
+		// The unit menu: its window (active from the start, so that the list's Start has run before
+		// the menu first fills it) with the unit list and the four formation cards, and the
+		// leader's portrait beside it.
+		GameObject win = Ui("UnitWin", canvas);
+		m.UnitMenuObj = new GameObject[] { Ui("Unit0", canvas), win, Ui("Unit2", canvas, typeof(Image)) };
+		m.unitMenuButtonObj = new GameObject[] { Ui("UnitButton", canvas, typeof(Image), typeof(Button)) };
+		ServentScrollView list = Ui("List", win.transform, typeof(ServentScrollView)).GetComponent<ServentScrollView>();
+		list.content_obj = Ui("Content", list.transform);
+		list.rootCanvas = canvas.GetComponent<Canvas>();
+		list.partsObj = Objs("Part", list.transform, 4);
+		m.ssv = new ServentScrollView[] { list };
+		m.SubObj = new GameObject[4];
+		for (int i = 0; i < 4; i++) {
+			FormationWin fw = Ui("Card" + i, win.transform, typeof(FormationWin)).GetComponent<FormationWin>();
+			fw.transform.localPosition = new Vector3(-240 + i * 160, -300, 0);
+			fw.content_obj = Ui("Content", fw.transform);
+			fw.partsObj = new GameObject[] { Ui("Chara", fw.transform), Ui("LU", fw.transform), Ui("RD", fw.transform),
+				Ui("TemoNum", fw.transform), Ui("Rc", fw.transform), Ui("Rc2", fw.transform) };
+			fw.partsObj[1].transform.localPosition = new Vector3(-70, -90, 0);
+			fw.partsObj[2].transform.localPosition = new Vector3(70, 90, 0);
+			fw.frameObj = Pair("Frame", fw.transform);
+			fw.rootCanvas = list.rootCanvas;
+			m.SubObj[i] = fw.gameObject;
+		}
+		m.serventImg = new Image[2];
+		for (int i = 0; i < 2; i++) {
+			ServentImage si = Ui("Portrait" + i, canvas, typeof(Image), typeof(ServentImage)).GetComponent<ServentImage>();
+			si.myObj = new GameObject[] { si.gameObject };
+			m.serventImg[i] = si.GetComponent<Image>();
+		}
+		m.HeadderObj = new GameObject[] { Ui("Config", canvas, typeof(Button)), Ui("Capture", canvas), Ui("Ad", canvas), Ui("Roulette", canvas, typeof(RouletteButton)) };
 		m.MenuObj = new GameObject[] { Ui("Menu0", canvas) };
-		m.PopupObj = new GameObject[] { Ui("Popup", canvas, typeof(PopupWindow)) };
-		m.msvRect = Ui("Msv", canvas, typeof(ScrollRect)).GetComponent<ScrollRect>();
-		m.scrollButtonObj = new GameObject[] { Ui("ScrollL", canvas, typeof(scrollMenu)), Ui("ScrollR", canvas, typeof(scrollMenu)) };
+		m.PopupObj = new GameObject[] { Ui("Popup", canvas) };
+		m.scrollButtonObj = new GameObject[] { Ui("ScrollL", canvas, typeof(Image), typeof(scrollMenu)), Ui("ScrollR", canvas, typeof(Image), typeof(scrollMenu)) };
 		m.BPWinObj = Ui("BPWinParent", canvas);
+		m.configRootObj = Ui("ConfigRoot", canvas);
+		CaptureMenu cm = Ui("CaptureMenu", canvas, typeof(CaptureMenu)).GetComponent<CaptureMenu>();
+		cm.material_text_obj = Ui("Material", cm.transform);
+		cm.back_obj = Ui("Back", cm.transform, typeof(Button));
+		cm.root_obj = root.gameObject;
+		cm.gameObject.SetActive(false);
+		m.CaptureMenuObj = cm.gameObject;
+		m.CaptureMenuMask = Ui("CaptureMask", canvas);
+		m.CaptureMenuMask.SetActive(false);
+		m.NotCaptureObj = Ui("NotCapture", canvas);
+		m.configMask = Ui("ConfigMask", canvas);
 		new GameObject("EventSystem");
+	}
+
+	// The prefabs that the windows load: digits, popups, the tutorial's window, mask and finger,
+	// the island's towers, mines and workers, icons, and the windows the main scene opens.
+	static void Prefabs()
+	{
+		Prefab("Prefab/FontText", go => go.GetComponent<FontManager>().content_obj = go, typeof(FontManager));
+		Prefab("Prefab/FontNum32x64", null, typeof(Image));
+		Prefab("Prefab/PopUpWins", go => {
+			PopupWindow pw = go.GetComponent<PopupWindow>();
+			pw.popupObj = new GameObject[PopupWindow.POPUP_OBJ_MAX];
+			for (int i = 0; i < pw.popupObj.Length; i++) pw.popupObj[i] = Ui("Obj" + i, go.transform, typeof(Image));
+			pw.popupText = new Text[] { Ui("Text", go.transform, typeof(Text)).GetComponent<Text>(), Ui("Text2", go.transform, typeof(Text)).GetComponent<Text>() };
+		}, typeof(PopupWindow));
+		Prefab("Prefab/TapMask", null, typeof(Image), typeof(Button));
+		Prefab("Prefab/TutorialWin", go => {
+			TutorialWin tw = go.GetComponent<TutorialWin>();
+			tw.tutorialWinObj = Pair("Win", go.transform);
+			tw.tutorialTitleObj = Pair("Title", go.transform, typeof(Image));
+			tw.tutorialTextObj = Pair("Text", go.transform, typeof(Text));
+			tw.tutorialButtonObj = Pair("Next", go.transform, typeof(Button));
+			tw.tutorialPageObj = Pair("Page", go.transform);
+			tw.tutorialImageObj = Pair("Illust", go.transform, typeof(Image));
+		}, typeof(TutorialWin));
+		Prefab("Prefab/TutorialPageNo", go => {
+			TutorialPageNo p = go.GetComponent<TutorialPageNo>();
+			p.baseObj = Pair("Base", go.transform);
+			p.fontObj = Ui("Font", go.transform);
+		}, typeof(TutorialPageNo));
+		Prefab("Prefab/FingerObj", go => go.GetComponent<FingerObj>().positions = new Vector3[9], typeof(FingerObj));
+		Prefab("Prefab/Tower", null, typeof(Image), typeof(Tower));
+		Prefab("Prefab/BPWin", go => {
+			BPWin w = go.GetComponent<BPWin>();
+			w.bpWinObj = Objs("BP", go.transform, BPWin.BPWIN_MAX);
+			w.bpWinBaseObj = Objs("Base", go.transform, 5);
+			w.bpWinTimerObj = new GameObject[] { Ui("Timer", go.transform), Ui("TimerText", go.transform, typeof(Text)) };
+			w.bpWinRecoveryObj = Ui("Recovery", go.transform);
+		}, typeof(BPWin));
+		// A worker's first picture, as its animator would give it.
+		Prefab("Prefab/Temotte", go => go.GetComponent<Image>().sprite = Resources.Load<Sprite>("images/Temotte/t0001/temo_wait_01"), typeof(Image), typeof(Animator));
+		Prefab("Prefab/ServentBalloon", go => {
+			go.GetComponent<FontManager>().content_obj = go;
+			Ui("Timer", go.transform);
+			Ui("DrinkOff", go.transform);
+			GameObject drink = Ui("DrinkButton", go.transform, typeof(Image), typeof(Button));
+			drink.AddComponent<FontManager>().content_obj = Ui("temotte_num", drink.transform);
+			drink.AddComponent<FontManager>().content_obj = Ui("have_num", drink.transform);
+			GameObject ad = Ui("ADButton", go.transform, typeof(Image), typeof(Button));
+			ad.AddComponent<FontManager>().content_obj = Ui("temotte_num", ad.transform);
+		}, typeof(Image), typeof(Button), typeof(FontManager));
+		Prefab("Prefab/ServentIcon", go => {
+			ServentContent sc = go.GetComponent<ServentContent>();
+			sc.statusObj = Pair("Status", go.transform);
+			sc.formObj = Ui("Form", go.transform);
+		}, typeof(Image), typeof(ServentContent));
+		Prefab("Prefab/TemotteIcon", null, typeof(Image));
+		Prefab("Prefab/Formation", null, typeof(Image));
+		for (int i = 1; i <= 4; i++) Prefab("Prefab/UNIT_" + i, null, typeof(Image));
+		Prefab("Prefab/ConfigWin", go => {
+			ConfigWin w = go.GetComponent<ConfigWin>();
+			w.configObj = Objs("Obj", go.transform, ConfigWin.CONFIGOBJ_MAX);
+			w.configObj[ConfigWin.CONFIGOBJ_DOWNLOAD_VOICE].AddComponent<Button>();
+		}, typeof(ConfigWin));
+		Prefab("Prefab/UserInfo", go => {
+			UsrInfoWin w = go.GetComponent<UsrInfoWin>();
+			w.usrInfoObj = Objs("Obj", go.transform, UsrInfoWin.USR_INFO_OBJ_MAX);
+			w.textObj = Objs("Text", go.transform, UsrInfoWin.TEXT_OBJ_MAX);
+			w.textObj[UsrInfoWin.TEXT_OBJ_NAME].AddComponent<Text>();
+		}, typeof(UsrInfoWin));
+		Prefab("Prefab/MailWin", go => {
+			MailWin w = go.GetComponent<MailWin>();
+			w.mailWinObj = Objs("Obj", go.transform, MailWin.MAIL_WIN_OBJ_MAX);
+			w.content_obj = Ui("Content", w.mailWinObj[MailWin.SCROLL_VIEW].transform);
+			w.finalPosObj = Ui("Final", w.content_obj.transform);
+		}, typeof(MailWin));
+		Prefab("Prefab/Mine", go => Ui("Mine", go.transform, typeof(Image)), typeof(Image), typeof(Mask), typeof(MineObject));
+		Prefab("Prefab/StageIcon", go => {
+			StageIcon icon = go.GetComponent<StageIcon>();
+			icon.iconObj = Objs("Obj", go.transform, StageIcon.OBJ_MAX);
+			icon.iconObj[StageIcon.OBJ_RANGE_TEXT].AddComponent<Text>();
+			icon.iconObj[StageIcon.OBJ_WAVE_TEXT].AddComponent<Text>();
+		}, typeof(StageIcon));
+	}
+
+	static GameObject[] Objs(string name, Transform parent, int n)
+	{
+		GameObject[] objs = new GameObject[n];
+		for (int i = 0; i < n; i++) objs[i] = Ui(name + i, parent);
+		return objs;
+	}
+
+	static GameObject[] Pair(string name, Transform parent, params Type[] components)
+	{
+		return new GameObject[] { Ui(name + "0", parent, components), Ui(name + "1", parent, components) };
+	}
+
+	static T Find<T>(Func<T, bool> match = null) where T : Component
+	{
+		foreach (GameObject go in SceneManager.GetActiveScene().GetRootGameObjects()) {
+			foreach (T c in go.GetComponentsInChildren<T>()) {
+				if (match == null || match(c)) return c;
+			}
+		}
+		return null;
+	}
+
+	// A tap on the screen: the mouse button down for a frame, then up.
+	static void Tap()
+	{
+		Input.SetMouseButton(0, true);
+		Host.RunFrame();
+		Input.SetMouseButton(0, false);
+		Host.RunFrame();
+	}
+
+	// The figures a FontManager drew under the object, read back from the digit pictures' names.
+	static string Digits(GameObject holder)
+	{
+		string text = string.Empty;
+		foreach (Transform icon in holder.GetComponentInChildren<FontManager>().content_obj.transform) {
+			string name = icon.GetComponent<Image>().sprite.name;
+			text += name.StartsWith("font_number_fat_") ? name.Substring(16, 1) : name.Contains("comma") ? "," : name.Contains("colon") ? ":" : "?";
+		}
+		return text;
+	}
+
+	// A drag with the mouse from one world point to another, then let go.
+	static void Drag(Vector3 from, Vector3 to)
+	{
+		Vector3 centre = new Vector3(Screen.width / 2f, Screen.height / 2f, 0);
+		Input.SetMousePosition(from + centre);
+		Input.SetMouseButton(0, true);
+		Host.RunFrame();
+		Input.SetMousePosition(to + centre);
+		Host.RunFrame();
+		Input.SetMouseButton(0, false);
+		Host.RunFrame();
+	}
+
+	// A prefab: Resources.Load(path) gives this object, setup sets its serialized fields.
+	static void Prefab(string path, Action<GameObject> setup, params Type[] components)
+	{
+		Host.RegisterPrefab(path, () => {
+			GameObject go = Ui(Path.GetFileName(path), null, components);
+			if (setup != null) setup(go);
+			return go;
+		});
 	}
 
 	static GameObject Ui(string name, Transform parent, params Type[] components)
@@ -124,6 +583,14 @@ public class MainWindowTests
 		go.AddComponent<RectTransform>();
 		go.transform.SetParent(parent, false);
 		return go;
+	}
+
+	// Digits drawn by a FontManager under the object itself.
+	static FontManager Fm(string name, Transform parent, params Type[] components)
+	{
+		FontManager fm = Ui(name, parent, components).AddComponent<FontManager>();
+		fm.content_obj = fm.gameObject;
+		return fm;
 	}
 
 	static RectTransform Rt(string name, Transform parent)
