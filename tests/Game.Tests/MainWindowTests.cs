@@ -261,6 +261,7 @@ public class MainWindowTests
 		voices.setLoadData();
 		Assert.True(Host.RunUntil(() => !voices.IsLoadData(), 100));
 		voices.setVoiceData(false);
+		Host.RunFrame();	// the flag is static: an earlier load's is cleared on the first frame
 		Assert.True(Host.RunUntil(voices.IsAlreadyVoiceLoad, 100));
 
 		ServentDetail d = Ui("Detail", null, typeof(ServentDetail)).GetComponent<ServentDetail>();
