@@ -100,7 +100,7 @@ namespace GameServer
 				Dictionary<string, string> form = QueryHelpers.ParseQuery(body).ToDictionary(kv => kv.Key, kv => kv.Value.ToString());
 				ctx.Response.ContentType = "application/json";
 				await ctx.Response.WriteAsync(Call(form).ToString(Formatting.None));
-			} else if (path.Contains("/kenkivoice") || path.Contains("/AssetBundles/")) {
+			} else if (path.Contains("/AssetBundles/")) {
 				await ctx.Response.Body.WriteAsync(Encoding.ASCII.GetBytes("placeholder " + Path.GetFileName(path) + "\n"));
 			} else {
 				ctx.Response.StatusCode = 404;

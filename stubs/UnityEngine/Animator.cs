@@ -8,6 +8,8 @@ namespace UnityEngine.Experimental.Director {
 		float stamp = -1f;          // Time.time when stateTime was last brought up to date
 		internal float playSpeed = 1f;
 
+		internal DirectorPlayer() { }
+
 		internal void Advance() {
 			if (stamp >= 0f) stateTime += (Time.time - stamp) * playSpeed;
 			stamp = Time.time;
@@ -31,6 +33,8 @@ namespace UnityEngine {
 		// Integer parameters, in lists so that Instantiate gives the copy its own.
 		readonly List<string> intNames = new List<string>();
 		readonly List<int> intValues = new List<int>();
+
+		internal Animator() { }
 
 		public RuntimeAnimatorController runtimeAnimatorController { get; set; }
 

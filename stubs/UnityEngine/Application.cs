@@ -43,7 +43,7 @@ namespace UnityEngine {
 		public static float deltaTime { get { return 1f / 30f; } }
 
 		// Time at the start of this frame: advances by deltaTime each frame.
-		public static float time { get { return (float)m_time; } }
+		internal static float time { get { return (float)m_time; } }
 	}
 
 	// Keys and mouse buttons set by the host or a test; the frame loop takes a snapshot at the start of each

@@ -44,7 +44,7 @@ namespace UnityEngine {
 	public class TextAsset : Object {
 		internal TextAsset() { }
 
-		public string text { get; internal set; } = "";
+		public string text { get; } = "";
 	}
 
 	public class RuntimeAnimatorController : Object {
@@ -67,9 +67,6 @@ namespace UnityEngine {
 			}
 			return new AssetBundleRequest(asset);
 		}
-
-		// For the asset-bundle loader stand-in (Plugins): a blank asset has no sub-assets.
-		public AssetBundleRequest LoadAssetWithSubAssetsAsync(string name, System.Type type) { return LoadAssetAsync(name, type); }
 	}
 
 	public class AssetBundleRequest : AsyncOperation {
@@ -80,6 +77,6 @@ namespace UnityEngine {
 		}
 
 		public Object asset { get; }
-		public Object[] allAssets { get; }  // for the asset-bundle loader stand-in (Plugins)
+		public Object[] allAssets { get; }  // with its sub-assets (a blank asset has none); for the asset-bundle loader stand-in (Plugins)
 	}
 }

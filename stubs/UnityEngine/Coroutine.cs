@@ -4,11 +4,7 @@ using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine {
-	public class YieldInstruction {
-		internal YieldInstruction() { }
-	}
-
-	public sealed class Coroutine : YieldInstruction {
+	public sealed class Coroutine {
 		internal MonoBehaviour m_owner;
 		internal Stack<IEnumerator> m_stack = new Stack<IEnumerator>();
 		internal object m_wait;			// what the current step yielded
@@ -19,14 +15,14 @@ namespace UnityEngine {
 		internal Coroutine(MonoBehaviour owner, IEnumerator routine) { m_owner = owner; m_stack.Push(routine); }
 	}
 
-	public sealed class WaitForSeconds : YieldInstruction {
+	public sealed class WaitForSeconds {
 		internal float m_seconds;
 
 		public WaitForSeconds(float seconds) { m_seconds = seconds; }
 	}
 
 	// Done when the engine finishes the work (a scene load, unloading assets).
-	public class AsyncOperation : YieldInstruction {
+	public class AsyncOperation {
 		internal bool m_done;
 
 		internal AsyncOperation() { }

@@ -8,10 +8,14 @@ namespace UnityEngine.Events {
 	public abstract class UnityEventBase {
 		internal readonly List<UnityAction> calls = new List<UnityAction>();
 
+		internal UnityEventBase() { }
+
 		public void RemoveAllListeners() { calls.Clear(); }
 	}
 
 	public class UnityEvent : UnityEventBase {
+		internal UnityEvent() { }
+
 		public void AddListener(UnityAction call) { calls.Add(call); }
 		public void RemoveListener(UnityAction call) { calls.RemoveAll(c => c == call); }
 

@@ -5,6 +5,8 @@ namespace UnityEngine {
 	public class Renderer : Component {
 		Material[] mats = new Material[0];
 
+		internal Renderer() { }
+
 		public bool enabled { get; set; } = true;
 		public int sortingOrder { get; set; }
 		public string sortingLayerName { get; set; } = "Default";
@@ -19,15 +21,19 @@ namespace UnityEngine {
 	}
 
 	public class SpriteRenderer : Renderer {
+		internal SpriteRenderer() { }
+
 		public Sprite sprite { get; set; }
 	}
 
-	public class ParticleSystemRenderer : Renderer { }
+	public class ParticleSystemRenderer : Renderer { internal ParticleSystemRenderer() { } }
 
 	public class ParticleSystem : Component {
 		const float Duration = 1f;
 		float elapsed;      // seconds since Play, the start delay included
 		float stamp = -1f;  // Time.time when elapsed was last brought up to date; -1 while not running
+
+		internal ParticleSystem() { }
 
 		public float startDelay { get; set; }
 		public Color startColor { get; set; } = Color.white;
@@ -54,6 +60,8 @@ namespace UnityEngine {
 	}
 
 	public class Camera : Behaviour {
+		internal Camera() { }
+
 		public Color backgroundColor { get; set; }
 		public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
 
@@ -82,10 +90,12 @@ namespace UnityEngine {
 	}
 
 	public class Canvas : Behaviour {
+		internal Canvas() { }
+
 		public int sortingOrder { get; set; }
 	}
 
-	public class Collider2D : Behaviour { }
+	public class Collider2D : Behaviour { internal Collider2D() { } }
 
-	public class CircleCollider2D : Collider2D { }
+	public class CircleCollider2D : Collider2D { internal CircleCollider2D() { } }
 }

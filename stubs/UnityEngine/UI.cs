@@ -8,16 +8,20 @@ namespace UnityEngine {
 }
 
 namespace UnityEngine.EventSystems {
-	public abstract class UIBehaviour : MonoBehaviour { }
+	public abstract class UIBehaviour : MonoBehaviour { internal UIBehaviour() { } }
 }
 
 namespace UnityEngine.UI {
 	public abstract class Graphic : UIBehaviour {
+		internal Graphic() { }
+
 		public Color color { get; set; } = Color.white;
 		public bool raycastTarget { get; set; } = true;
 	}
 
 	public class Text : Graphic {
+		internal Text() { }
+
 		public string text { get; set; } = "";
 		public int fontSize { get; set; } = 14;
 		public Font font { get; set; }
@@ -25,6 +29,8 @@ namespace UnityEngine.UI {
 	}
 
 	public class Image : Graphic {
+		internal Image() { }
+
 		public Sprite sprite { get; set; }
 
 		// Sizes the rect to the sprite's pixel size.
@@ -35,20 +41,28 @@ namespace UnityEngine.UI {
 	}
 
 	public class Selectable : UIBehaviour {
+		internal Selectable() { }
+
 		public bool interactable { get; set; } = true;
 	}
 
 	public class Button : Selectable {
-		public class ButtonClickedEvent : UnityEvent { }
+		public class ButtonClickedEvent : UnityEvent { internal ButtonClickedEvent() { } }
+
+		internal Button() { }
 
 		public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
 	}
 
 	public class InputField : Selectable {
+		internal InputField() { }
+
 		public string text { get; set; } = "";
 	}
 
 	public class ScrollRect : UIBehaviour {
+		internal ScrollRect() { }
+
 		public bool horizontal { get; set; } = true;
 		public bool vertical { get; set; } = true;
 		public bool inertia { get; set; } = true;
@@ -60,8 +74,10 @@ namespace UnityEngine.UI {
 	public class ContentSizeFitter : UIBehaviour {
 		public enum FitMode { PreferredSize = 2 }
 
+		internal ContentSizeFitter() { }
+
 		public FitMode verticalFit { get; set; }
 	}
 
-	public class Mask : UIBehaviour { }
+	public class Mask : UIBehaviour { internal Mask() { } }
 }

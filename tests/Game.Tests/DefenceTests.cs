@@ -1,13 +1,12 @@
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using GameServer;
 using Newtonsoft.Json.Linq;
-using SE.NetClient;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
+using static TestEnv;
 
 // The defence battle (SceneDefence) and the small scenes (opening, configure, settings), each from
 // its entry through the game's own classes against the server stand-in.
@@ -25,8 +24,8 @@ public class DefenceTests
 		SceneOpening op = null;
 		Host.RegisterScene("opening", () => {
 			op = Script<SceneOpening>();
-			op.rt_img = Rt(Obj("Strip", null));
-			op.image = Obj<Image>("Picture", null);
+			op.rt_img = Rt(Ui("Strip", null));
+			op.image = Ui<Image>("Picture", null);
 			op.appear_sp = new Sprite[] { Resources.Load<Sprite>("images/Opening/op01"), Resources.Load<Sprite>("images/Opening/op02") };
 			op.appear_value = new int[] { 0, 1500 };
 			op.appear_wait = new int[] { 60, 60 };
@@ -84,10 +83,10 @@ public class DefenceTests
 		InputName input = null;
 		Host.RegisterScene("settings", () => {
 			settings = Script<SceneSettings>();
-			input = Obj<InputName>("InputName", null);
-			input.inputNameObj = new GameObject[] { Obj("Window", input.transform), Obj("Back", input.transform, typeof(Button)), Obj("Exec", input.transform, typeof(Button)) };
-			input.inputNameText = new Text[] { Obj<Text>("Name", input.transform) };
-			input.inputFieldObj = new InputField[] { Obj<InputField>("Field", input.transform) };
+			input = Ui<InputName>("InputName", null);
+			input.inputNameObj = new GameObject[] { Ui("Window", input.transform), Ui("Back", input.transform, typeof(Button)), Ui("Exec", input.transform, typeof(Button)) };
+			input.inputNameText = new Text[] { Ui<Text>("Name", input.transform) };
+			input.inputFieldObj = new InputField[] { Ui<InputField>("Field", input.transform) };
 			settings.inputNameObj = input;
 		});
 		SceneManager.LoadSceneAsync("settings", LoadSceneMode.Single);
@@ -284,40 +283,24 @@ public class DefenceTests
 
 	// --- the host's part ---------------------------------------------------------------------------
 
-	// The resident scene, master data from the server, and a user made as the title makes one
-	// (CreateUserID, then GetUserInfo into UserParameter). The store gives the user first a worker
-	// of character 1 in the formation's first slot, quick for a short battle (its offsets), and the
-	// tutorial flags, jewels and battle map asked for.
+	// A new player (TestEnv.NewUser) whose store holds first a worker of character 1 in the
+	// formation's first slot, quick for a short battle (its offsets), and the tutorial flags, jewels
+	// and battle map asked for.
 	static User Resident(string flags, int jewels, JObject battleMap = null)
 	{
-		TestEnv.Begin();
-		Scenes.RegisterAll();
-		SceneManager.LoadSceneAsync("modules", LoadSceneMode.Single);
-		Assert.True(Host.RunUntil(Module.IsLoaded, 20));
-		Parameter.Instance.LoadMaster();
-		string reply = null;
-		ServerControl.Instance.CreateUserID("Taro", string.Empty, t => reply = t);
-		Assert.True(Host.RunUntil(() => reply != null && Parameter.Instance.IsLoadEnd(), 300));
-		SaveDataUser su = new SaveDataUser();
-		su.userId = (int)JObject.Parse(reply)["uid"];
-		UserParameter.Instance.UserData = su;
-		User u = TestEnv.Server.Users[su.userId];
-		lock (TestEnv.Server) {
-			u.Players.Add(new JObject { ["player_id"] = 1, ["user_id"] = u.Id, ["character_id"] = 1, ["hp"] = 100, ["hp_max"] = 100,
-				["move_level"] = 1, ["work_level"] = 1, ["stamina_level"] = 1, ["recovery_level"] = 1, ["temo_level"] = 1,
-				["move_offset"] = 250, ["temo_offset"] = 29 });
-			u.Formations[0]["player_id_1"] = 1;
-			u.Entry["tutorial_flag_list"] = flags;
-			u.Entry["game_jewel"] = jewels;
-			if (battleMap != null) {
-				u.BattleMaps.Add(battleMap);
+		return NewUser(u => {
+			lock (TestEnv.Server) {
+				u.Players.Add(new JObject { ["player_id"] = 1, ["user_id"] = u.Id, ["character_id"] = 1, ["hp"] = 100, ["hp_max"] = 100,
+					["move_level"] = 1, ["work_level"] = 1, ["stamina_level"] = 1, ["recovery_level"] = 1, ["temo_level"] = 1,
+					["move_offset"] = 250, ["temo_offset"] = 29 });
+				u.Formations[0]["player_id_1"] = 1;
+				u.Entry["tutorial_flag_list"] = flags;
+				u.Entry["game_jewel"] = jewels;
+				if (battleMap != null) {
+					u.BattleMaps.Add(battleMap);
+				}
 			}
-		}
-		reply = null;
-		ServerControl.Instance.GetUserInfo(new int[] { u.Id }, 0, string.Empty, t => reply = t);
-		Assert.True(Host.RunUntil(() => reply != null, 100));
-		UserParameter.Instance.SetUserParameter(reply);
-		return u;
+		});
 	}
 
 	// The battle on map 2's stage as the map scene leaves it: the stage in the suspend parameter,
@@ -344,51 +327,51 @@ public class DefenceTests
 	{
 		Transform canvas;
 		SceneDefence sd = Script<SceneDefence>(out canvas);
-		sd.main_canvas = Obj<Canvas>("MainCanvas", canvas);
-		Transform area = Obj("ScrollArea", sd.main_canvas.transform).transform;
-		Obj("Main Camera", area, typeof(Camera));
-		Obj("Sub Camera", area, typeof(Camera));
-		Transform s1 = Obj("SortingCanvas1", area, typeof(Canvas)).transform;
-		Transform s2 = Obj("SortingCanvas2", area, typeof(Canvas)).transform;
-		Kids(Obj("SortingCanvas3", area, typeof(Canvas)).transform, "EffectList");
+		sd.main_canvas = Ui<Canvas>("MainCanvas", canvas);
+		Transform area = Ui("ScrollArea", sd.main_canvas.transform).transform;
+		Ui("Main Camera", area, typeof(Camera));
+		Ui("Sub Camera", area, typeof(Camera));
+		Transform s1 = Ui("SortingCanvas1", area, typeof(Canvas)).transform;
+		Transform s2 = Ui("SortingCanvas2", area, typeof(Canvas)).transform;
+		Kids(Ui("SortingCanvas3", area, typeof(Canvas)).transform, "EffectList");
 		Kids(s1, "ChestList", "AttributeList", "EffectList");
-		Obj("Wall", s1, typeof(Image));
+		Ui("Wall", s1, typeof(Image));
 		Kids(s2, "BossList", "GuideList", "CharaList", "HpGageList");
-		GameObject[] lines = Kids(Obj("Lines", s1).transform, "Line1", "Line2", "Line3", "Line4", "StartLine", "DeadLine");
+		GameObject[] lines = Kids(Ui("Lines", s1).transform, "Line1", "Line2", "Line3", "Line4", "StartLine", "DeadLine");
 		for (int i = 0; i < 4; i++) {
 			Rt(lines[i]).anchoredPosition = new Vector2(0, 400 - 100 * i);
 		}
 		Rt(lines[4]).anchoredPosition = new Vector2(100, 0);
 		Rt(lines[5]).anchoredPosition = new Vector2(200, 0);
 
-		sd.ui_canvas = Obj<Canvas>("UICanvas", canvas);
+		sd.ui_canvas = Ui<Canvas>("UICanvas", canvas);
 		Transform ui = sd.ui_canvas.transform;
 		// A screen-space canvas: the size of the screen, centred on it.
 		Rt(ui.gameObject).sizeDelta = new Vector2(Screen.width, Screen.height);
 		ui.localPosition = new Vector3(Screen.width / 2f, Screen.height / 2f, 0);
 		Kids(ui, "CamSeparator");
-		Obj("PointerCursor", ui, typeof(Animator));
-		Kids(Obj("Gage", Obj("RaderGage", ui).transform).transform, "MarkList");
-		Kids(Obj("BossHPGage", ui).transform, "gage");
+		Ui("PointerCursor", ui, typeof(Animator));
+		Kids(Ui("Gage", Ui("RaderGage", ui).transform).transform, "MarkList");
+		Kids(Ui("BossHPGage", ui).transform, "gage");
 		sd.scrollButtonObj = new GameObject[] { ScrollButton("ScrollRight", ui), ScrollButton("ScrollLeft", ui) };
-		sd.ui_chest_list_rt = Rt(Obj("ChestBox", ui));
+		sd.ui_chest_list_rt = Rt(Ui("ChestBox", ui));
 		sd.ui_chest_collect_ankers = Array.ConvertAll(Kids(sd.ui_chest_list_rt, "1", "2", "3", "4", "5"), Rt);
 
 		sd.MenuObj = Kids(canvas, "Menu1", "Menu2", "Menu3");
 		sd.UnitMenuObj = Kids(canvas, "UnitMenu");
-		sd.faceContentObj = Obj("Faces", canvas);
-		sd.hp_mod = Obj<HeaderPanel>("Header", canvas);
-		sd.hp_mod.orb_text_obj = Obj("Orb", sd.hp_mod.transform);
-		sd.hp_mod.jewel_text_obj = Obj("Jewel", sd.hp_mod.transform);
-		sd.getItemPanel = Obj<GetItemPanel>("GetItemPanel", canvas);
-		sd.rootObj = Obj("Root", canvas);
-		sd.effectMsgRoot = Obj("EffectMsgRoot", canvas);
-		sd.weak_object = Obj("Weak", canvas);
-		sd.resultMsg = Obj<ResultMsg>("ResultMsg", canvas);
+		sd.faceContentObj = Ui("Faces", canvas);
+		sd.hp_mod = Ui<HeaderPanel>("Header", canvas);
+		sd.hp_mod.orb_text_obj = Ui("Orb", sd.hp_mod.transform);
+		sd.hp_mod.jewel_text_obj = Ui("Jewel", sd.hp_mod.transform);
+		sd.getItemPanel = Ui<GetItemPanel>("GetItemPanel", canvas);
+		sd.rootObj = Ui("Root", canvas);
+		sd.effectMsgRoot = Ui("EffectMsgRoot", canvas);
+		sd.weak_object = Ui("Weak", canvas);
+		sd.resultMsg = Ui<ResultMsg>("ResultMsg", canvas);
 		sd.resultMsg.subObj = Kids(sd.resultMsg.transform, "Mine", "Win", "Lose", "Bonus", "BonusText");
 		sd.resultMsg.subObj[4].AddComponent<Text>();
-		sd.resultGetItem = Obj("ResultGetItem", canvas);
-		sd.configMask = Obj("ConfigMask", canvas);
+		sd.resultGetItem = Ui("ResultGetItem", canvas);
+		sd.configMask = Ui("ConfigMask", canvas);
 		sd.shopGameObject = Kids(canvas, "Shop0", "JewelShop");
 		return sd;
 	}
@@ -396,7 +379,7 @@ public class DefenceTests
 	// A scroll button with the three corners of its triangle.
 	static GameObject ScrollButton(string name, Transform parent)
 	{
-		scrollMenu b = Obj(name, parent, typeof(Image), typeof(scrollMenu)).GetComponent<scrollMenu>();
+		scrollMenu b = Ui(name, parent, typeof(Image), typeof(scrollMenu)).GetComponent<scrollMenu>();
 		b.pointObj = Kids(b.transform, "A", "B", "C");
 		Rt(b.pointObj[0]).anchoredPosition = new Vector2(1000, 1000);
 		Rt(b.pointObj[1]).anchoredPosition = new Vector2(1100, 1000);
@@ -407,52 +390,52 @@ public class DefenceTests
 	// The prefabs that the battle instantiates, each with the children and fields the code uses.
 	static void RegisterPrefabs()
 	{
-		Host.RegisterPrefab("Prefab/FontNum32x64", () => Obj("Num", null, typeof(Image)));
+		Host.RegisterPrefab("Prefab/FontNum32x64", () => Ui("Num", null, typeof(Image)));
 		Host.RegisterPrefab("Prefab/FontText", () => Font("FontText"));
 		Host.RegisterPrefab("Prefab/MetreLine", () => Font("MetreLine"));
 		for (int i = 1; i <= 4; i++) {
-			Host.RegisterPrefab("Prefab/UNIT_" + i, () => Obj("Unit", null, typeof(Image)));
+			Host.RegisterPrefab("Prefab/UNIT_" + i, () => Ui("Unit", null, typeof(Image)));
 		}
 		Host.RegisterPrefab("Prefab/ServentIcon", () => {
-			ServentContent sc = Obj("Icon", null, typeof(Image), typeof(ServentContent)).GetComponent<ServentContent>();
-			sc.formObj = Obj("Form", sc.transform);
+			ServentContent sc = Ui("Icon", null, typeof(Image), typeof(ServentContent)).GetComponent<ServentContent>();
+			sc.formObj = Ui("Form", sc.transform);
 			sc.battleMaskObj = Kids(sc.transform, "Mask0", "Mask1", "Mask2");
 			return sc.gameObject;
 		});
 		Host.RegisterPrefab("Prefab/GetItemIcon", () => {
-			GetItemIcon gi = Obj("GetItemIcon", null, typeof(Image), typeof(GetItemIcon)).GetComponent<GetItemIcon>();
+			GetItemIcon gi = Ui("GetItemIcon", null, typeof(Image), typeof(GetItemIcon)).GetComponent<GetItemIcon>();
 			gi.subObj = Kids(gi.transform, "Item", "Num");
 			gi.itemSprite = new Sprite[5];
 			return gi.gameObject;
 		});
 		// A character: its picture (with the sprite the animation shows) and animator.
 		Func<GameObject> chara = () => {
-			GameObject c = Obj("Chara", null);
-			Obj("Image", c.transform, typeof(Image), typeof(Animator)).GetComponent<Image>().sprite = Resources.Load<Sprite>("images/Defence/chara");
+			GameObject c = Ui("Chara", null);
+			Ui("Image", c.transform, typeof(Image), typeof(Animator)).GetComponent<Image>().sprite = Resources.Load<Sprite>("images/Defence/chara");
 			return c;
 		};
 		Host.RegisterPrefab("Prefab/Temotte", chara);
 		Host.RegisterPrefab("Prefab/Enemy", chara);
 		// The boss has no animator (it names no controller).
 		Host.RegisterPrefab("Prefab/Boss", () => {
-			GameObject c = Obj("Boss", null);
-			Obj("Image", Obj("Mask", c.transform).transform, typeof(Image));
+			GameObject c = Ui("Boss", null);
+			Ui("Image", Ui("Mask", c.transform).transform, typeof(Image));
 			return c;
 		});
-		Host.RegisterPrefab("Prefab/HpGage", () => { GameObject g = Obj("HpGage", null); Obj("gage", g.transform, typeof(Image)); return g; });
-		Host.RegisterPrefab("Prefab/AttackEffect", () => Obj("AttackEffect", null, typeof(Image), typeof(Animator)));
-		Host.RegisterPrefab("Prefab/GuideArrow", () => { GameObject g = Obj("GuideArrow", null); foreach (GameObject d in Kids(g.transform, "far", "front", "near", "back")) d.AddComponent<Image>(); return g; });
-		Host.RegisterPrefab("Prefab/eff_dust", () => Obj("Dust", null));
-		Host.RegisterPrefab("Prefab/WeakPoint", () => Obj("WeakPoint", null));
+		Host.RegisterPrefab("Prefab/HpGage", () => { GameObject g = Ui("HpGage", null); Ui("gage", g.transform, typeof(Image)); return g; });
+		Host.RegisterPrefab("Prefab/AttackEffect", () => Ui("AttackEffect", null, typeof(Image), typeof(Animator)));
+		Host.RegisterPrefab("Prefab/GuideArrow", () => { GameObject g = Ui("GuideArrow", null); foreach (GameObject d in Kids(g.transform, "far", "front", "near", "back")) d.AddComponent<Image>(); return g; });
+		Host.RegisterPrefab("Prefab/eff_dust", () => Ui("Dust", null));
+		Host.RegisterPrefab("Prefab/WeakPoint", () => Ui("WeakPoint", null));
 		Host.RegisterPrefab("Prefab/BossBarrier", () => {
-			BossBarrier b = Obj<BossBarrier>("BossBarrier", null);
+			BossBarrier b = Ui<BossBarrier>("BossBarrier", null);
 			b.barrierObj = Kids(b.transform, "B0", "B1", "B2", "B3", "B4", "B5");
 			foreach (GameObject o in b.barrierObj) o.AddComponent<Image>();
 			b.weakPointObj = Kids(b.transform, "Weak");
 			return b.gameObject;
 		});
 		Host.RegisterPrefab("Prefab/EffectMsg", () => {
-			EffectMsg m = Obj<EffectMsg>("EffectMsg", null);
+			EffectMsg m = Ui<EffectMsg>("EffectMsg", null);
 			m.subObj = Kids(m.transform, "Start", "Wave", "Boss");
 			m.startObj = Kids(m.subObj[0].transform, "Text");
 			m.waveObj = Kids(m.subObj[1].transform, "Text", "W1", "W2", "W3", "W4", "W5", "Final");
@@ -460,16 +443,16 @@ public class DefenceTests
 			return m.gameObject;
 		});
 
-		// The windows of the result: the item list, the continue window with its help, the popup
-		// (fifteen parts; the give-up question shows a title and a text), the tutorial window.
+		// The windows of the result: the item list, the continue window with its help, the popup, and
+		// the tutorial's.
 		Host.RegisterPrefab("Prefab/GetItemList", () => {
-			GetItemList l = Obj<GetItemList>("GetItemList", null);
+			GetItemList l = Ui<GetItemList>("GetItemList", null);
 			l.subObj = Kids(l.transform, "Window");
-			l.contentObj = Obj("Content", l.subObj[0].transform);
+			l.contentObj = Ui("Content", l.subObj[0].transform);
 			return l.gameObject;
 		});
 		Host.RegisterPrefab("Prefab/ResultGetItemIcon", () => {
-			ResultGetItemIcon r = Obj<ResultGetItemIcon>("ResultGetItemIcon", null);
+			ResultGetItemIcon r = Ui<ResultGetItemIcon>("ResultGetItemIcon", null);
 			r.subObj = Kids(r.transform, "Mine", "Treasure", "Name", "Unused", "Num", "Item");
 			r.subObj[1].AddComponent<Image>();
 			r.subObj[2].AddComponent<Text>();
@@ -479,54 +462,27 @@ public class DefenceTests
 			return r.gameObject;
 		});
 		Host.RegisterPrefab("Prefab/ContinueWin", () => {
-			ContinueWin w = Obj<ContinueWin>("ContinueWin", null);
+			ContinueWin w = Ui<ContinueWin>("ContinueWin", null);
 			w.subObj = Kids(w.transform, "Window", "Jewels", "Ok", "GiveUp");
 			w.subObj[2].AddComponent<Button>();
 			w.subObj[3].AddComponent<Button>();
 			return w.gameObject;
 		});
 		Host.RegisterPrefab("Prefab/ContinueHelp", () => {
-			ContinueHelp h = Obj<ContinueHelp>("ContinueHelp", null);
+			ContinueHelp h = Ui<ContinueHelp>("ContinueHelp", null);
 			h.subObj = Kids(h.transform, "Window", "Text");
 			h.subObj[1].AddComponent<Text>();
 			return h.gameObject;
 		});
-		Host.RegisterPrefab("Prefab/PopUpWins", () => {
-			PopupWindow w = Obj<PopupWindow>("PopUpWins", null);
-			w.popupObj = Kids(w.transform, "Window", "Back", "Exec", "Title", "Title2", "Ok", "Title3", "Text2", "Item", "Text", "OkL", "BackR", "Title4", "Title5", "Title6");
-			w.popupText = new Text[] { w.popupObj[PopupWindow.TEXT_OBJ].AddComponent<Text>(), w.popupObj[PopupWindow.TEXT2_OBJ].AddComponent<Text>() };
-			return w.gameObject;
-		});
-		Host.RegisterPrefab("Prefab/TapMask", () => Obj("TapMask", null, typeof(Button)));
-		Host.RegisterPrefab("Prefab/TutorialWin", () => {
-			TutorialWin w = Obj<TutorialWin>("TutorialWin", null);
-			w.tutorialWinObj = Kids(w.transform, "Small", "Large");
-			Func<string, Type, GameObject[]> two = (n, c) => Array.ConvertAll(w.tutorialWinObj, o => Obj(n, o.transform, c));
-			w.tutorialTitleObj = two("Title", typeof(Image));
-			w.tutorialTextObj = two("Text", typeof(Text));
-			w.tutorialButtonObj = two("Next", typeof(Button));
-			w.tutorialPageObj = two("Pages", typeof(RectTransform));
-			w.tutorialImageObj = new GameObject[] { Obj("Illust", w.tutorialWinObj[0].transform, typeof(Image)) };
-			return w.gameObject;
-		});
-		Host.RegisterPrefab("Prefab/TutorialPageNo", () => {
-			TutorialPageNo n = Obj<TutorialPageNo>("TutorialPageNo", null);
-			n.baseObj = Kids(n.transform, "Off", "On");
-			n.fontObj = Obj("Font", n.transform);
-			return n.gameObject;
-		});
-		Host.RegisterPrefab("Prefab/FingerObj", () => {
-			FingerObj f = Obj<FingerObj>("FingerObj", null);
-			f.positions = new Vector3[9];
-			return f.gameObject;
-		});
+		Host.RegisterPrefab("Prefab/PopUpWins", () => Popup(null).gameObject);
+		TutorialPrefabs();
 	}
 
 	// A number in images: FontManager and the object its digits go under.
 	static GameObject Font(string name)
 	{
-		FontManager fm = Obj<FontManager>(name, null);
-		fm.content_obj = Obj("Content", fm.transform);
+		FontManager fm = Ui<FontManager>(name, null);
+		fm.content_obj = Ui("Content", fm.transform);
 		return fm.gameObject;
 	}
 
@@ -546,47 +502,11 @@ public class DefenceTests
 	// UI objects (on RectTransforms) under parent, by name.
 	static GameObject[] Kids(Transform parent, params string[] names)
 	{
-		return Array.ConvertAll(names, n => Obj(n, parent));
+		return Array.ConvertAll(names, n => Ui(n, parent));
 	}
 
 	static RectTransform Rt(GameObject obj)
 	{
 		return (RectTransform)obj.transform;
-	}
-
-
-	// A UI object (on a RectTransform) under parent.
-	static GameObject Obj(string name, Transform parent, params Type[] components)
-	{
-		List<Type> types = new List<Type>(components);
-		types.Insert(0, typeof(RectTransform));
-		GameObject obj = new GameObject(name, types.ToArray());
-		if (parent != null) {
-			obj.transform.SetParent(parent, false);
-		}
-		return obj;
-	}
-
-	static T Obj<T>(string name, Transform parent) where T : Component
-	{
-		return Obj(name, parent, typeof(T)).GetComponent<T>();
-	}
-
-	const BindingFlags Any = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
-
-	// A private field, declared on the object's class or a base.
-	static FieldInfo Field(object obj, string name)
-	{
-		for (Type t = obj.GetType(); ; t = t.BaseType) {
-			FieldInfo f = t.GetField(name, Any | BindingFlags.DeclaredOnly);
-			if (f != null) {
-				return f;
-			}
-		}
-	}
-
-	static object Get(object obj, string field)
-	{
-		return Field(obj, field).GetValue(obj);
 	}
 }

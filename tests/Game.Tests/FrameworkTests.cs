@@ -1,7 +1,6 @@
 using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using UnityEngine.UI;
 using Xunit;
 
 public class FrameworkTests
@@ -24,26 +23,6 @@ public class FrameworkTests
 		}
 	}
 
-	// The resident scene as the host builds it: Module with its objects, and the SoundManager.
-	static void RegisterModules()
-	{
-		Host.RegisterScene("modules", () => {
-			GameObject canvas = new GameObject("Canvas", typeof(Canvas));
-			new GameObject("PopupParent", typeof(RectTransform)).transform.SetParent(canvas.transform, false);
-			Module module = new GameObject("script").AddComponent<Module>();
-			module.canvas = canvas.GetComponent<Canvas>();
-			module.nowLoadingObj = new GameObject[3];
-			for (int i = 0; i < 3; i++) {
-				module.nowLoadingObj[i] = new GameObject("NowLoading" + i, typeof(RectTransform));
-				module.nowLoadingObj[i].transform.SetParent(canvas.transform, false);
-				module.nowLoadingObj[i].SetActive(false);
-			}
-			module.sideMaskObj = new GameObject("SideMask");
-			module.eventSystemObj = new GameObject("EventSystem");
-			new GameObject("SoundManager").AddComponent<SoundManager>();
-		});
-	}
-
 	static TestScene Script(string sceneName)
 	{
 		GameObject script = SceneManager.GetSceneByName(sceneName).GetRootGameObjects().FirstOrDefault(o => o.name == "script");
@@ -54,7 +33,7 @@ public class FrameworkTests
 	static TestScene StartFirst()
 	{
 		TestEnv.Begin();
-		RegisterModules();
+		Scenes.RegisterAll();
 		foreach (string name in new[] { "first", "second" }) {
 			Host.RegisterScene(name, () => {
 				new GameObject("script").AddComponent<TestScene>();
@@ -92,17 +71,7 @@ public class FrameworkTests
 	public void BackKeyOpensQuitPopupUnderPopupParentAndOkQuits()
 	{
 		StartFirst();
-		Host.RegisterPrefab("Prefab/PopUpWins", () => {
-			GameObject root = new GameObject("PopUpWins", typeof(RectTransform));
-			PopupWindow pw = root.AddComponent<PopupWindow>();
-			pw.popupObj = new GameObject[PopupWindow.POPUP_OBJ_MAX];
-			for (int i = 0; i < pw.popupObj.Length; i++) {
-				pw.popupObj[i] = new GameObject("obj" + i, typeof(RectTransform));
-				pw.popupObj[i].transform.SetParent(root.transform, false);
-			}
-			pw.popupText = new[] { pw.popupObj[PopupWindow.TEXT_OBJ].AddComponent<Text>(), pw.popupObj[PopupWindow.TEXT2_OBJ].AddComponent<Text>() };
-			return root;
-		});
+		Host.RegisterPrefab("Prefab/PopUpWins", () => TestEnv.Popup(null).gameObject);
 
 		Input.SetKey(KeyCode.Escape, true);
 		Host.RunFrame();
@@ -184,16 +153,10 @@ public class FrameworkTests
 	public void ErrorPopupOffersCancelOnlyForNetworkErrorsAndReportsTheButton()
 	{
 		TestEnv.Begin();
-		GameObject canvas = new GameObject("Common", typeof(Canvas));
-		CommonObject common = canvas.AddComponent<CommonObject>();
-		common.m_Info = new GameObject("Info").AddComponent<Text>();
-		GameObject panel = new GameObject("Popup", typeof(RectTransform));
-		PopupManager popup = panel.AddComponent<PopupManager>();
-		popup.m_Title = new GameObject("Title").AddComponent<Text>();
-		popup.m_OkButton = new GameObject("OK").AddComponent<Button>();
-		popup.m_CancelButton = new GameObject("Cancel").AddComponent<Button>();
-		popup.m_DebugInfo = new GameObject("Debug");
-		typeof(CommonObject).GetField("m_Popup", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(common, popup);
+		TestEnv.Modules(false);
+		CommonObject common = CommonObject.Instance;
+		PopupManager popup = common.Popup;
+		GameObject panel = popup.gameObject;
 		int called = 0;
 
 		common.OpenConnectErrorPopup("", 1, 3, "", "", System.DateTime.Now, () => called++);

@@ -1,18 +1,20 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using GameServer;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
+using static TestEnv;
 
 /// <summary>
 /// The jobs of the main scene ("home": SceneMain with the tower and the mines) against the server stand-in.
 /// </summary>
 public class MainSceneTests : IDisposable
 {
-	static SceneMain main;
 	// The log of the test: the engine stand-in writes there what a frame threw.
 	readonly System.IO.StringWriter log = new System.IO.StringWriter();
 	readonly System.IO.TextWriter stdout = Console.Out;
@@ -32,10 +34,11 @@ public class MainSceneTests : IDisposable
 
 	// 1. The build button held (its pointer-down handler) charges the panel from the material; the
 	// full gauge builds the floor (on island 1 each costs 1000) and sends the cost to the server.
+	// Short of the next floor's cost, the held button leaves the panel waiting: nothing is sent.
 	[Fact]
 	public void HoldingBuildButtonBuildsFloorAndServerChargesItsCost()
 	{
-		GameServer.User u = StartHome(s => { s.Entry["game_material_"] = "1500"; s.Entry["tower_num"] = 1; });
+		User u = StartHome(s => { s.Entry["game_material_"] = "1500"; s.Entry["tower_num"] = 1; });
 		TowerBuildPanel panel = main.tower_build_panel;
 
 		panel.button_down();
@@ -46,19 +49,14 @@ public class MainSceneTests : IDisposable
 		Assert.True(Host.RunUntil(() => TowerManager.Instance.GetState() == TowerManager.State.NONE, 600));
 		Assert.Equal(2, UserParameter.Instance.GetEntry().tower_num);
 		Assert.Equal(500, UserParameter.Instance.getMaterial(UserParameter.Instance.GetEntry()));
-	}
 
-	// 1. Short of the floor's cost, the held button leaves the panel waiting: nothing is built or sent.
-	[Fact]
-	public void BuildButtonShortOfMaterialLeavesPanelUncharged()
-	{
-		GameServer.User u = StartHome(s => s.Entry["game_material_"] = "999");
-		main.tower_build_panel.button_down();
+		int sent = Requests("SetPlayerAndEntry");
+		panel.button_down();
 		Host.RunFrames(60);
-		Assert.False(main.tower_build_panel.IsCharge());
-		Assert.Equal(TowerBuildPanel.Mode.NEXT_FLOOR, main.tower_build_panel.GetMode());
+		Assert.False(panel.IsCharge());
+		Assert.Equal(TowerBuildPanel.Mode.NEXT_FLOOR, panel.GetMode());
 		Assert.Equal(TowerManager.State.NONE, TowerManager.Instance.GetState());
-		Assert.False(Sent(u, "SetPlayerAndEntry"));
+		Assert.Equal(sent, Requests("SetPlayerAndEntry"));
 	}
 
 	// 2. A worker digs a mine and a material drops; a tap on it collects it into
@@ -67,7 +65,7 @@ public class MainSceneTests : IDisposable
 	public void DugMaterialTappedIsCollectedAndSentOnLeaving()
 	{
 		// A quick walker (move_offset), so that the walk to a mine is short.
-		GameServer.User u = StartHome(s => Hire(s, 1)["move_offset"] = 200);
+		User u = StartHome(s => Hire(s, 1)["move_offset"] = 200);
 		MaterialObject mat = null;
 		Assert.True(Host.RunUntil(() => (mat = main.material_obj.GetComponentsInChildren<MaterialObject>()
 			.FirstOrDefault(m => m.GetState() == MaterialObject.State.APPEAR_END)) != null, 600));
@@ -97,12 +95,12 @@ public class MainSceneTests : IDisposable
 		pause.Invoke(main, new object[] { false });
 
 		PopupWindow popup = main.PopupObj[0].GetComponent<PopupWindow>();
-		Assert.True(Host.RunUntil(() => Field<object>(main, "state").ToString() == "GET_MATERIAL_WAIT", 100));
+		Assert.True(Host.RunUntil(() => Get(main, "state").ToString() == "GET_MATERIAL_WAIT", 100));
 		Assert.Equal("『毎日こつこつ俺タワー』を離れている間に3個の資材を取得しました", popup.popupText[0].text);
-		int seconds = Field<int>(main, "passTime");
+		int seconds = (int)Get(main, "passTime");
 		Host.RunFrames(12);
 		popup.popupObj[PopupWindow.EXEC_BUTTON].GetComponent<Button>().onClick.Invoke();
-		Assert.True(Host.RunUntil(() => Field<object>(main, "state").ToString() == "NONE", 30));
+		Assert.True(Host.RunUntil(() => Get(main, "state").ToString() == "NONE", 30));
 		Assert.Equal(seconds * 10, UserParameter.Instance.GetEntry().game_material);
 	}
 
@@ -110,7 +108,7 @@ public class MainSceneTests : IDisposable
 	[Fact]
 	public void TiredWorkersDrinkButtonUsesADrinkAndRefillsHim()
 	{
-		GameServer.User u = StartHome(s => { Hire(s, 1)["hp"] = 5; Give(1, 1, 2); });
+		User u = StartHome(s => { Hire(s, 1)["hp"] = 5; Give(1, 1, 2); });
 		Transform drink = null;
 		Assert.True(Host.RunUntil(() => (drink = main.temotte_obj.transform.Find("Servent_001/balloon/DrinkButton")) != null
 			&& drink.gameObject.activeInHierarchy, 100));
@@ -130,9 +128,9 @@ public class MainSceneTests : IDisposable
 	[Fact]
 	public void FormationCardRecoversFreeAndWithADrink()
 	{
-		GameServer.User u = Boot(s => { Hire(s, 1)["hp"] = 5; Give(1, 1, 1); });
+		User u = StartHome(s => { Hire(s, 1)["hp"] = 5; Give(1, 1, 1); });
 		DataBase.UsrPlayer p = UserParameter.Instance.GetPlayerFromCharacterID(1);
-		FormationWin card = Card();
+		FormationWin card = main.SubObj[0].GetComponent<FormationWin>();
 		card.Initialize(p, 1, null);	// as the unit menu shows formation slot 1 on its card
 		Host.RunFrame();
 
@@ -154,66 +152,34 @@ public class MainSceneTests : IDisposable
 		Assert.Equal(0, UserParameter.Instance.GetItemId(1).item_num);
 	}
 
-	// A formation card as the unit menu holds it: its parts, the recovery count under the drink
-	// part, and the two recovery buttons wired as the prefab wires them.
-	static FormationWin Card()
-	{
-		Transform canvas = UI("Canvas", null, typeof(Canvas)).transform;
-		FormationWin w = UI("Formation", canvas, typeof(FormationWin)).GetComponent<FormationWin>();
-		w.rootCanvas = canvas.GetComponent<Canvas>();
-		w.content_obj = UI("Content", w.transform);
-		w.root_obj = UI("Root", canvas);
-		w.mask_obj = UI("Mask", canvas);
-		w.frameObj = new GameObject[] { UI("Frame", w.transform), UI("Frame2", w.transform) };
-		w.partsObj = new GameObject[] { UI("Chara", w.transform, typeof(Image)), UI("LU", w.transform), UI("RD", w.transform),
-			UI("TemoNum", w.transform), UI("Recovery", w.transform), UI("Recovery2", w.transform, typeof(RecoveryButton)) };
-		RecoveryButton rb = w.partsObj[5].GetComponent<RecoveryButton>();
-		rb.partObj = new GameObject[] { UI("Part0", rb.transform), UI("Part1", rb.transform), UI("Part2", rb.transform) };
-		w.button = new Button[] { UI("RecoveryButton", w.transform, typeof(Button)).GetComponent<Button>(),
-			UI("DrinkButton", w.partsObj[5].transform, typeof(Button)).GetComponent<Button>() };
-		w.button[0].onClick.AddListener(w.OnRecoveryButtonClick);
-		w.button[1].onClick.AddListener(w.OnRecovery2ButtonClick);
-		return w;
-	}
-
 	// 4. The silver crane: one draw on its bar's handle costs 100 material at the server, and the
-	// drawn worker is shown and joins UserParameter's players and collection.
+	// drawn worker is shown and joins UserParameter's players and collection; ten draws show ten;
+	// short of a draw's cost, the player gets the notice and nothing is drawn.
 	[Fact]
-	public void CraneDrawOneWorkerForMaterial()
+	public void CraneDrawsOneThenTenForMaterialThenOnlyNotices()
 	{
-		GameServer.User u = StartHome(s => s.Entry["game_material_"] = "150");
-		Draw(null);
-		Assert.Equal("50", (string)u.Entry["game_material_"]);
-		Assert.Equal(50, UserParameter.Instance.getMaterial(UserParameter.Instance.GetEntry()));
+		User u = StartHome(s => s.Entry["game_material_"] = "1150");
+		Assert.Equal(1, Draw(null));
+		Assert.Equal("1050", (string)u.Entry["game_material_"]);
 		int drawn = (int)u.Players.Single()["character_id"];
 		Assert.Equal(drawn, UserParameter.Instance.GetPlayerAll().Single().character_id);
 		Assert.Contains(UserParameter.Instance.GetCollectionAll(), c => c.item_id == drawn);
-	}
 
-	// 4. Ten draws show ten results, all of them in UserParameter's players.
-	[Fact]
-	public void CraneTenDrawsGiveTen()
-	{
-		GameServer.User u = StartHome(s => s.Entry["game_material_"] = "1000");
 		Assert.Equal(10, Draw(bar => bar.ButtonObj[6].GetComponent<Button>().onClick.Invoke()));
-		Assert.Equal("0", (string)u.Entry["game_material_"]);
+		Assert.Equal("50", (string)u.Entry["game_material_"]);
+		Assert.Equal(50, UserParameter.Instance.getMaterial(UserParameter.Instance.GetEntry()));
 		Assert.Equal(u.Players.Select(p => (int)p["character_id"]).OrderBy(i => i),
 			UserParameter.Instance.GetPlayerAll().Select(p => p.character_id).OrderBy(i => i));
-	}
 
-	// 4. A player short of a draw's cost gets the notice, and nothing is drawn.
-	[Fact]
-	public void CraneWithoutEnoughMaterialShowsNoticeOnly()
-	{
-		GameServer.User u = StartHome(s => s.Entry["game_material_"] = "99");
+		int draws = Requests("ExecuteAndRegisterGacha"), players = u.Players.Count;
 		CraneObject crane = main.crane_normal.GetComponent<CraneObject>();
 		crane.onButton();
 		Assert.NotNull(main.gachaBarRootObj.GetComponentInChildren<GachaNotice>());
 		Assert.Null(main.gachaBarRootObj.GetComponentInChildren<gachaBar>());
 		Assert.True(Host.RunUntil(() => !crane.IsControl(), 100));
 		Assert.Null(main.gachaBarRootObj.GetComponentInChildren<GachaNotice>());
-		Assert.False(Sent(u, "ExecuteAndRegisterGacha"));
-		Assert.Empty(u.Players);
+		Assert.Equal(draws, Requests("ExecuteAndRegisterGacha"));
+		Assert.Equal(players, u.Players.Count);
 	}
 
 	// The silver crane's button, the bar (choose sets the count) and its handle held until the
@@ -246,7 +212,7 @@ public class MainSceneTests : IDisposable
 	[Fact]
 	public void RouletteSpinUsesTicketAndGivesPrize()
 	{
-		GameServer.User u = StartHome(s => Give(1, 2, 1));
+		User u = StartHome(s => Give(1, 2, 1));
 		main.HeadderObj[3].GetComponent<Button>().onClick.Invoke();
 		RouletteWin win = null;
 		Assert.True(Host.RunUntil(() => (win = main.rootObj.GetComponentInChildren<RouletteWin>()) != null, 60));
@@ -256,7 +222,7 @@ public class MainSceneTests : IDisposable
 		win.partsObj[3].GetComponent<Button>().onClick.Invoke();
 		PopupWindow popup = null;
 		Assert.True(Host.RunUntil(() => (popup = main.rootObj.GetComponentsInChildren<PopupWindow>().FirstOrDefault(w => w != main.PopupObj[0].GetComponent<PopupWindow>())) != null, 200));
-		DataBase.MstGachaItem prize = Field<DataBase.MstGachaItem>(win, "mstGachaItem");
+		DataBase.MstGachaItem prize = (DataBase.MstGachaItem)Get(win, "mstGachaItem");
 		Assert.EndsWith("\n" + prize.gacha_output_num + "個を入手しました", popup.popupText[0].text);
 		// The user had no item but the ticket, which the spin took.
 		int got = prize.item_type == 1 ? u.ItemNum(prize.item_id)
@@ -267,7 +233,7 @@ public class MainSceneTests : IDisposable
 	}
 
 	// Where the server keeps each kind of prize (Define.ITEM_TYPE_*) other than items.
-	static readonly System.Collections.Generic.Dictionary<int, string> Amounts = new System.Collections.Generic.Dictionary<int, string> {
+	static readonly Dictionary<int, string> Amounts = new Dictionary<int, string> {
 		{ 14, "game_jewel" }, { 15, "game_material_" }, { 16, "game_orb" } };
 
 	// 6. The header's jewel button opens the shop; a pack's buy button, confirmed, goes to billing.
@@ -276,7 +242,7 @@ public class MainSceneTests : IDisposable
 	[Fact]
 	public void JewelShopBuysPackOnlyWhenPaid()
 	{
-		GameServer.User u = StartHome(s => { });
+		User u = StartHome();
 		main.hp_mod.jewel_panel.GetComponent<Button>().onClick.Invoke();
 		Host.RunFrames(3);
 		Transform buy = main.shopGameObject[1].transform.Find("Content/item_001");
@@ -300,35 +266,36 @@ public class MainSceneTests : IDisposable
 		Assert.True(Host.RunUntil(() => confirm.popupObj[PopupWindow.OK_BUTTONL].activeSelf, 5));
 		Host.RunFrames(12);
 		confirm.popupObj[PopupWindow.OK_BUTTONL].GetComponent<Button>().onClick.Invoke();
-		Assert.True(Host.RunUntil(() => Field<object>(main, "state2").ToString() == "JEWEL_SHOP_SITE_WAIT", 30));
-		Assert.True(Host.RunUntil(() => Field<object>(main, "state2").ToString() == "JEWEL_SHOP_IN_WAIT", 100));
+		Assert.True(Host.RunUntil(() => Get(main, "state2").ToString() == "JEWEL_SHOP_SITE_WAIT", 30));
+		Assert.True(Host.RunUntil(() => Get(main, "state2").ToString() == "JEWEL_SHOP_IN_WAIT", 100));
 		Assert.True(main.shopGameObject[1].activeSelf);
 	}
 
 	// 7. The header's config button opens the settings; each switch changes UserParameter's option
-	// and SoundManager's volume at once, and closing sends the changed options.
+	// and SoundManager's volume at once. Closing after the voice switch alone sends nothing; after
+	// the others it sends the changed options.
 	[Fact]
 	public void ConfigSwitchesApplyAtOnceAndAreSavedOnClosing()
 	{
-		GameServer.User u = StartHome(s => { });
-		main.HeadderObj[0].GetComponent<Button>().onClick.Invoke();
-		ConfigWin win = null;
-		Assert.True(Host.RunUntil(() => (win = main.configRootObj.GetComponentInChildren<ConfigWin>()) != null, 5));
-		Host.RunFrames(12);
+		User u = StartHome();
 		DataBase.UsrOption option = UserParameter.Instance.GetOption();
+		ConfigWin win = OpenConfig();
+		Press(win, ConfigWin.CONFIGOBJ_SWITCH_VOICE);
+		Assert.Equal(0, option.voice_volume);
+		Assert.Equal(0f, SoundManager.Instance.voiceGlobalVolume);
+		Press(win, ConfigWin.CONFIGOBJ_BACK_BUTTON);
+		Assert.True(Host.RunUntil(() => win == null, 60));
+		Assert.False(Sent(u, "SetOption"));
 
+		win = OpenConfig();
 		Press(win, ConfigWin.CONFIGOBJ_SWITCH_SOUND);
 		Assert.Equal(0, option.bgm_volume);
 		Assert.Equal(0f, SoundManager.Instance.bgmGlobalVolume);
 		Press(win, ConfigWin.CONFIGOBJ_SWITCH_SE);
 		Assert.Equal(0, option.se_volume);
 		Assert.Equal(0f, SoundManager.Instance.seGlobalVolume);
-		Press(win, ConfigWin.CONFIGOBJ_SWITCH_VOICE);
-		Assert.Equal(0, option.voice_volume);
-		Assert.Equal(0f, SoundManager.Instance.voiceGlobalVolume);
 		Press(win, ConfigWin.CONFIGOBJ_SWITCH_PUSH);
 		Assert.Equal(1, option.scroll_button);
-
 		Press(win, ConfigWin.CONFIGOBJ_BACK_BUTTON);
 		Assert.True(Host.RunUntil(() => win == null, 60));
 		Assert.Equal(0, (int)u.Option["bgm_volume"]);
@@ -337,18 +304,13 @@ public class MainSceneTests : IDisposable
 		Assert.Equal(100, (int)u.Option["voice_volume"]);
 	}
 
-	// 7. Only the voice switch changed: the window closes without a SetOption.
-	[Fact]
-	public void ConfigClosingWithOnlyVoiceChangedSendsNothing()
+	static ConfigWin OpenConfig()
 	{
-		GameServer.User u = StartHome(s => { });
 		main.HeadderObj[0].GetComponent<Button>().onClick.Invoke();
+		ConfigWin win = null;
+		Assert.True(Host.RunUntil(() => (win = main.configRootObj.GetComponentInChildren<ConfigWin>()) != null, 5));
 		Host.RunFrames(12);
-		ConfigWin win = main.configRootObj.GetComponentInChildren<ConfigWin>();
-		Press(win, ConfigWin.CONFIGOBJ_SWITCH_VOICE);
-		Press(win, ConfigWin.CONFIGOBJ_BACK_BUTTON);
-		Assert.True(Host.RunUntil(() => win == null, 60));
-		Assert.False(Sent(u, "SetOption"));
+		return win;
 	}
 
 	static void Press(ConfigWin win, int part)
@@ -356,13 +318,25 @@ public class MainSceneTests : IDisposable
 		win.configObj[part].GetComponent<Button>().onClick.Invoke();
 	}
 
-	// --- the host's part ---------------------------------------------------------------------
+	// --- the host's part (MainWindowTests uses it too) ------------------------------------------
+
+	internal static SceneMain main;
+
+	// A new player (TestEnv.NewUser; edit changes its records at the server), with the main scene
+	// and the prefabs its jobs load registered.
+	internal static User Boot(Action<User> edit = null)
+	{
+		User u = NewUser(edit);
+		Host.RegisterScene("home", BuildHome);
+		RegisterPrefabs();
+		return u;
+	}
 
 	// Boot, then "home" loaded over the resident scene (made active as SceneBase makes a scene it
 	// loads), waiting in SceneMain's NONE state with the fade in done.
-	static GameServer.User StartHome(Action<GameServer.User> setup)
+	internal static User StartHome(Action<User> edit = null)
 	{
-		GameServer.User u = Boot(setup);
+		User u = Boot(edit);
 		SceneManager.LoadSceneAsync("home", LoadSceneMode.Additive);
 		Host.RunFrame();
 		SceneManager.SetActiveScene(SceneManager.GetSceneByName("home"));
@@ -370,53 +344,8 @@ public class MainSceneTests : IDisposable
 		return u;
 	}
 
-	// The resident scene, a user made through the game's path (setup edits its records at the
-	// server) loaded into UserParameter, and the master data.
-	static GameServer.User Boot(Action<GameServer.User> setup)
-	{
-		TestEnv.Begin();
-		Scenes.RegisterAll();
-		Host.RegisterScene("home", BuildHome);
-		RegisterPrefabs();
-		SceneManager.LoadSceneAsync("modules", LoadSceneMode.Single);
-		Assert.True(Host.RunUntil(() => Module.IsLoaded(), 10));
-		// The resident CommonObject's marks (art that the modules scene file holds).
-		CommonObject c = CommonObject.Instance;
-		c.temoMarkSprite = c.AttrMarkSprite = Define.attrNameTbl.Select(a => Resources.Load<Sprite>("images/Common/attr_" + a)).ToArray();
-		c.RareMarkSprite = Define.rareNameTbl.Select(r => Resources.Load<Sprite>("images/Common/rare_" + r)).ToArray();
-
-		string created = null;
-		SE.NetClient.ServerControl.Instance.CreateUserID("Taro", string.Empty, text => created = text);
-		Assert.True(Host.RunUntil(() => created != null, 100));
-		GameServer.User u = TestEnv.Server.Users[SE.Utility.Json.Deserialize<DataBase.DB_Result>(created).uid];
-		// Past the tutorial and its one-time hints.
-		u.Entry["tutorial_id"] = 99;
-		u.Entry["tutorial_flag_list"] = "11111111111";
-		SaveDataUser su = new SaveDataUser();
-		su.userId = u.Id;
-		UserParameter.Instance.UserData = su;
-		setup(u);
-		bool loaded = false;
-		SE.NetClient.ServerControl.Instance.GetUserInfo(new int[] { u.Id }, 0u, string.Empty, text => {
-			UserParameter.Instance.SetUserParameter(text);
-			loaded = true;
-		});
-		Parameter.Instance.LoadMaster();
-		Assert.True(Host.RunUntil(() => loaded && Parameter.Instance.IsLoadEnd(), 300));
-		return u;
-	}
-
-	// Items given through the game's GetItem call (type as Define.ITEM_TYPE_*: 1 item, 2 character).
-	static void Give(int type, int id, int num)
-	{
-		bool done = false;
-		SE.NetClient.ServerControl.Instance.GetItem(0, 0, 1, new System.Collections.Generic.Dictionary<string, string> {
-			{ "it_tp1", type.ToString() }, { "it_id1", id.ToString() }, { "it_nm1", num.ToString() } }, null, text => done = true);
-		Assert.True(Host.RunUntil(() => done, 100));
-	}
-
 	// A character given to the user and put in the first team's first slot.
-	static JObject Hire(GameServer.User u, int characterId)
+	internal static JObject Hire(User u, int characterId)
 	{
 		Give(2, characterId, 1);
 		JObject p = u.Players.Last();
@@ -427,130 +356,165 @@ public class MainSceneTests : IDisposable
 	// What the main scene holds: the script with the objects its fields name, under one canvas.
 	static void BuildHome()
 	{
-		Transform canvas = UI("Canvas", null, typeof(Canvas)).transform;
+		Transform canvas = Ui("Canvas", null, typeof(Canvas)).transform;
 		SceneMain m = main = new GameObject("script").AddComponent<SceneMain>();
 		new GameObject("EventSystem");
-		m.cam = new GameObject("Camera").AddComponent<Camera>();
-		m.main_canvas = canvas.GetComponent<Canvas>();
-		m.ui_canvas = m.main_canvas;
-		m.scroll_rect_obj = UI("Scroll", canvas, typeof(ScrollRect)).GetComponent<ScrollRect>();
-		m.scroll_bg_obj = UI("Content", m.scroll_rect_obj.transform);
+		m.cam = new GameObject("Main Camera").AddComponent<Camera>();
+		m.main_canvas = m.ui_canvas = canvas.GetComponent<Canvas>();
+		m.scroll_rect_obj = Ui<ScrollRect>("Scroll", canvas);
+		m.scroll_bg_obj = Ui("Content", m.scroll_rect_obj.transform);
 		Transform bg = m.scroll_bg_obj.transform;
 		m.effect_add_canvases = new Canvas[5];
 		for (int i = 0; i < 5; i++) {
-			m.effect_add_canvases[i] = UI("EffectCanvas" + i, canvas, typeof(Canvas)).GetComponent<Canvas>();
-			UI("EffectsPanel", m.effect_add_canvases[i].transform);
+			m.effect_add_canvases[i] = Ui<Canvas>("EffectCanvas" + i, canvas);
+			Ui("EffectsPanel", m.effect_add_canvases[i].transform);
 		}
 		m.BackGroundSprite = new Sprite[] { null };
-		m.ground_obj = UI("Ground", bg, typeof(Image));
+		m.ground_obj = Ui("Ground", bg, typeof(Image));
 		m.tower_rt = Rt("Tower", bg);
 		m.tower_build_panel = BuildPanel(bg);
 		m.island_parent_rt = Rt("IslandParent", bg);
 		m.tower_add_panel_rt = Rt("TowerAdd", bg);
-		m.tower_leave_rt = UI("TowerLeave", canvas, typeof(FontManager)).GetComponent<RectTransform>();
-		m.tower_leave_rt.GetComponent<FontManager>().content_obj = m.tower_leave_rt.gameObject;
-		m.tower_clear_grats = UI("ClearGrats", canvas);
+		m.tower_leave_rt = Font("TowerLeave", canvas).GetComponent<RectTransform>();
+		m.tower_clear_grats = Ui("ClearGrats", canvas);
 		m.temo_hasigo_rt = Rt("TemoHasigo", Rt("Window", bg));
 		m.hasigo_obj = Rt("Hasigo", bg);
 		m.mine_rt = Rt("Mine", bg);
 		m.mine_icon_rt = Rt("MineIcon", bg);
-		m.material_obj = UI("Material", bg);
-		m.temotte_obj = UI("Temotte", bg);
+		m.material_obj = Ui("Material", bg);
+		m.temotte_obj = Ui("Temotte", bg);
 		m.office_rt = Rt("Office", bg);
-		m.collect_obj = UI("Collect", canvas);
-		m.pilon_obj = UI("Pilon", bg);
-		m.finger_ball = UI("FingerBall", canvas, typeof(Image));
-		m.boost_img = UI("Boost", canvas, typeof(Image), typeof(FontManager)).GetComponent<Image>();
-		m.boost_img.GetComponent<FontManager>().content_obj = m.boost_img.gameObject;
-		m.rootObj = UI("Root", canvas);
-		UI("RouletteParent", m.rootObj.transform);
-		m.gachaBarRootObj = UI("GachaBar", canvas);
-		m.gachaExecRootObj = UI("GachaExec", canvas);
+		m.collect_obj = Ui("Collect", canvas);
+		m.pilon_obj = Ui("Pilon", bg);
+		m.finger_ball = Ui("FingerBall", canvas, typeof(Image));
+		m.boost_img = Font("Boost", canvas, typeof(Image)).GetComponent<Image>();
+		m.rootObj = Ui("Root", canvas);
+		Ui("RouletteParent", m.rootObj.transform);
+		m.gachaBarRootObj = Ui("GachaBar", canvas);
+		m.gachaExecRootObj = Ui("GachaExec", canvas);
 		m.crane_normal = Crane("CraneNormal", bg);
 		m.crane_rare = Crane("CraneRare", bg);
-		HeaderPanel hp = UI("Header", canvas, typeof(Image), typeof(HeaderPanel)).GetComponent<HeaderPanel>();
-		hp.orb_text_obj = UI("Orb", hp.transform);
-		hp.jewel_text_obj = UI("Jewel", hp.transform);
-		hp.jewel_panel = UI("JewelPanel", hp.transform, typeof(Image), typeof(Button));
+		HeaderPanel hp = Ui("Header", canvas, typeof(Image), typeof(HeaderPanel)).GetComponent<HeaderPanel>();
+		hp.orb_text_obj = Ui("Orb", hp.transform);
+		hp.jewel_text_obj = Ui("Jewel", hp.transform);
+		hp.jewel_panel = Ui("JewelPanel", hp.transform, typeof(Image), typeof(Button));
 		hp.jewel_panel.GetComponent<Button>().onClick.AddListener(m.jewelShopButton);
 		m.hp_mod = hp;
-		UnitMenuPanel ump = UI("UnitMenu", canvas, typeof(UnitMenuPanel)).GetComponent<UnitMenuPanel>();
-		ump.material_text_obj = UI("MaterialText", ump.transform);
+		UnitMenuPanel ump = Ui<UnitMenuPanel>("UnitMenu", canvas);
+		ump.material_text_obj = Ui("MaterialText", ump.transform);
 		m.ump_mod = ump;
-		m.UnitMenuObj = new GameObject[] { UI("UnitMenu0", canvas), UI("UnitMenu1", canvas), UI("UnitMenu2", canvas, typeof(Image)) };
+		UnitMenu(m, canvas);
 		m.HeadderObj = new GameObject[] {
-			UI("ConfigButton", canvas, typeof(Image), typeof(Button), typeof(ConfigButton)), UI("Head1", canvas),
-			UI("AdButton", canvas, typeof(Image), typeof(Button), typeof(RouletteButton)),
-			UI("RouletteButton", canvas, typeof(Image), typeof(Button), typeof(RouletteButton)) };
+			Ui("ConfigButton", canvas, typeof(Image), typeof(Button), typeof(ConfigButton)), Ui("Capture", canvas),
+			Ui("AdButton", canvas, typeof(Image), typeof(Button), typeof(RouletteButton)),
+			Ui("RouletteButton", canvas, typeof(Image), typeof(Button), typeof(RouletteButton)) };
+		m.HeadderObj[0].GetComponent<Button>().onClick.AddListener(m.configButton);
 		m.HeadderObj[3].GetComponent<Button>().onClick.AddListener(m.RouletteButton);
-		m.MenuObj = new GameObject[] { UI("Menu0", canvas) };
+		m.MenuObj = new GameObject[] { Ui("Menu0", canvas) };
 		m.HeadderObj[2].GetComponent<RouletteButton>().menuObj = m.HeadderObj[3].GetComponent<RouletteButton>().menuObj = m.MenuObj[0];
 		m.PopupObj = new GameObject[] { Popup(canvas).gameObject };
 		m.shopGameObject = new GameObject[] { null, JewelShop(canvas) };
-		m.configRootObj = UI("ConfigRoot", canvas);
-		m.configMask = UI("ConfigMask", canvas);
-		m.HeadderObj[0].GetComponent<Button>().onClick.AddListener(m.configButton);
+		m.configRootObj = Ui("ConfigRoot", canvas);
+		m.configMask = Ui("ConfigMask", canvas);
 		m.scrollButtonObj = new GameObject[] { ScrollButton("ScrollL", canvas, true), ScrollButton("ScrollR", canvas, false) };
+		m.BPWinObj = Ui("BPWinParent", canvas);
+		CaptureMenu cm = Ui<CaptureMenu>("CaptureMenu", canvas);
+		cm.material_text_obj = Ui("Material", cm.transform);
+		cm.back_obj = Ui("Back", cm.transform, typeof(Button));
+		cm.root_obj = m.rootObj;
+		cm.gameObject.SetActive(false);
+		m.CaptureMenuObj = cm.gameObject;
+		m.CaptureMenuMask = Ui("CaptureMask", canvas);
+		m.CaptureMenuMask.SetActive(false);
+		m.NotCaptureObj = Ui("NotCapture", canvas);
+	}
+
+	// The unit menu: its window (active from the start, so that the list's Start has run before the
+	// menu first fills it) with the unit list and the four formation cards, and the leader's
+	// portrait beside it.
+	static void UnitMenu(SceneMain m, Transform canvas)
+	{
+		GameObject win = Ui("UnitWin", canvas);
+		m.UnitMenuObj = new GameObject[] { Ui("UnitMenu0", canvas), win, Ui("UnitMenu2", canvas, typeof(Image)) };
+		m.unitMenuButtonObj = new GameObject[] { Ui("UnitButton", canvas, typeof(Image), typeof(Button)) };
+		ServentScrollView list = Ui<ServentScrollView>("List", win.transform);
+		list.content_obj = Ui("Content", list.transform);
+		list.rootCanvas = m.ui_canvas;
+		list.partsObj = Objs("Part", list.transform, 4);
+		m.ssv = new ServentScrollView[] { list };
+		m.SubObj = new GameObject[4];
+		for (int i = 0; i < 4; i++) {
+			FormationWin fw = Ui<FormationWin>("Card" + i, win.transform);
+			fw.transform.localPosition = new Vector3(-240 + i * 160, -300, 0);
+			fw.rootCanvas = list.rootCanvas;
+			fw.content_obj = Ui("Content", fw.transform);
+			fw.root_obj = m.rootObj;
+			fw.mask_obj = Ui("Mask", canvas);
+			fw.frameObj = Pair("Frame", fw.transform);
+			// The recovery count goes under the drink part [5]; the two recovery buttons are wired as
+			// the prefab wires them.
+			fw.partsObj = new GameObject[] { Ui("Chara", fw.transform, typeof(Image)), Ui("LU", fw.transform), Ui("RD", fw.transform),
+				Ui("TemoNum", fw.transform), Ui("Recovery", fw.transform), Ui("Recovery2", fw.transform, typeof(RecoveryButton)) };
+			fw.partsObj[1].transform.localPosition = new Vector3(-70, -90, 0);
+			fw.partsObj[2].transform.localPosition = new Vector3(70, 90, 0);
+			fw.partsObj[5].GetComponent<RecoveryButton>().partObj = Objs("Part", fw.partsObj[5].transform, 3);
+			fw.button = new Button[] { Ui<Button>("RecoveryButton", fw.transform), Ui<Button>("DrinkButton", fw.partsObj[5].transform) };
+			fw.button[0].onClick.AddListener(fw.OnRecoveryButtonClick);
+			fw.button[1].onClick.AddListener(fw.OnRecovery2ButtonClick);
+			m.SubObj[i] = fw.gameObject;
+		}
+		m.serventImg = new Image[2];
+		for (int i = 0; i < 2; i++) {
+			ServentImage si = Ui("Portrait" + i, canvas, typeof(Image), typeof(ServentImage)).GetComponent<ServentImage>();
+			si.myObj = new GameObject[] { si.gameObject };
+			m.serventImg[i] = si.GetComponent<Image>();
+		}
 	}
 
 	// The jewel shop, closed: the packs' "Content" and the "BackButton".
 	static GameObject JewelShop(Transform parent)
 	{
-		GameObject o = UI("JewelShop", parent, typeof(JewelShop));
-		UI("Content", o.transform);
-		UI("BackButton", o.transform, typeof(Button));
+		GameObject o = Ui("JewelShop", parent, typeof(JewelShop));
+		Ui("Content", o.transform);
+		Ui("BackButton", o.transform, typeof(Button));
 		o.SetActive(false);
 		return o;
 	}
 
 	static GameObject Crane(string name, Transform parent)
 	{
-		GameObject o = UI(name, parent, typeof(Image), typeof(CraneObject));
-		o.GetComponent<CraneObject>().fadeMask = UI("FadeMask", o.transform);
-		o.GetComponent<CraneObject>().fadeObj = UI("Fade", o.transform);
+		GameObject o = Ui(name, parent, typeof(Image), typeof(CraneObject));
+		o.GetComponent<CraneObject>().fadeMask = Ui("FadeMask", o.transform);
+		o.GetComponent<CraneObject>().fadeObj = Ui("Fade", o.transform);
 		return o;
 	}
 
 	static TowerBuildPanel BuildPanel(Transform parent)
 	{
-		TowerBuildPanel p = UI("BuildPanel", parent, typeof(TowerBuildPanel)).GetComponent<TowerBuildPanel>();
+		TowerBuildPanel p = Ui<TowerBuildPanel>("BuildPanel", parent);
 		p.rt = p.GetComponent<RectTransform>();
 		p.next_rt = Rt("Next", p.transform);
 		p.build_rt = Rt("Build", p.transform);
 		p.fm = Font("Number", p.next_rt);
 		p.number_fm = Font("NextNumber", p.build_rt);
 		p.gage = Rt("Gage", p.build_rt);
-		p.button = UI("Button", p.build_rt, typeof(Image), typeof(Button)).GetComponent<Button>();
+		p.button = Ui("Button", p.build_rt, typeof(Image), typeof(Button)).GetComponent<Button>();
 		return p;
-	}
-
-	// The popup window: its 15 parts (the frame first) and two texts, its buttons wired as the
-	// prefab wires them (the OK and exec buttons answer 1, the back buttons 0).
-	static PopupWindow Popup(Transform parent)
-	{
-		PopupWindow w = UI("PopUpWins", parent, typeof(PopupWindow)).GetComponent<PopupWindow>();
-		w.popupObj = Enumerable.Range(0, PopupWindow.POPUP_OBJ_MAX).Select(i => UI("Part" + i, w.transform, typeof(Image), typeof(Button))).ToArray();
-		w.popupText = new Text[] { UI("Text", w.transform, typeof(Text)).GetComponent<Text>(), UI("Text2", w.transform, typeof(Text)).GetComponent<Text>() };
-		w.popupObj[PopupWindow.OK_BUTTON].GetComponent<Button>().onClick.AddListener(w.OnBackButtonClick);
-		w.popupObj[PopupWindow.EXEC_BUTTON].GetComponent<Button>().onClick.AddListener(w.OnBackButtonExec);
-		w.popupObj[PopupWindow.OK_BUTTONL].GetComponent<Button>().onClick.AddListener(w.OnBackButtonExec);
-		w.popupObj[PopupWindow.BACK_BUTTON].GetComponent<Button>().onClick.AddListener(w.OnBackButton2Click);
-		w.popupObj[PopupWindow.BACK_BUTTONR].GetComponent<Button>().onClick.AddListener(w.OnBackButton2Click);
-		return w;
 	}
 
 	static GameObject ScrollButton(string name, Transform parent, bool left)
 	{
-		GameObject o = UI(name, parent, typeof(Image), typeof(scrollMenu));
+		GameObject o = Ui(name, parent, typeof(Image), typeof(scrollMenu));
 		scrollMenu s = o.GetComponent<scrollMenu>();
 		s.scrollLeft = left;
-		s.pointObj = new GameObject[] { UI("P0", o.transform), UI("P1", o.transform), UI("P2", o.transform) };
+		s.pointObj = new GameObject[] { Ui("P0", o.transform), Ui("P1", o.transform), Ui("P2", o.transform) };
 		return o;
 	}
 
-	static FontManager Font(string name, Transform parent)
+	// Digits drawn by a FontManager on a new object under parent.
+	static FontManager Font(string name, Transform parent, params Type[] components)
 	{
-		GameObject o = UI(name, parent);
+		GameObject o = Ui(name, parent, components);
 		return Font(o, o);
 	}
 
@@ -565,115 +529,138 @@ public class MainSceneTests : IDisposable
 	static void RegisterPrefabs()
 	{
 		Host.RegisterPrefab("Prefab/FontText", () => Font("FontText", null).gameObject);
-		Host.RegisterPrefab("Prefab/FontNum32x64", () => UI("FontNum", null, typeof(Image)));
+		Host.RegisterPrefab("Prefab/FontNum32x64", () => Ui("FontNum", null, typeof(Image)));
 		Host.RegisterPrefab("Prefab/Mine", () => {
-			GameObject o = UI("Mine", null, typeof(Image), typeof(Mask), typeof(MineObject));
-			UI("Mine", o.transform, typeof(Image));
+			GameObject o = Ui("Mine", null, typeof(Image), typeof(Mask), typeof(MineObject));
+			Ui("Mine", o.transform, typeof(Image));
 			return o;
 		});
+		// A worker's first picture, as its animator would give it.
 		Host.RegisterPrefab("Prefab/Temotte", () => {
-			GameObject o = UI("Temotte", null, typeof(Image), typeof(Animator));
-			o.GetComponent<Image>().sprite = Resources.Load<Sprite>("images/Temotte/temotte");
+			GameObject o = Ui("Temotte", null, typeof(Image), typeof(Animator));
+			o.GetComponent<Image>().sprite = Resources.Load<Sprite>("images/Temotte/t0001/temo_wait_01");
 			return o;
 		});
 		Host.RegisterPrefab("Prefab/ServentBalloon", () => {
-			GameObject o = UI("Balloon", null, typeof(Image), typeof(Button));
+			GameObject o = Ui("Balloon", null, typeof(Image), typeof(Button));
 			Font(o, o);
-			UI("Timer", o.transform);
-			UI("DrinkOff", o.transform);
-			GameObject drink = UI("DrinkButton", o.transform, typeof(Button));
-			Font(drink, UI("have_num", drink.transform));
-			GameObject ad = UI("ADButton", o.transform, typeof(Button));
-			Font(ad, UI("temotte_num", ad.transform));
+			Ui("Timer", o.transform);
+			Ui("DrinkOff", o.transform);
+			GameObject drink = Ui("DrinkButton", o.transform, typeof(Image), typeof(Button));
+			Font(drink, Ui("temotte_num", drink.transform));
+			Font(drink, Ui("have_num", drink.transform));
+			GameObject ad = Ui("ADButton", o.transform, typeof(Image), typeof(Button));
+			Font(ad, Ui("temotte_num", ad.transform));
 			return o;
 		});
-		Host.RegisterPrefab("Prefab/Material", () => UI("Material", null, typeof(Image), typeof(MaterialObject)));
+		Host.RegisterPrefab("Prefab/Material", () => Ui("Material", null, typeof(Image), typeof(MaterialObject)));
 		Host.RegisterPrefab("Prefab/PopUpWins", () => Popup(null).gameObject);
-		Host.RegisterPrefab("Prefab/TemotteIcon", () => UI("TemotteIcon", null, typeof(Image)));
+		Host.RegisterPrefab("Prefab/TemotteIcon", () => Ui("TemotteIcon", null, typeof(Image)));
 		Host.RegisterPrefab("Prefab/ServentIcon", () => {
-			GameObject o = UI("ServentIcon", null, typeof(Image), typeof(ServentContent));
-			o.GetComponent<ServentContent>().statusObj = new GameObject[] { UI("Tired", o.transform), UI("Match", o.transform) };
-			return o;
+			ServentContent sc = Ui("ServentIcon", null, typeof(Image), typeof(ServentContent)).GetComponent<ServentContent>();
+			sc.statusObj = Pair("Status", sc.transform);
+			sc.formObj = Ui("Form", sc.transform);
+			return sc.gameObject;
 		});
+		Host.RegisterPrefab("Prefab/Formation", () => Ui("Formation", null, typeof(Image)));
+		for (int i = 1; i <= 4; i++) Host.RegisterPrefab("Prefab/UNIT_" + i, () => Ui("Unit", null, typeof(Image)));
 		Host.RegisterPrefab("Prefab/GachaBar", () => {
 			// The handle first; [6] the ten-draw button.
-			gachaBar b = UI("GachaBar", null, typeof(Image), typeof(gachaBar)).GetComponent<gachaBar>();
-			b.ButtonObj = Enumerable.Range(0, 8).Select(i => UI("Button" + i, b.transform, typeof(Image), typeof(Button))).ToArray();
+			gachaBar b = Ui("GachaBar", null, typeof(Image), typeof(gachaBar)).GetComponent<gachaBar>();
+			b.ButtonObj = Enumerable.Range(0, 8).Select(i => Ui("Button" + i, b.transform, typeof(Image), typeof(Button))).ToArray();
 			b.ButtonObj[6].GetComponent<Button>().onClick.AddListener(b.onBtn10Button);
-			b.textObj = UI("Cost", b.transform);
+			b.textObj = Ui("Cost", b.transform);
 			return b.gameObject;
 		});
 		Host.RegisterPrefab("Prefab/GachaNotice", () => {
-			GachaNotice n = UI("GachaNotice", null, typeof(GachaNotice)).GetComponent<GachaNotice>();
-			n.subObj = new GameObject[] { UI("Window", n.transform), UI("Material", n.transform), UI("Jewel", n.transform) };
+			GachaNotice n = Ui<GachaNotice>("GachaNotice", null);
+			n.subObj = new GameObject[] { Ui("Window", n.transform), Ui("Material", n.transform), Ui("Jewel", n.transform) };
 			return n.gameObject;
 		});
 		Host.RegisterPrefab("Prefab/GetWindow", () => {
-			GetWindow w = UI("GetWindow", null, typeof(GetWindow)).GetComponent<GetWindow>();
-			w.img = UI("Image", w.transform, typeof(Image)).GetComponent<Image>();
-			w.name_text = UI("Name", w.transform, typeof(Text)).GetComponent<Text>();
-			w.msgText = UI("Message", w.transform, typeof(Text)).GetComponent<Text>();
-			w.button = UI("Button", w.transform, typeof(Button)).GetComponent<Button>();
-			w.newObj = UI("New", w.transform);
-			w.subObj = Enumerable.Range(0, 11).Select(i => UI("Sub" + i, w.transform, typeof(Image))).ToArray();
+			GetWindow w = Ui<GetWindow>("GetWindow", null);
+			w.img = Ui<Image>("Image", w.transform);
+			w.name_text = Ui<Text>("Name", w.transform);
+			w.msgText = Ui<Text>("Message", w.transform);
+			w.button = Ui<Button>("Button", w.transform);
+			w.newObj = Ui("New", w.transform);
+			w.subObj = Enumerable.Range(0, 11).Select(i => Ui("Sub" + i, w.transform, typeof(Image))).ToArray();
 			for (int i = 6; i < 10; i++) w.subObj[i].AddComponent<GachaStar>();
-			w.namePlateObj = UI("NamePlate", w.transform, typeof(NamePlate)).GetComponent<NamePlate>();
-			w.namePlateObj.textObject = Enumerable.Range(0, 3).Select(i => UI("Text" + i, w.namePlateObj.transform, typeof(Text)).GetComponent<Text>()).ToArray();
+			w.namePlateObj = Ui<NamePlate>("NamePlate", w.transform);
+			w.namePlateObj.textObject = Enumerable.Range(0, 3).Select(i => Ui<Text>("Text" + i, w.namePlateObj.transform)).ToArray();
 			w.namePlateObj.textGameObj = w.namePlateObj.textObject.Select(t => t.gameObject).ToArray();
-			w.namePlateObj.subObject = new GameObject[] { UI("Rare", w.namePlateObj.transform, typeof(Image)), UI("Attr", w.namePlateObj.transform, typeof(Image)) };
+			w.namePlateObj.subObject = new GameObject[] { Ui("Rare", w.namePlateObj.transform, typeof(Image)), Ui("Attr", w.namePlateObj.transform, typeof(Image)) };
 			return w.gameObject;
 		});
 		Host.RegisterPrefab("Prefab/RouletteWin", () => {
 			// The root, wheel, needle, spin button (and its pressed look), ticket count and back button.
-			RouletteWin w = UI("RouletteWin", null, typeof(RouletteWin)).GetComponent<RouletteWin>();
-			w.partsObj = Enumerable.Range(0, 7).Select(i => UI("Part" + i, w.transform, typeof(Image), typeof(Button))).ToArray();
+			RouletteWin w = Ui<RouletteWin>("RouletteWin", null);
+			w.partsObj = Enumerable.Range(0, 7).Select(i => Ui("Part" + i, w.transform, typeof(Image), typeof(Button))).ToArray();
 			w.partsObj[3].GetComponent<Button>().onClick.AddListener(w.onExecButtonClick);
 			w.partsObj[6].GetComponent<Button>().onClick.AddListener(w.onBackButtonClick);
 			return w.gameObject;
 		});
 		Host.RegisterPrefab("Prefab/ShopItemIcon", () => {
 			// Name and price texts; icon image [1] and buy button [2].
-			ShopItemIcon i = UI("ShopItemIcon", null, typeof(Button), typeof(ShopItemIcon)).GetComponent<ShopItemIcon>();
-			i.textObj = new Text[] { UI("Name", i.transform, typeof(Text)).GetComponent<Text>(), UI("Price", i.transform, typeof(Text)).GetComponent<Text>() };
-			i.otherObj = new GameObject[] { UI("Frame", i.transform), UI("Icon", i.transform, typeof(Image)), UI("Buy", i.transform, typeof(Button)) };
+			ShopItemIcon i = Ui("ShopItemIcon", null, typeof(Button), typeof(ShopItemIcon)).GetComponent<ShopItemIcon>();
+			i.textObj = new Text[] { Ui<Text>("Name", i.transform), Ui<Text>("Price", i.transform) };
+			i.otherObj = new GameObject[] { Ui("Frame", i.transform), Ui("Icon", i.transform, typeof(Image)), Ui("Buy", i.transform, typeof(Button)) };
 			return i.gameObject;
 		});
-		Host.RegisterPrefab("Prefab/ConfigWin", () => {
-			// The window [0], its buttons and switches, wired as the prefab wires them.
-			ConfigWin w = UI("ConfigWin", null, typeof(ConfigWin)).GetComponent<ConfigWin>();
-			w.configObj = Enumerable.Range(0, ConfigWin.CONFIGOBJ_MAX).Select(i => UI("Part" + i, w.transform, typeof(Button))).ToArray();
-			w.configObj[ConfigWin.CONFIGOBJ_BACK_BUTTON].GetComponent<Button>().onClick.AddListener(w.OnBackButtonClick);
-			w.configObj[ConfigWin.CONFIGOBJ_SWITCH_SOUND].GetComponent<Button>().onClick.AddListener(w.OnSoundOnButtonClick);
-			w.configObj[ConfigWin.CONFIGOBJ_SWITCH_SE].GetComponent<Button>().onClick.AddListener(w.OnSeOnButtonClick);
-			w.configObj[ConfigWin.CONFIGOBJ_SWITCH_PUSH].GetComponent<Button>().onClick.AddListener(w.OnPushOnButtonClick);
-			w.configObj[ConfigWin.CONFIGOBJ_SWITCH_VOICE].GetComponent<Button>().onClick.AddListener(w.OnVoiceOnButtonClick);
+		ConfigPrefab();
+		Host.RegisterPrefab("Prefab/UserInfo", () => {
+			UsrInfoWin w = Ui<UsrInfoWin>("UserInfo", null);
+			w.usrInfoObj = Objs("Obj", w.transform, UsrInfoWin.USR_INFO_OBJ_MAX);
+			w.textObj = Objs("Text", w.transform, UsrInfoWin.TEXT_OBJ_MAX);
+			w.textObj[UsrInfoWin.TEXT_OBJ_NAME].AddComponent<Text>();
 			return w.gameObject;
 		});
+		Host.RegisterPrefab("Prefab/MailWin", () => {
+			MailWin w = Ui<MailWin>("MailWin", null);
+			w.mailWinObj = Objs("Obj", w.transform, MailWin.MAIL_WIN_OBJ_MAX);
+			w.content_obj = Ui("Content", w.mailWinObj[MailWin.SCROLL_VIEW].transform);
+			w.finalPosObj = Ui("Final", w.content_obj.transform);
+			return w.gameObject;
+		});
+		Host.RegisterPrefab("Prefab/StageIcon", () => {
+			StageIcon icon = Ui<StageIcon>("StageIcon", null);
+			icon.iconObj = Objs("Obj", icon.transform, StageIcon.OBJ_MAX);
+			icon.iconObj[StageIcon.OBJ_RANGE_TEXT].AddComponent<Text>();
+			icon.iconObj[StageIcon.OBJ_WAVE_TEXT].AddComponent<Text>();
+			return icon.gameObject;
+		});
+		Host.RegisterPrefab("Prefab/BPWin", () => {
+			BPWin w = Ui<BPWin>("BPWin", null);
+			w.bpWinObj = Objs("BP", w.transform, BPWin.BPWIN_MAX);
+			w.bpWinBaseObj = Objs("Base", w.transform, 5);
+			w.bpWinTimerObj = new GameObject[] { Ui("Timer", w.transform), Ui("TimerText", w.transform, typeof(Text)) };
+			w.bpWinRecoveryObj = Ui("Recovery", w.transform);
+			return w.gameObject;
+		});
+		TutorialPrefabs();
 		foreach (string effect in new[] { "eff_dust", "eff_bad_tired", "eff_good_onpu" }) {
-			Host.RegisterPrefab("Prefab/" + effect, () => UI(effect, null, typeof(ParticleSystem), typeof(ParticleSystemRenderer)));
+			Host.RegisterPrefab("Prefab/" + effect, () => Ui(effect, null, typeof(ParticleSystem), typeof(ParticleSystemRenderer)));
 		}
-		Host.RegisterPrefab("Prefab/Tower", () => UI("Tower", null, typeof(Image), typeof(Tower)));
+		Host.RegisterPrefab("Prefab/Tower", () => Ui("Tower", null, typeof(Image), typeof(Tower)));
 	}
 
-	static GameObject UI(string name, Transform parent, params Type[] components)
+	internal static GameObject[] Objs(string name, Transform parent, int n)
 	{
-		GameObject o = new GameObject(name, new Type[] { typeof(RectTransform) }.Concat(components).ToArray());
-		if (parent != null) o.transform.SetParent(parent, false);
-		return o;
+		return Enumerable.Range(0, n).Select(i => Ui(name + i, parent)).ToArray();
+	}
+
+	static GameObject[] Pair(string name, Transform parent, params Type[] components)
+	{
+		return new GameObject[] { Ui(name + "0", parent, components), Ui(name + "1", parent, components) };
 	}
 
 	static RectTransform Rt(string name, Transform parent)
 	{
-		return UI(name, parent).GetComponent<RectTransform>();
-	}
-
-	static T Field<T>(object obj, string name)
-	{
-		return (T)obj.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(obj);
+		return Ui(name, parent).GetComponent<RectTransform>();
 	}
 
 	// A tap (press, one frame, release) at a point of the canvas, through the camera at its origin.
-	static void Tap(Vector3 world)
+	internal static void Tap(Vector3 world)
 	{
 		Input.SetMousePosition(world + new Vector3(Screen.width / 2f, Screen.height / 2f));
 		Input.SetMouseButton(0, true);
@@ -683,7 +670,7 @@ public class MainSceneTests : IDisposable
 	}
 
 	// Whether the user's client made the call (the server's request log).
-	static bool Sent(GameServer.User u, string api)
+	static bool Sent(User u, string api)
 	{
 		string id;
 		lock (TestEnv.Server) {

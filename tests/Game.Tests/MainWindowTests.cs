@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using GameServer;
 using Newtonsoft.Json.Linq;
@@ -7,6 +6,8 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
+using static MainSceneTests;
+using static TestEnv;
 
 // The main (tower and mining) scene's windows: tutorial, BP and battle entry, unit menu, user info and
 // inquiry, screenshot and share, and the windows that nothing opens.
@@ -18,8 +19,7 @@ public class MainWindowTests
 	[Fact]
 	public void TutorialEndsAtStep99WithJewels()
 	{
-		User user = Boot(u => u.Entry["tutorial_id"] = 14);
-		SceneMain main = LoadMain();
+		User user = StartHome(u => u.Entry["tutorial_id"] = 14);
 		TutorialWin tw = null;
 		Assert.True(Host.RunUntil(() => (tw = Find<TutorialWin>()) != null, 60));
 		Text text = tw.tutorialTextObj[0].GetComponent<Text>();
@@ -31,7 +31,7 @@ public class MainWindowTests
 		mask.onClick.Invoke();
 		Host.RunFrames(20);
 		Assert.Equal("300ジュエルを入手しました", Find<PopupWindow>(w => w.transform.parent == main.rootObj.transform).popupText[0].text);
-		Tap();
+		Tap(Vector3.zero);
 		Assert.True(Host.RunUntil(() => (int)user.Entry["tutorial_id"] == 99, 60));
 		Host.RunFrames(2);
 		Assert.Equal(300, (int)user.Entry["game_jewel"]);
@@ -47,8 +47,7 @@ public class MainWindowTests
 	public void BPWinShowsBPAndItsButtonGoesToTheMap()
 	{
 		string edit = DateTime.Now.AddSeconds(-125).ToString("yyyy-MM-dd HH:mm:ss");
-		User user = Boot(u => { u.Entry["island_id_max"] = 12; u.Entry["tower_num"] = 2; u.Entry["bp"] = 3; u.Entry["last_bp_edit"] = edit; });
-		SceneMain main = LoadMain();
+		User user = StartHome(u => { u.Entry["island_id_max"] = 12; u.Entry["tower_num"] = 2; u.Entry["bp"] = 3; u.Entry["last_bp_edit"] = edit; });
 		Host.RunFrames(2);
 		BPWin bp = Find<BPWin>();
 		for (int i = 0; i < 5; i++) {
@@ -72,8 +71,7 @@ public class MainWindowTests
 	[Fact]
 	public void UnitMenuDragChangesFormationAndSendsTheWorker()
 	{
-		Boot(u => u.Formations[0]["player_id_1"] = u.Players[0]["player_id"], 1, 2);
-		SceneMain main = LoadMain();
+		StartHome(u => { Hire(u, 1); Give(2, 2, 1); });
 		main.unitMenuButton();
 		Host.RunFrames(20);
 		ServentContent[] icons = main.ssv[0].content_obj.GetComponentsInChildren<ServentContent>();
@@ -99,13 +97,13 @@ public class MainWindowTests
 	[Fact]
 	public void UserInfoShowsTheUserAndInquiryMailsSupport()
 	{
-		User user = Boot(u => {
+		User user = StartHome(u => {
+			Give(2, 1, 1);
 			u.Entry["game_material_"] = "12345";
 			foreach (int[] it in new[] { new[] { 1, 3 }, new[] { 3, 2 } }) {
 				u.Items.Add(new JObject { ["user_id"] = u.Id, ["item_id"] = it[0], ["item_num"] = it[1] });
 			}
-		}, 1);
-		SceneMain main = LoadMain();
+		});
 		main.configButton();
 		ConfigWin config = null;
 		Assert.True(Host.RunUntil(() => (config = Find<ConfigWin>()) != null, 10));
@@ -140,8 +138,7 @@ public class MainWindowTests
 	[Fact]
 	public void CaptureSharesWithNoAppAndSavesThePicture()
 	{
-		Boot();
-		SceneMain main = LoadMain();
+		StartHome();
 		main.CaptureButton();
 		Assert.True(Host.RunUntil(() => main.CaptureMenuObj.activeSelf, 30));
 		Assert.True(SceneMain.IsGameStop());
@@ -168,7 +165,7 @@ public class MainWindowTests
 	public void LoginWinShowsCalendarAndTodaysItem()
 	{
 		Boot();
-		LoginWin w = Ui("LoginWin", null, typeof(LoginWin)).GetComponent<LoginWin>();
+		LoginWin w = Ui<LoginWin>("LoginWin", null);
 		w.loginObj = new GameObject[] { Ui("Mine", w.transform), Ui("Back", w.transform, typeof(Button)), Ui("Count", w.transform) };
 		string[] parts = { "Mat", "Orb", "Jewel", "Mats", "Orbs", "Jewels", "Check", "Check2", "Item", "Items" };
 		w.partsObj = Array.ConvertAll(parts, n => Ui(n, w.transform));
@@ -196,7 +193,7 @@ public class MainWindowTests
 	[Fact]
 	public void ExepisodeUnlocksByCollectionAndItsIconHandsItOn()
 	{
-		Boot(null, 2);
+		Boot(u => Give(2, 2, 1));
 		SE.Utility.Exepisode ex = new SE.Utility.Exepisode();
 		UserParameter up = UserParameter.Instance;
 		ex.Initialize(Parameter.Instance.GetExepisodeAll(), up.GetPlayerAll(), null, up.GetCollectionAll(), new DataBase.UsrExepisode[0]);
@@ -206,8 +203,8 @@ public class MainWindowTests
 		DataBase.MstExepisode[] open = ex.GetEnableExepisode();
 		Assert.Equal(new[] { 101 }, Array.ConvertAll(open, e => e.episode_id));
 
-		EpisodeItemIcon icon = Ui("Episode", null, typeof(EpisodeItemIcon)).GetComponent<EpisodeItemIcon>();
-		icon.textObj = new[] { Ui("Name", icon.transform, typeof(Text)).GetComponent<Text>() };
+		EpisodeItemIcon icon = Ui<EpisodeItemIcon>("Episode", null);
+		icon.textObj = new[] { Ui<Text>("Name", icon.transform) };
 		icon.otherObj = new[] { Ui("Base", icon.transform), Ui("Frame", icon.transform), Ui("Button", icon.transform, typeof(Button)), Ui("New", icon.transform) };
 		icon.episodeId = open[0].episode_id;
 		string tapped = null;
@@ -226,10 +223,10 @@ public class MainWindowTests
 	public void StageWinShowsMapStagesAndWhichAreOpen()
 	{
 		Boot(u => {
-			u.Formations[0]["player_id_1"] = u.Players[0]["player_id"];
+			Hire(u, 1);
 			u.BattleMaps.Add(new JObject { ["user_id"] = u.Id, ["world_id"] = 1, ["map_id"] = 1, ["stage_clear"] = 1 });
-		}, 1);
-		StageWin w = Ui("StageWin", null, typeof(StageWin)).GetComponent<StageWin>();
+		});
+		StageWin w = Ui<StageWin>("StageWin", null);
 		w.stageObj = new[] { Ui("Name", w.transform, typeof(Text)), Ui("Thum", w.transform, typeof(Image)), Ui("Up", w.transform, typeof(Image)), Ui("Down", w.transform) };
 		w.content_obj = Ui("Stages", w.transform);
 		w.contentObj = Ui("Faces", w.transform);
@@ -264,7 +261,7 @@ public class MainWindowTests
 		Host.RunFrame();	// the flag is static: an earlier load's is cleared on the first frame
 		Assert.True(Host.RunUntil(voices.IsAlreadyVoiceLoad, 100));
 
-		ServentDetail d = Ui("Detail", null, typeof(ServentDetail)).GetComponent<ServentDetail>();
+		ServentDetail d = Ui<ServentDetail>("Detail", null);
 		d.myObject = new[] { Ui("Mine", d.transform), Ui("Back", d.transform), Ui("Voice", d.transform, typeof(Button)) };
 		d.subObject = Objs("Sub", d.transform, 5);
 		d.serventObj = Ui("Servent", d.transform);
@@ -285,245 +282,7 @@ public class MainWindowTests
 		Assert.True(Host.RunUntil(() => !d.IsDisp(), 20));
 	}
 
-	// --- the host's part -----------------------------------------------------------------------
-
-	// The resident scene, master data from the server, and a new user made as the title makes one
-	// (CreateUserID, then GetUserInfo into UserParameter), past the tutorial, with the characters
-	// given by the server (GetItem) as players; edit changes the user's records first.
-	static User Boot(Action<User> edit = null, params int[] characters)
-	{
-		TestEnv.Begin();
-		Scenes.RegisterAll();
-		Prefabs();
-		SceneManager.LoadSceneAsync("modules", LoadSceneMode.Single);
-		Assert.True(Host.RunUntil(Module.IsLoaded, 20));
-		CommonObject.Instance.temoMarkSprite = CommonObject.Instance.RareMarkSprite = CommonObject.Instance.AttrMarkSprite = new Sprite[6];
-		Parameter.Instance.LoadMaster();
-		Assert.True(Host.RunUntil(() => Parameter.Instance.IsLoadEnd(), 200));
-		string reply = Call(cb => SE.NetClient.ServerControl.Instance.CreateUserID("Tester", string.Empty, cb));
-		SaveDataUser su = new SaveDataUser();
-		su.userId = (int)JObject.Parse(reply)["uid"];
-		UserParameter.Instance.UserData = su;
-		User u = TestEnv.Server.Users[su.userId];
-		u.Entry["tutorial_id"] = 99;
-		for (int i = 0; i < characters.Length; i++) {
-			Dictionary<string, string> item = new Dictionary<string, string> { { "it_tp1", "2" }, { "it_id1", characters[i].ToString() }, { "it_nm1", "1" } };
-			Call(cb => SE.NetClient.ServerControl.Instance.GetItem(0, 0, 1, item, null, cb));
-		}
-		if (edit != null) edit(u);
-		UserParameter.Instance.SetUserParameter(Call(cb => SE.NetClient.ServerControl.Instance.GetUserInfo(new int[] { su.userId }, 0, string.Empty, cb)));
-		return u;
-	}
-
-	// One server call through ServerControl, waited for; its reply.
-	static string Call(Action<Action<string>> send)
-	{
-		string reply = null;
-		send(t => reply = t);
-		Assert.True(Host.RunUntil(() => reply != null, 200));
-		return reply;
-	}
-
-	static SceneMain LoadMain()
-	{
-		Host.RegisterScene("main", BuildMain);
-		SceneManager.LoadSceneAsync("main", LoadSceneMode.Additive);
-		Host.RunFrame();
-		SceneManager.SetActiveScene(SceneManager.GetSceneByName("main"));
-		Host.RunFrames(2);
-		return SceneMain.GetInstance();
-	}
-
-	static void BuildMain()
-	{
-		Transform canvas = new GameObject("Canvas", typeof(Canvas)).transform;
-		Transform root = Ui("Root", canvas).transform;
-		SceneMain m = new GameObject("script").AddComponent<SceneMain>();
-		m.rootObj = root.gameObject;
-		m.cam = new GameObject("Main Camera", typeof(Camera)).GetComponent<Camera>();
-		m.BackGroundSprite = new Sprite[1];
-		m.ui_canvas = canvas.GetComponent<Canvas>();
-		m.scroll_rect_obj = Ui("Scroll", canvas, typeof(ScrollRect)).GetComponent<ScrollRect>();
-		m.scroll_bg_obj = Ui("Content", m.scroll_rect_obj.transform);
-		Transform bg = m.scroll_bg_obj.transform;
-		m.temo_hasigo_rt = Rt("Hasigo", bg);
-		m.hasigo_obj = Rt("HasigoObj", bg);
-		m.tower_rt = Rt("Towers", bg);
-		TowerBuildPanel tbp = Ui("BuildPanel", bg, typeof(TowerBuildPanel)).GetComponent<TowerBuildPanel>();
-		tbp.rt = (RectTransform)tbp.transform;
-		tbp.next_rt = Rt("Next", tbp.rt);
-		tbp.build_rt = Rt("Build", tbp.rt);
-		tbp.fm = Fm("Number", tbp.next_rt);
-		tbp.number_fm = Fm("BuildNumber", tbp.build_rt);
-		tbp.gage = Rt("Gage", tbp.build_rt);
-		m.tower_build_panel = tbp;
-		m.island_parent_rt = Rt("Islands", bg);
-		m.tower_add_panel_rt = Rt("AddPanel", bg);
-		m.tower_leave_rt = Rt("Leave", bg);
-		m.tower_clear_grats = Ui("Grats", bg);
-		m.pilon_obj = Ui("Pilons", bg);
-		m.mine_rt = Rt("Mines", bg);
-		m.mine_icon_rt = Rt("MineIcons", bg);
-		m.temotte_obj = Ui("Temottes", bg);
-		m.office_rt = Rt("Office", bg);
-		m.material_obj = Ui("Materials", bg);
-		m.collect_obj = Ui("Collect", bg);
-		m.crane_normal = Ui("CraneNormal", bg, typeof(Image), typeof(CraneObject));
-		m.crane_rare = Ui("CraneRare", bg, typeof(Image), typeof(CraneObject));
-		m.finger_ball = Ui("FingerBall", canvas, typeof(Image));
-		m.boost_img = Fm("Boost", canvas, typeof(Image)).GetComponent<Image>();
-		HeaderPanel hp = Ui("Header", canvas, typeof(HeaderPanel)).GetComponent<HeaderPanel>();
-		hp.jewel_panel = Ui("JewelPanel", hp.transform, typeof(Button));
-		hp.orb_text_obj = Ui("Orb", hp.transform);
-		hp.jewel_text_obj = Ui("Jewel", hp.transform);
-		m.hp_mod = hp;
-		UnitMenuPanel ump = Ui("UnitMenu", canvas, typeof(UnitMenuPanel)).GetComponent<UnitMenuPanel>();
-		ump.material_text_obj = Ui("Material", ump.transform);
-		m.ump_mod = ump;
-		m.gachaBarRootObj = Ui("GachaBar", canvas);
-		m.gachaExecRootObj = Ui("GachaExec", canvas);
-		// The unit menu: its window (active from the start, so that the list's Start has run before
-		// the menu first fills it) with the unit list and the four formation cards, and the
-		// leader's portrait beside it.
-		GameObject win = Ui("UnitWin", canvas);
-		m.UnitMenuObj = new GameObject[] { Ui("Unit0", canvas), win, Ui("Unit2", canvas, typeof(Image)) };
-		m.unitMenuButtonObj = new GameObject[] { Ui("UnitButton", canvas, typeof(Image), typeof(Button)) };
-		ServentScrollView list = Ui("List", win.transform, typeof(ServentScrollView)).GetComponent<ServentScrollView>();
-		list.content_obj = Ui("Content", list.transform);
-		list.rootCanvas = canvas.GetComponent<Canvas>();
-		list.partsObj = Objs("Part", list.transform, 4);
-		m.ssv = new ServentScrollView[] { list };
-		m.SubObj = new GameObject[4];
-		for (int i = 0; i < 4; i++) {
-			FormationWin fw = Ui("Card" + i, win.transform, typeof(FormationWin)).GetComponent<FormationWin>();
-			fw.transform.localPosition = new Vector3(-240 + i * 160, -300, 0);
-			fw.content_obj = Ui("Content", fw.transform);
-			fw.partsObj = new GameObject[] { Ui("Chara", fw.transform), Ui("LU", fw.transform), Ui("RD", fw.transform),
-				Ui("TemoNum", fw.transform), Ui("Rc", fw.transform), Ui("Rc2", fw.transform) };
-			fw.partsObj[1].transform.localPosition = new Vector3(-70, -90, 0);
-			fw.partsObj[2].transform.localPosition = new Vector3(70, 90, 0);
-			fw.frameObj = Pair("Frame", fw.transform);
-			fw.rootCanvas = list.rootCanvas;
-			m.SubObj[i] = fw.gameObject;
-		}
-		m.serventImg = new Image[2];
-		for (int i = 0; i < 2; i++) {
-			ServentImage si = Ui("Portrait" + i, canvas, typeof(Image), typeof(ServentImage)).GetComponent<ServentImage>();
-			si.myObj = new GameObject[] { si.gameObject };
-			m.serventImg[i] = si.GetComponent<Image>();
-		}
-		m.HeadderObj = new GameObject[] { Ui("Config", canvas, typeof(Button)), Ui("Capture", canvas), Ui("Ad", canvas), Ui("Roulette", canvas, typeof(RouletteButton)) };
-		m.MenuObj = new GameObject[] { Ui("Menu0", canvas) };
-		m.PopupObj = new GameObject[] { Ui("Popup", canvas) };
-		m.scrollButtonObj = new GameObject[] { Ui("ScrollL", canvas, typeof(Image), typeof(scrollMenu)), Ui("ScrollR", canvas, typeof(Image), typeof(scrollMenu)) };
-		m.BPWinObj = Ui("BPWinParent", canvas);
-		m.configRootObj = Ui("ConfigRoot", canvas);
-		CaptureMenu cm = Ui("CaptureMenu", canvas, typeof(CaptureMenu)).GetComponent<CaptureMenu>();
-		cm.material_text_obj = Ui("Material", cm.transform);
-		cm.back_obj = Ui("Back", cm.transform, typeof(Button));
-		cm.root_obj = root.gameObject;
-		cm.gameObject.SetActive(false);
-		m.CaptureMenuObj = cm.gameObject;
-		m.CaptureMenuMask = Ui("CaptureMask", canvas);
-		m.CaptureMenuMask.SetActive(false);
-		m.NotCaptureObj = Ui("NotCapture", canvas);
-		m.configMask = Ui("ConfigMask", canvas);
-		new GameObject("EventSystem");
-	}
-
-	// The prefabs that the windows load: digits, popups, the tutorial's window, mask and finger,
-	// the island's towers, mines and workers, icons, and the windows the main scene opens.
-	static void Prefabs()
-	{
-		Prefab("Prefab/FontText", go => go.GetComponent<FontManager>().content_obj = go, typeof(FontManager));
-		Prefab("Prefab/FontNum32x64", null, typeof(Image));
-		Prefab("Prefab/PopUpWins", go => {
-			PopupWindow pw = go.GetComponent<PopupWindow>();
-			pw.popupObj = new GameObject[PopupWindow.POPUP_OBJ_MAX];
-			for (int i = 0; i < pw.popupObj.Length; i++) pw.popupObj[i] = Ui("Obj" + i, go.transform, typeof(Image));
-			pw.popupText = new Text[] { Ui("Text", go.transform, typeof(Text)).GetComponent<Text>(), Ui("Text2", go.transform, typeof(Text)).GetComponent<Text>() };
-		}, typeof(PopupWindow));
-		Prefab("Prefab/TapMask", null, typeof(Image), typeof(Button));
-		Prefab("Prefab/TutorialWin", go => {
-			TutorialWin tw = go.GetComponent<TutorialWin>();
-			tw.tutorialWinObj = Pair("Win", go.transform);
-			tw.tutorialTitleObj = Pair("Title", go.transform, typeof(Image));
-			tw.tutorialTextObj = Pair("Text", go.transform, typeof(Text));
-			tw.tutorialButtonObj = Pair("Next", go.transform, typeof(Button));
-			tw.tutorialPageObj = Pair("Page", go.transform);
-			tw.tutorialImageObj = Pair("Illust", go.transform, typeof(Image));
-		}, typeof(TutorialWin));
-		Prefab("Prefab/TutorialPageNo", go => {
-			TutorialPageNo p = go.GetComponent<TutorialPageNo>();
-			p.baseObj = Pair("Base", go.transform);
-			p.fontObj = Ui("Font", go.transform);
-		}, typeof(TutorialPageNo));
-		Prefab("Prefab/FingerObj", go => go.GetComponent<FingerObj>().positions = new Vector3[9], typeof(FingerObj));
-		Prefab("Prefab/Tower", null, typeof(Image), typeof(Tower));
-		Prefab("Prefab/BPWin", go => {
-			BPWin w = go.GetComponent<BPWin>();
-			w.bpWinObj = Objs("BP", go.transform, BPWin.BPWIN_MAX);
-			w.bpWinBaseObj = Objs("Base", go.transform, 5);
-			w.bpWinTimerObj = new GameObject[] { Ui("Timer", go.transform), Ui("TimerText", go.transform, typeof(Text)) };
-			w.bpWinRecoveryObj = Ui("Recovery", go.transform);
-		}, typeof(BPWin));
-		// A worker's first picture, as its animator would give it.
-		Prefab("Prefab/Temotte", go => go.GetComponent<Image>().sprite = Resources.Load<Sprite>("images/Temotte/t0001/temo_wait_01"), typeof(Image), typeof(Animator));
-		Prefab("Prefab/ServentBalloon", go => {
-			go.GetComponent<FontManager>().content_obj = go;
-			Ui("Timer", go.transform);
-			Ui("DrinkOff", go.transform);
-			GameObject drink = Ui("DrinkButton", go.transform, typeof(Image), typeof(Button));
-			drink.AddComponent<FontManager>().content_obj = Ui("temotte_num", drink.transform);
-			drink.AddComponent<FontManager>().content_obj = Ui("have_num", drink.transform);
-			GameObject ad = Ui("ADButton", go.transform, typeof(Image), typeof(Button));
-			ad.AddComponent<FontManager>().content_obj = Ui("temotte_num", ad.transform);
-		}, typeof(Image), typeof(Button), typeof(FontManager));
-		Prefab("Prefab/ServentIcon", go => {
-			ServentContent sc = go.GetComponent<ServentContent>();
-			sc.statusObj = Pair("Status", go.transform);
-			sc.formObj = Ui("Form", go.transform);
-		}, typeof(Image), typeof(ServentContent));
-		Prefab("Prefab/TemotteIcon", null, typeof(Image));
-		Prefab("Prefab/Formation", null, typeof(Image));
-		for (int i = 1; i <= 4; i++) Prefab("Prefab/UNIT_" + i, null, typeof(Image));
-		Prefab("Prefab/ConfigWin", go => {
-			ConfigWin w = go.GetComponent<ConfigWin>();
-			w.configObj = Objs("Obj", go.transform, ConfigWin.CONFIGOBJ_MAX);
-			w.configObj[ConfigWin.CONFIGOBJ_DOWNLOAD_VOICE].AddComponent<Button>();
-		}, typeof(ConfigWin));
-		Prefab("Prefab/UserInfo", go => {
-			UsrInfoWin w = go.GetComponent<UsrInfoWin>();
-			w.usrInfoObj = Objs("Obj", go.transform, UsrInfoWin.USR_INFO_OBJ_MAX);
-			w.textObj = Objs("Text", go.transform, UsrInfoWin.TEXT_OBJ_MAX);
-			w.textObj[UsrInfoWin.TEXT_OBJ_NAME].AddComponent<Text>();
-		}, typeof(UsrInfoWin));
-		Prefab("Prefab/MailWin", go => {
-			MailWin w = go.GetComponent<MailWin>();
-			w.mailWinObj = Objs("Obj", go.transform, MailWin.MAIL_WIN_OBJ_MAX);
-			w.content_obj = Ui("Content", w.mailWinObj[MailWin.SCROLL_VIEW].transform);
-			w.finalPosObj = Ui("Final", w.content_obj.transform);
-		}, typeof(MailWin));
-		Prefab("Prefab/Mine", go => Ui("Mine", go.transform, typeof(Image)), typeof(Image), typeof(Mask), typeof(MineObject));
-		Prefab("Prefab/StageIcon", go => {
-			StageIcon icon = go.GetComponent<StageIcon>();
-			icon.iconObj = Objs("Obj", go.transform, StageIcon.OBJ_MAX);
-			icon.iconObj[StageIcon.OBJ_RANGE_TEXT].AddComponent<Text>();
-			icon.iconObj[StageIcon.OBJ_WAVE_TEXT].AddComponent<Text>();
-		}, typeof(StageIcon));
-	}
-
-	static GameObject[] Objs(string name, Transform parent, int n)
-	{
-		GameObject[] objs = new GameObject[n];
-		for (int i = 0; i < n; i++) objs[i] = Ui(name + i, parent);
-		return objs;
-	}
-
-	static GameObject[] Pair(string name, Transform parent, params Type[] components)
-	{
-		return new GameObject[] { Ui(name + "0", parent, components), Ui(name + "1", parent, components) };
-	}
+	// --- helpers ------------------------------------------------------------------------------
 
 	static T Find<T>(Func<T, bool> match = null) where T : Component
 	{
@@ -533,15 +292,6 @@ public class MainWindowTests
 			}
 		}
 		return null;
-	}
-
-	// A tap on the screen: the mouse button down for a frame, then up.
-	static void Tap()
-	{
-		Input.SetMouseButton(0, true);
-		Host.RunFrame();
-		Input.SetMouseButton(0, false);
-		Host.RunFrame();
 	}
 
 	// The figures a FontManager drew under the object, read back from the digit pictures' names.
@@ -566,36 +316,5 @@ public class MainWindowTests
 		Host.RunFrame();
 		Input.SetMouseButton(0, false);
 		Host.RunFrame();
-	}
-
-	// A prefab: Resources.Load(path) gives this object, setup sets its serialized fields.
-	static void Prefab(string path, Action<GameObject> setup, params Type[] components)
-	{
-		Host.RegisterPrefab(path, () => {
-			GameObject go = Ui(Path.GetFileName(path), null, components);
-			if (setup != null) setup(go);
-			return go;
-		});
-	}
-
-	static GameObject Ui(string name, Transform parent, params Type[] components)
-	{
-		GameObject go = new GameObject(name, components);
-		go.AddComponent<RectTransform>();
-		go.transform.SetParent(parent, false);
-		return go;
-	}
-
-	// Digits drawn by a FontManager under the object itself.
-	static FontManager Fm(string name, Transform parent, params Type[] components)
-	{
-		FontManager fm = Ui(name, parent, components).AddComponent<FontManager>();
-		fm.content_obj = fm.gameObject;
-		return fm;
-	}
-
-	static RectTransform Rt(string name, Transform parent)
-	{
-		return (RectTransform)Ui(name, parent).transform;
 	}
 }

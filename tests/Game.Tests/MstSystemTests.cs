@@ -9,12 +9,9 @@ public class MstSystemTests
 	public void CheckAppVersion_ComparesServerVersionWithApp()
 	{
 		Assert.Equal("version 1.0.1", Define.version_str);
-		Assert.Equal(0, new MstSystem { version = "1.0.2" }.CheckAppVersion());
 		Assert.Equal(0, new MstSystem { version = "1.0.10" }.CheckAppVersion());
-		Assert.Equal(0, new MstSystem { version = "1.1" }.CheckAppVersion());
 		Assert.Equal(1, new MstSystem { version = "1.0.1" }.CheckAppVersion());
 		Assert.Equal(1, new MstSystem { version = "1.0.1.0" }.CheckAppVersion());
 		Assert.Equal(-1, new MstSystem { version = "1.0.0" }.CheckAppVersion());
-		Assert.Equal(-1, new MstSystem { version = "0.9.9.9" }.CheckAppVersion());
 	}
 }

@@ -9,19 +9,12 @@ using Xunit;
 /// </summary>
 public class ServerTests
 {
-	static int MasterRequests()
-	{
-		lock (TestEnv.Server) {
-			return TestEnv.Server.Requests.Count(r => r["api"] == "GetMasterTable");
-		}
-	}
-
 	[Fact]
 	public void MasterDataLoadsSavesAndIsNotFetchedAgainWhenVersionsAreUnchanged()
 	{
 		TestEnv.Begin();
 		Parameter param = new GameObject("param").AddComponent<Parameter>();
-		int before = MasterRequests();
+		int before = TestEnv.Requests("GetMasterTable");
 
 		param.LoadMaster();
 		Assert.True(Host.RunUntil(() => param.IsLoadEnd(), 300));
@@ -33,15 +26,15 @@ public class ServerTests
 		for (int i = 1; i <= 6; i++) {
 			Assert.True(File.Exists(Path.Combine(TestEnv.DataPath, "gr0" + i + ".bin")));
 		}
-		Assert.Equal(6, MasterRequests() - before);
+		Assert.Equal(6, TestEnv.Requests("GetMasterTable") - before);
 
 		// A new start reads the saved groups; only the version header is fetched.
 		Host.Reset();
 		param = new GameObject("param").AddComponent<Parameter>();
-		before = MasterRequests();
+		before = TestEnv.Requests("GetMasterTable");
 		param.LoadMaster();
 		Assert.True(Host.RunUntil(() => param.IsLoadEnd(), 300));
-		Assert.Equal(1, MasterRequests() - before);
+		Assert.Equal(1, TestEnv.Requests("GetMasterTable") - before);
 		Assert.Equal("Pick", param.GetCharacter(1).name);
 	}
 

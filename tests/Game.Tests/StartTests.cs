@@ -1,5 +1,4 @@
 using System.IO;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -29,6 +28,6 @@ public class StartTests
 		if (title == null) {
 			return null;
 		}
-		return typeof(SceneTitle).GetField("state", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(title).ToString();
+		return TestEnv.Get(title, "state").ToString();
 	}
 }

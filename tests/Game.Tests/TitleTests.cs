@@ -1,12 +1,11 @@
-using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
+using static TestEnv;
 
 /// <summary>
 /// The title's jobs: first play, the user sync, master data, take-over, pending rewards, the
@@ -75,9 +74,9 @@ public class TitleTests
 	public void MasterDataIsSavedOnFirstRunAndAnOldAppIsAskedToUpdate()
 	{
 		TestEnv.Begin();
-		int first = MasterRequests();
+		int first = Requests("GetMasterTable");
 		OpenTitle();
-		Assert.Equal(6, MasterRequests() - first);
+		Assert.Equal(6, Requests("GetMasterTable") - first);
 		for (int i = 1; i <= 6; i++) {
 			Assert.True(File.Exists(Path.Combine(TestEnv.DataPath, "gr0" + i + ".bin")));
 		}
@@ -89,9 +88,9 @@ public class TitleTests
 		master["1"]["mst_version"][3]["version"] = 2;
 		try {
 			Host.Reset();
-			first = MasterRequests();
+			first = Requests("GetMasterTable");
 			SceneTitle title = OpenTitle();
-			Assert.Equal(1, MasterRequests() - first);
+			Assert.Equal(1, Requests("GetMasterTable") - first);
 			Assert.False(title.push_obj.activeSelf);
 			PopupManager popup = CommonObject.Instance.Popup;
 			Assert.True(popup.gameObject.activeSelf);
@@ -108,7 +107,7 @@ public class TitleTests
 	{
 		TestEnv.Begin();
 		int uid = SavedUser("Jiro");
-		Transform root = LoadModules();
+		Transform root = LoadModules(false);
 		ConfigWin config = ConfigWin.makeConfigWin(root, new GameObject("Mask"), null);
 		Assert.True(Host.RunUntil(() => State(config) == "CONFIG", 60));
 		config.OnUsrIdButtonClick();
@@ -207,9 +206,7 @@ public class TitleTests
 	public void ConfigShowsThePrivacyAndPolicyTextsOfMasterData()
 	{
 		TestEnv.Begin();
-		Transform root = LoadModules();
-		Parameter.Instance.LoadMaster();
-		Assert.True(Host.RunUntil(() => Parameter.Instance.IsLoadEnd(), 100));
+		Transform root = LoadModules(true);
 		ConfigWin config = ConfigWin.makeConfigWin(root, new GameObject("Mask"), null);
 		Assert.True(Host.RunUntil(() => State(config) == "CONFIG", 60));
 
@@ -234,16 +231,7 @@ public class TitleTests
 	{
 		Scenes.RegisterAll();
 		Host.RegisterScene("title", Title);
-		Host.RegisterPrefab("Prefab/ConfigWin", () => {
-			ConfigWin c = Ui<ConfigWin>("ConfigWin", null);
-			c.configObj = new GameObject[ConfigWin.CONFIGOBJ_MAX];
-			c.configObj[0] = c.gameObject;
-			foreach (int i in new[] { 6, 7, 8, 11, 13 }) {
-				c.configObj[i] = Obj("Part" + i, c.transform);
-			}
-			c.configObj[ConfigWin.CONFIGOBJ_DOWNLOAD_VOICE] = Obj("Download", c.transform, typeof(Button));
-			return c.gameObject;
-		});
+		ConfigPrefab();
 		Host.RegisterPrefab("Prefab/UserIdWin", () => UsrId(null).gameObject);
 		Host.RegisterPrefab("Prefab/UserIdEndWin", () => {
 			UsrIdEndWin w = Ui<UsrIdEndWin>("UserIdEndWin", null);
@@ -255,29 +243,20 @@ public class TitleTests
 		Host.RegisterPrefab("Prefab/Policy2Win", () => Policy2(null).gameObject);
 		Host.RegisterPrefab("Prefab/Download", () => {
 			Download d = Ui<Download>("Download", null);
-			d.downloadObj = new[] { d.gameObject, Obj("Title", d.transform, typeof(Text)), Obj("Text", d.transform, typeof(Text)),
-				Obj("Exec", d.transform, typeof(Button)), Obj("Cancel", d.transform, typeof(Button)) };
+			d.downloadObj = new[] { d.gameObject, Ui("Title", d.transform, typeof(Text)), Ui("Text", d.transform, typeof(Text)),
+				Ui("Exec", d.transform, typeof(Button)), Ui("Cancel", d.transform, typeof(Button)) };
 			return d.gameObject;
 		});
-		Host.RegisterPrefab("Prefab/PopUpWins", () => {
-			PopupWindow p = Ui<PopupWindow>("PopUpWins", null);
-			p.popupObj = new GameObject[PopupWindow.POPUP_OBJ_MAX];
-			p.popupObj[0] = p.gameObject;
-			for (int i = 1; i < p.popupObj.Length; i++) {
-				p.popupObj[i] = Obj("Part" + i, p.transform);
-			}
-			p.popupText = new[] { p.popupObj[PopupWindow.TEXT_OBJ].AddComponent<Text>() };
-			return p.gameObject;
-		});
+		Host.RegisterPrefab("Prefab/PopUpWins", () => Popup(null).gameObject);
 	}
 
 	static void Title()
 	{
-		Transform canvas = Obj("Canvas", null, typeof(Canvas)).transform;
+		Transform canvas = Ui("Canvas", null, typeof(Canvas)).transform;
 		SceneTitle title = new GameObject("script").AddComponent<SceneTitle>();
 		title.textObj = new[] { Ui<Text>("Version", canvas) };
-		title.push_obj = Obj("PushStart", canvas);
-		title.mask_obj = Obj("Mask", canvas);
+		title.push_obj = Ui("PushStart", canvas);
+		title.mask_obj = Ui("Mask", canvas);
 		title.rootObj = canvas.gameObject;
 		PolicyWin policy = Ui<PolicyWin>("PolicyWin", canvas);
 		policy.policyObj = new GameObject[PolicyWin.PRIVACY2_OBJ + 1];
@@ -287,12 +266,12 @@ public class TitleTests
 		UsrIdSuccess success = Ui<UsrIdSuccess>("UsrIdSuccess", canvas);
 		success.usrIdObj = new[] { success.gameObject };
 		success.usrIdText = new[] { Ui<Text>("Message", success.transform) };
-		title.subMenu = new[] { policy.gameObject, UsrId(canvas).gameObject, Obj("NowLoading", canvas), success.gameObject };
+		title.subMenu = new[] { policy.gameObject, UsrId(canvas).gameObject, Ui("NowLoading", canvas), success.gameObject };
 		InputName input = Ui<InputName>("InputName", canvas);
 		InputField field = Ui<InputField>("Name", input.transform);
 		input.inputFieldObj = new[] { field };
 		input.inputNameText = new[] { Ui<Text>("Text", field.transform) };
-		input.inputNameObj = new[] { input.gameObject, null, Obj("OK", input.transform, typeof(Button)) };
+		input.inputNameObj = new[] { input.gameObject, null, Ui("OK", input.transform, typeof(Button)) };
 		title.inputNameObj = input;
 		new GameObject("EventSystem");
 	}
@@ -313,8 +292,8 @@ public class TitleTests
 	static PrivacyWin Privacy(Transform parent)
 	{
 		PrivacyWin w = Ui<PrivacyWin>("PrivacyWin", parent);
-		GameObject scroll = Obj("ScrollView", w.transform);
-		w.content_obj = Obj("Content", scroll.transform);
+		GameObject scroll = Ui("ScrollView", w.transform);
+		w.content_obj = Ui("Content", scroll.transform);
 		w.privacyText = new[] { Ui<Text>("Text", w.content_obj.transform) };
 		w.privacyObj = new[] { w.gameObject, null, w.privacyText[0].gameObject, scroll };
 		return w;
@@ -323,25 +302,11 @@ public class TitleTests
 	static Policy2Win Policy2(Transform parent)
 	{
 		Policy2Win w = Ui<Policy2Win>("Policy2Win", parent);
-		GameObject scroll = Obj("ScrollView", w.transform);
-		w.content_obj = Obj("Content", scroll.transform);
+		GameObject scroll = Ui("ScrollView", w.transform);
+		w.content_obj = Ui("Content", scroll.transform);
 		w.policyText = new[] { Ui<Text>("Text", w.content_obj.transform) };
 		w.policyObj = new[] { w.gameObject, null, w.policyText[0].gameObject, scroll };
 		return w;
-	}
-
-	static GameObject Obj(string name, Transform parent, params System.Type[] components)
-	{
-		GameObject obj = new GameObject(name, components.Append(typeof(RectTransform)).ToArray());
-		if (parent != null) {
-			obj.transform.SetParent(parent, false);
-		}
-		return obj;
-	}
-
-	static T Ui<T>(string name, Transform parent) where T : Component
-	{
-		return Obj(name, parent, typeof(T)).GetComponent<T>();
 	}
 
 	//----------------------------------------------------------
@@ -357,21 +322,18 @@ public class TitleTests
 		return title;
 	}
 
-	// The resident scene alone, as under the home screen; returns its canvas.
-	static Transform LoadModules()
+	// The resident scene alone, as under the home screen, with this file's prefabs; its canvas.
+	static Transform LoadModules(bool master)
 	{
+		Transform canvas = Modules(master);
 		Register();
-		SceneManager.LoadSceneAsync("modules", LoadSceneMode.Single);
-		Assert.True(Host.RunUntil(() => Module.IsLoaded(), 60));
-		return Module.GetInstance().canvas.transform;
+		return canvas;
 	}
 
 	// A user of an earlier run: made on the server, its id and entry saved on this device.
 	static int SavedUser(string name)
 	{
-		string reply = null;
-		SE.NetClient.ServerControl.Instance.CreateUserID(name, string.Empty, text => reply = text);
-		Assert.True(Host.RunUntil(() => reply != null, 60));
+		string reply = Call(cb => SE.NetClient.ServerControl.Instance.CreateUserID(name, string.Empty, cb));
 		int uid = SE.Utility.Json.Deserialize<DataBase.DB_Result>(reply).uid;
 		Save(new SaveDataUser { userId = uid }, "savedata_user.bin");
 		UsrParam param = new UsrParam();
@@ -403,18 +365,11 @@ public class TitleTests
 
 	static string State(object window)
 	{
-		return window.GetType().GetField("state", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(window).ToString();
+		return Get(window, "state").ToString();
 	}
 
 	static string MasterText(string table, int row)
 	{
 		return (string)TestEnv.Server.Master["4"][table][row]["message_content"];
-	}
-
-	static int MasterRequests()
-	{
-		lock (TestEnv.Server) {
-			return TestEnv.Server.Requests.Count(r => r["api"] == "GetMasterTable");
-		}
 	}
 }

@@ -28,7 +28,7 @@ namespace SE.NetClient {
 			public string server_time;
 		}
 
-		protected static ServerControl instance;
+		private static ServerControl instance;
 		/// <summary>
 		/// Found in the scene, or made on first use on its own object that outlives scene loads.
 		/// </summary>

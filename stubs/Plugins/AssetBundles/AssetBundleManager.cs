@@ -8,7 +8,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 
 namespace AssetBundles {
-	public class AssetBundleManager {
+	public static class AssetBundleManager {
 		static string baseURL = string.Empty;
 
 		public static void SetSourceAssetBundleURL( string absolutePath ) {
@@ -29,12 +29,12 @@ namespace AssetBundles {
 	/// The caller yields on it (StartCoroutine): each step advances it, and it ends once IsDone.
 	/// </summary>
 	public abstract class AssetBundleLoadOperation : IEnumerator {
-		protected string url;
-		protected WWW www;
-		protected AssetBundle bundle;
-		protected string error;
+		internal string url;
+		internal WWW www;
+		internal AssetBundle bundle;
+		internal string error;
 
-		protected AssetBundleLoadOperation( string url ) {
+		internal AssetBundleLoadOperation( string url ) {
 			this.url = url;
 			www = new WWW( url );
 		}
@@ -50,7 +50,7 @@ namespace AssetBundles {
 		}
 
 		// Takes the bundle out of the finished download, or records why there is none.
-		protected bool BundleReady() {
+		internal bool BundleReady() {
 			if( bundle != null ) return true;
 			if( error != null || !www.isDone ) return false;
 			if( !string.IsNullOrEmpty( www.error ) ){
@@ -63,25 +63,25 @@ namespace AssetBundles {
 			return bundle != null;
 		}
 
-		public abstract void Update();
-		public abstract bool IsDone();
+		internal abstract void Update();
+		internal abstract bool IsDone();
 	}
 
 	public class AssetBundleLoadAssetOperation : AssetBundleLoadOperation {
-		protected string assetName;
-		protected Type type;
-		protected AssetBundleRequest request;
+		internal string assetName;
+		internal Type type;
+		internal AssetBundleRequest request;
 
-		public AssetBundleLoadAssetOperation( string url, string assetName, Type type ) : base( url ) {
+		internal AssetBundleLoadAssetOperation( string url, string assetName, Type type ) : base( url ) {
 			this.assetName = assetName;
 			this.type = type;
 		}
 
-		public override void Update() {
-			if( request == null && BundleReady() ) request = bundle.LoadAssetWithSubAssetsAsync( assetName, type );
+		internal override void Update() {
+			if( request == null && BundleReady() ) request = bundle.LoadAssetAsync( assetName, type );
 		}
 
-		public override bool IsDone() {
+		internal override bool IsDone() {
 			return error != null || ( request != null && request.isDone );
 		}
 
@@ -90,7 +90,7 @@ namespace AssetBundles {
 			return request.asset as T;
 		}
 
-		// The asset with its sub-assets (a texture's sprites follow the texture).
+		// The asset with its sub-assets (a texture's sprites follow the texture; the engine's blank assets have none).
 		public UnityEngine.Object[] GetAssets() {
 			if( request == null || !request.isDone ) return null;
 			return request.allAssets;
@@ -99,27 +99,27 @@ namespace AssetBundles {
 
 	// Loads the bundles' manifest asset; nothing in the game starts one.
 	public class AssetBundleLoadManifestOperation : AssetBundleLoadAssetOperation {
-		public AssetBundleLoadManifestOperation( string url, string assetName, Type type ) : base( url, assetName, type ) {
+		internal AssetBundleLoadManifestOperation( string url, string assetName, Type type ) : base( url, assetName, type ) {
 		}
 	}
 
-	public class AssetBundleLoadLevelOperation : AssetBundleLoadOperation {
+	internal class AssetBundleLoadLevelOperation : AssetBundleLoadOperation {
 		string levelName;
 		bool isAdditive;
 		AsyncOperation operation;
 
-		public AssetBundleLoadLevelOperation( string url, string levelName, bool isAdditive ) : base( url ) {
+		internal AssetBundleLoadLevelOperation( string url, string levelName, bool isAdditive ) : base( url ) {
 			this.levelName = levelName;
 			this.isAdditive = isAdditive;
 		}
 
-		public override void Update() {
+		internal override void Update() {
 			if( operation == null && BundleReady() && levelName != null ){
 				operation = SceneManager.LoadSceneAsync( levelName, isAdditive ? LoadSceneMode.Additive : LoadSceneMode.Single );
 			}
 		}
 
-		public override bool IsDone() {
+		internal override bool IsDone() {
 			return error != null || ( bundle != null && ( levelName == null || ( operation != null && operation.isDone ) ) );
 		}
 	}

@@ -18,6 +18,9 @@ public class SNSCapture {
 
 	bool finished = false;
 
+	SNSCapture() {
+	}
+
 	public string GetScreenshotFilePath() {
 		return Path.Combine( Application.persistentDataPath, "screenshot.png" );
 	}

@@ -3,13 +3,13 @@
 using Newtonsoft.Json;
 
 namespace Pathfinding.Serialization.JsonFx {
-	public class JsonReader {
+	public static class JsonReader {
 		public static T Deserialize<T>( string value ) {
 			return JsonConvert.DeserializeObject<T>( value );
 		}
 	}
 
-	public class JsonWriter {
+	public static class JsonWriter {
 		public static string Serialize( object value ) {
 			return JsonConvert.SerializeObject( value );
 		}

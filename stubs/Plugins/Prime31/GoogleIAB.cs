@@ -9,7 +9,7 @@ using Newtonsoft.Json.Linq;
 using UnityEngine;
 
 namespace Prime31 {
-	public class GoogleIAB {
+	public static class GoogleIAB {
 		const int BILLING_RESPONSE_RESULT_USER_CANCELED = -1005;
 
 		static bool logging = false;
@@ -81,7 +81,7 @@ namespace Prime31 {
 		}
 	}
 
-	public class GoogleIABManager {
+	public static class GoogleIABManager {
 		public static event Action billingSupportedEvent;
 		public static event Action<string> billingNotSupportedEvent;
 		public static event Action<List<GooglePurchase>, List<GoogleSkuInfo>> queryInventorySucceededEvent;
@@ -131,6 +131,8 @@ namespace Prime31 {
 	}
 
 	public class GoogleSkuInfo {
+		internal GoogleSkuInfo() {
+		}
 	}
 
 	public static class Utils {
