@@ -5,77 +5,61 @@ namespace DataBase
     using UnityEngine;
 
     /// <summary>
-    /// Terms text shown from start_date_ until end_date_. The JSON carries the dates as strings;
+    /// A row shown from start_date_ until end_date_. The JSON carries the dates as strings;
     /// OnAfterDeserialize fills the DateTimes from them, as UsrEntry does.
     /// </summary>
     [Serializable]
-    public class MstPolicy : ISerializationCallbackReceiver
+    public class MstPeriod : ISerializationCallbackReceiver
+    {
+        public string start_date;
+        public string end_date;
+        public DateTime start_date_;
+        public DateTime end_date_;
+
+        public void OnAfterDeserialize()
+        {
+            if(!CSharpExtensions.IsNullOrEmpty(this.start_date))
+            {
+                this.start_date_ = DateTime.Parse(this.start_date);
+            }
+            if(!CSharpExtensions.IsNullOrEmpty(this.end_date))
+            {
+                this.end_date_ = DateTime.Parse(this.end_date);
+            }
+        }
+
+        public void OnBeforeSerialize()
+        {
+        }
+    }
+
+    /// <summary>
+    /// Terms text, dated.
+    /// </summary>
+    [Serializable]
+    public class MstPolicy : MstPeriod
     {
         public int policy_id;
         public string message_content;
-        public string start_date;
-        public string end_date;
-        public DateTime start_date_;
-        public DateTime end_date_;
-
-        public void OnAfterDeserialize()
-        {
-            if(!CSharpExtensions.IsNullOrEmpty(this.start_date))
-            {
-                this.start_date_ = DateTime.Parse(this.start_date);
-            }
-            if(!CSharpExtensions.IsNullOrEmpty(this.end_date))
-            {
-                this.end_date_ = DateTime.Parse(this.end_date);
-            }
-        }
-
-        public void OnBeforeSerialize()
-        {
-        }
     }
 
     /// <summary>
-    /// Privacy text, dated like MstPolicy.
+    /// Privacy text, dated.
     /// </summary>
     [Serializable]
-    public class MstPrivacy : ISerializationCallbackReceiver
+    public class MstPrivacy : MstPeriod
     {
         public string message_content;
-        public string start_date;
-        public string end_date;
-        public DateTime start_date_;
-        public DateTime end_date_;
-
-        public void OnAfterDeserialize()
-        {
-            if(!CSharpExtensions.IsNullOrEmpty(this.start_date))
-            {
-                this.start_date_ = DateTime.Parse(this.start_date);
-            }
-            if(!CSharpExtensions.IsNullOrEmpty(this.end_date))
-            {
-                this.end_date_ = DateTime.Parse(this.end_date);
-            }
-        }
-
-        public void OnBeforeSerialize()
-        {
-        }
     }
 
     /// <summary>
-    /// Side episode, dated like MstPolicy, with the conditions that open it (read by
+    /// Side episode, dated, with the conditions that open it (read by
     /// SE.Utility.Exepisode).
     /// </summary>
     [Serializable]
-    public class MstExepisode : ISerializationCallbackReceiver
+    public class MstExepisode : MstPeriod
     {
         public int episode_id;
-        public string start_date;
-        public string end_date;
-        public DateTime start_date_;
-        public DateTime end_date_;
         public int special_condition;
         public int need_character_condition;
         public int need_character1;
@@ -92,22 +76,6 @@ namespace DataBase
         public int character3;
         public int level_type3;
         public int level3;
-
-        public void OnAfterDeserialize()
-        {
-            if(!CSharpExtensions.IsNullOrEmpty(this.start_date))
-            {
-                this.start_date_ = DateTime.Parse(this.start_date);
-            }
-            if(!CSharpExtensions.IsNullOrEmpty(this.end_date))
-            {
-                this.end_date_ = DateTime.Parse(this.end_date);
-            }
-        }
-
-        public void OnBeforeSerialize()
-        {
-        }
     }
 
     [Serializable]
