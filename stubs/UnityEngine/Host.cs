@@ -441,7 +441,7 @@ namespace UnityEngine {
 				foreach (object e in (IList)v) nl.Add(CopyValue(e, map));
 				return nl;
 			}
-			if (t.Assembly == typeof(Object).Assembly || (t.IsSerializable && (t.Namespace == null || !t.Namespace.StartsWith("System")))) {
+			if (t.Assembly == typeof(Object).Assembly || (t.IsDefined(typeof(SerializableAttribute), false) && (t.Namespace == null || !t.Namespace.StartsWith("System")))) {
 				object n = RuntimeHelpers.GetUninitializedObject(t);
 				map[v] = n;
 				CopyFields(v, n, map);
