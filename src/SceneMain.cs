@@ -3353,12 +3353,10 @@ public class SceneMain : SceneBase {
 	}
 
 
-	//< 本来１分単位で取得所だがいつ分を割っていても１分取って来ちゃう(10 * (passtest % 60))	
+	//< ポップアップで見せた個数 (１分単位) を加算待ちの資材に足す (次の送信でサーバーへ)
 	private void getMaterial(int popId)
 	{
-		// passTime is whole seconds, so this grants 10 material per second and differs from the
-		// per-minute count shown in the popup.
-		UserParameter.Instance.GetEntry().game_material += (passTime * 10);
+		UserParameter.Instance.addMaterial += getMaterialCount;
 		UserParameter.Instance.SetEntry(UserParameter.Instance.GetEntry());
 
 		if (ump_mod != null) {

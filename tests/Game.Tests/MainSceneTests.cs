@@ -80,13 +80,14 @@ public class MainSceneTests : IDisposable
 	}
 
 	// 2. Back from a pause of three and a half minutes with an auto collector in the team, the
-	// scene asks the server's time, offers the collected material in a popup and grants it on OK.
+	// scene asks the server's time, offers the collected material in a popup; on OK its count is
+	// sent with the next entry update and the server keeps it.
 	[Fact]
 	public void ResumeAfterPauseGrantsOfflineCollectorsMaterial()
 	{
 		// The host sends the pause as the engine does; the time saved at the pause is moved back by
 		// the time away.
-		StartHome(s => Hire(s, 27));
+		User u = StartHome(s => Hire(s, 27));
 		MethodInfo pause = typeof(SceneMain).GetMethod("OnApplicationPause", BindingFlags.Instance | BindingFlags.NonPublic);
 		pause.Invoke(main, new object[] { true });
 		SuspendParam sp = UserParameter.Instance.GetSuspendParameter();
@@ -97,11 +98,12 @@ public class MainSceneTests : IDisposable
 		PopupWindow popup = main.PopupObj[0].GetComponent<PopupWindow>();
 		Assert.True(Host.RunUntil(() => Get(main, "state").ToString() == "GET_MATERIAL_WAIT", 100));
 		Assert.Equal("『毎日こつこつ俺タワー』を離れている間に3個の資材を取得しました", popup.popupText[0].text);
-		int seconds = (int)Get(main, "passTime");
 		Host.RunFrames(12);
 		popup.popupObj[PopupWindow.EXEC_BUTTON].GetComponent<Button>().onClick.Invoke();
 		Assert.True(Host.RunUntil(() => Get(main, "state").ToString() == "NONE", 30));
-		Assert.Equal(seconds * 10, UserParameter.Instance.GetEntry().game_material);
+		main.homeButton();
+		Assert.True(Host.RunUntil(() => (string)u.Entry["game_material_"] == "3", 60));
+		Assert.Equal(3, UserParameter.Instance.GetEntry().game_material);
 	}
 
 	// 3. A tired worker's balloon drink button: one drink fewer at the server, the worker full again.
