@@ -202,11 +202,12 @@ public class SoundManager : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// The voice id of character id's first voice; -1 while none of its voices is held.
+	/// The voice id of character id's first voice; int.MinValue while none of its voices is held,
+	/// so that the callers' offsets (0 to 5) leave it below 0 and playVOICE plays nothing.
 	/// </summary>
 	public int GetVoiceClipId(int id) {
 		int top;
-		return voiceTop.TryGetValue(id, out top) ? top : -1;
+		return voiceTop.TryGetValue(id, out top) ? top : int.MinValue;
 	}
 
 	public void playVOICE(int cmd, int voice_id) {

@@ -146,7 +146,13 @@ public class FrameworkTests
 		Assert.Equal(3, sound.GetVoiceClipId(12));
 		sound.playVOICE(command.PLY_VO_SINGLE, sound.GetVoiceClipId(12) + 1, command.PLY_VO_SYNCID_NONE);
 		Assert.Same(second, sound.GetComponents<AudioSource>().Single(s => s.isPlaying).clip);
-		Assert.Equal(-1, sound.GetVoiceClipId(5));
+
+		// Character 5 holds no voice: with any caller's offset nothing plays.
+		for (int offset = 0; offset <= 5; offset++) {
+			sound.StopAllVOICE();
+			sound.playVOICE(command.PLY_VO_SINGLE, sound.GetVoiceClipId(5) + offset, command.PLY_VO_SYNCID_NONE);
+			Assert.DoesNotContain(sound.GetComponents<AudioSource>(), s => s.isPlaying);
+		}
 	}
 
 	[Fact]
