@@ -2,7 +2,9 @@
 // this builds what the "boot", "modules" and "title" scenes hold, as their files would: each scene
 // class on its "script" object, the Canvas and EventSystem, the resident objects of "modules", and
 // the objects that those scripts' serialized fields name and that the code from boot to the title's
-// start button touches. The scenes that follow the title ("home", "episode", "map") load empty.
+// start button touches. Later scenes load empty here: "home" (SceneMain's scene, which the title
+// loads next) is built by the tests, as are "defence", "opening", "configure" and "settings"; "map"
+// and "episode" have no script in this code base.
 using System;
 using System.Reflection;
 using UnityEngine;

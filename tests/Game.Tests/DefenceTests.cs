@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using GameServer;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
@@ -108,11 +109,11 @@ public class DefenceTests
 
 	// Stage 203: one wave of one enemy, then the boss. The formation's worker and the stage's wave
 	// come from master data; the worker comes out once its gauge is full, a swipe sends it, it beats
-	// the enemy, whose chest is collected; after the last wave the boss lands and its battle starts.
+	// the enemy, whose chest is collected; after the last wave the boss lands and is beaten.
 	[Fact]
-	public void BattleSpawnsTheUnitBeatsTheWaveCollectsItsChestThenTheBossComes()
+	public void BattleSpawnsTheUnitBeatsTheWaveCollectsItsChestThenBeatsTheBossAndSendsItsChests()
 	{
-		Resident("1111111111", 0);
+		User u = Resident("1111111111", 0);
 		SceneDefence sd = LoadDefence(203);
 		Assert.True(Host.RunUntil(() => Units(sd) != null, 10));
 		BattleServent unit = Units(sd).FindServentFromIdx(0);
@@ -131,7 +132,28 @@ public class DefenceTests
 		Assert.Equal(1, ((int[])Get(sd, "treasureCount"))[1]);
 		Assert.True(Play(sd, false, null, () => Manager(sd).IsStart(), 600));
 		Assert.True(Manager(sd).IsBossBattle());
-		Assert.True(Units(sd).FindBossFromIdx(0).IsAppearLanding());
+		BattleBoss boss = Units(sd).FindBossFromIdx(0);
+		Assert.True(boss.IsAppearLanding());
+
+		// The boss (mst_boss_action) waits with two sides open, then hops and turns them by one; the
+		// worker, sent again whenever it is back, hits it through an open side until it is beaten.
+		// Its chests (mst_boss_bonus: 10 jewels, and 20 orbs one time in two) follow the stage's
+		// items in BattleResult, and the server keeps them.
+		List<DataBase.MstBossBonus> chests = (List<DataBase.MstBossBonus>)Get(boss, "mstBossBonus2");
+		Assert.True(Play(sd, true, null, () => Get(sd, "state").ToString() == "RESULT_WIN_WAIT", 8000));
+		Assert.Equal(0f, boss.GetHp());
+		JObject sent;
+		lock (TestEnv.Server) {
+			sent = JObject.Parse(TestEnv.Server.Requests.FindLast(r => r["api"] == "BattleResult")["item_list"]);
+		}
+		bool orbs = chests.Exists(c => c.bonus_id == 3);
+		List<string> want = new List<string> { "16x20", "14x10", "14x10" };
+		if (orbs) {
+			want.Add("16x20");
+		}
+		Assert.Equal(want.OrderBy(i => i), Enumerable.Range(1, sent.Count / 5).Select(i => sent["it_tp" + i] + "x" + sent["it_nm" + i]).OrderBy(i => i));
+		Assert.Equal(20, (int)u.Entry["game_jewel"]);
+		Assert.Equal(orbs ? 40 : 20, (int)u.Entry["game_orb"]);
 	}
 
 	// Stage 202: one wave, no boss, cleared for the first time. BattleResult carries the first-clear
@@ -245,8 +267,8 @@ public class DefenceTests
 	}
 
 	// Runs the battle until done() (true) or maxFrames (false), doing the player's part: with fight,
-	// once the first worker is out and the enemy on the field, a swipe sends the worker (again if a
-	// tutorial cut it short); each tutorial page that opens is read and closed, its id noted.
+	// while an enemy or the boss is on the field, a swipe sends the first worker whenever it waits
+	// at home; each tutorial page that opens is read and closed, its id noted.
 	static bool Play(SceneDefence sd, bool fight, List<int> tutorials, Func<bool> done, int maxFrames)
 	{
 		for (int i = 0; i < maxFrames && !done(); i++) {
@@ -257,9 +279,9 @@ public class DefenceTests
 				tw.onOkButton();
 			}
 			BattleServent unit = Units(sd).FindServentFromIdx(0);
-			if (fight && Get(sd, "state").ToString() == "NONE" && unit != null && unit.IsAppear() && Units(sd).FindEnemyFromIdx(0) != null) {
+			if (fight && Get(sd, "state").ToString() == "NONE" && unit != null && unit.GetState() == BattleCharaBase.State.WAIT
+				&& (Units(sd).FindEnemyFromIdx(0) != null || Units(sd).FindBossFromIdx(0) != null)) {
 				Swipe(sd, unit);
-				fight = unit.GetState() != BattleCharaBase.State.GO;
 			}
 		}
 		return done();
@@ -292,7 +314,7 @@ public class DefenceTests
 			lock (TestEnv.Server) {
 				u.Players.Add(new JObject { ["player_id"] = 1, ["user_id"] = u.Id, ["character_id"] = 1, ["hp"] = 100, ["hp_max"] = 100,
 					["move_level"] = 1, ["work_level"] = 1, ["stamina_level"] = 1, ["recovery_level"] = 1, ["temo_level"] = 1,
-					["move_offset"] = 250, ["temo_offset"] = 29 });
+					["move_offset"] = 250, ["temo_offset"] = 29, ["work_offset"] = 90 });
 				u.Formations[0]["player_id_1"] = 1;
 				u.Entry["tutorial_flag_list"] = flags;
 				u.Entry["game_jewel"] = jewels;
@@ -433,6 +455,12 @@ public class DefenceTests
 			foreach (GameObject o in b.barrierObj) o.AddComponent<Image>();
 			b.weakPointObj = Kids(b.transform, "Weak");
 			return b.gameObject;
+		});
+		// A boss's chest on its way out: its picture, one sprite a kind of chest (mst_boss_bonus.treasure_box).
+		Host.RegisterPrefab("Prefab/BossTreasureBox", () => {
+			BossTreasureBox t = Ui("BossTreasureBox", null, typeof(Image), typeof(BossTreasureBox)).GetComponent<BossTreasureBox>();
+			t.treasureBox = new Sprite[3];
+			return t.gameObject;
 		});
 		Host.RegisterPrefab("Prefab/EffectMsg", () => {
 			EffectMsg m = Ui<EffectMsg>("EffectMsg", null);
