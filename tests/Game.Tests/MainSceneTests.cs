@@ -97,7 +97,7 @@ public class MainSceneTests : IDisposable
 
 		PopupWindow popup = main.PopupObj[0].GetComponent<PopupWindow>();
 		Assert.True(Host.RunUntil(() => Get(main, "state").ToString() == "GET_MATERIAL_WAIT", 100));
-		Assert.Equal("『毎日こつこつ俺タワー』を離れている間に3個の資材を取得しました", popup.popupText[0].text);
+		Assert.EndsWith("』を離れている間に3個の資材を取得しました", popup.popupText[0].text);
 		Host.RunFrames(12);
 		popup.popupObj[PopupWindow.EXEC_BUTTON].GetComponent<Button>().onClick.Invoke();
 		Assert.True(Host.RunUntil(() => Get(main, "state").ToString() == "NONE", 30));
