@@ -103,10 +103,9 @@ public class ABMManager {
 	}
 
 	/// <summary>
-	/// Empties every slot and lets the table go: IsInitialized is false until Initialize.
+	/// Lets the table go: IsInitialized is false until Initialize.
 	/// </summary>
 	public static void Reset() {
-		Clean();
 		objects = null;
 	}
 
@@ -114,9 +113,7 @@ public class ABMManager {
 	/// Reset, and the loader's object goes too.
 	/// </summary>
 	public static void DestroyAll() {
-		if (objects != null) {
-			Reset();
-		}
+		Reset();
 		if (loader != null) {
 			Object.Destroy(loader.gameObject);
 			loader = null;

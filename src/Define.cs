@@ -246,22 +246,24 @@ public class Define
 	};
 
 	/// <summary>
-	/// Item types as the server numbers them (see ITEM_TYPE_*).
+	/// Item types as the server numbers them.
 	/// </summary>
-	public enum ITEM_TYPE {
-		CONSUME		= 1,		// 回復薬など
-		RECAST_KEY	= 14,		// ジュエル（無料）
-		MAT			= 15,		// 資材
-		ORB			= 16,		// 成長のカギ
+	public enum ITEM_TYPE
+	{
+		CONSUME		= ITEM_TYPE_ITEM,
+		RECAST_KEY	= ITEM_TYPE_GAME_JEWEL,
+		MAT			= ITEM_TYPE_MATERIAL,
+		ORB			= ITEM_TYPE_ORB,
 	}
 
 	/// <summary>
 	/// Ids of the ITEM_TYPE.CONSUME items.
 	/// </summary>
-	public class ITEM {
-		public const int	EXP_POTION	= 1;	// 回復薬
-		public const int	SPIN		= 2;	// ルーレットチケット
-		public const int	AP_POTION	= 3;	// AP回復薬
+	public class ITEM
+	{
+		public const int	EXP_POTION	= 1;					// 回復薬
+		public const int	SPIN		= 2;					// ルーレットチケット
+		public const int	AP_POTION	= ITEM_ID_AP_RECOVERY;	// AP回復薬
 	}
 
 	public enum MOBILE : int

@@ -35,13 +35,12 @@ public class SoundManager : MonoBehaviour {
 	}
 
 	private const string BGM_PATH	= "Sound/BGM/bgm";
-	private const int BGM_CH_MAX	= 1;		// BGMのチャンネル数
 	private const int SE_CH_MAX		= 8;		// 同時に鳴らせるSEの数
 
 	private static SoundManager instance = null;
 
-	private AudioSource[]	bgmSource = new AudioSource[BGM_CH_MAX];
-	private int[]			bgmId = new int[BGM_CH_MAX];			// 再生中のBGM（番号-1、なしは-1）
+	private AudioSource		bgmSource;
+	private int				bgmId = -1;							// 再生中のBGM（番号-1、なしは-1）
 	private AudioSource[]	seSource = new AudioSource[SE_CH_MAX];
 	private uint[]			seAssignId = new uint[SE_CH_MAX];		// 各チャンネルで鳴らしたSEの割当ID
 	private float[]			seVolume = new float[SE_CH_MAX];		// 各チャンネルの音量倍率
@@ -65,11 +64,8 @@ public class SoundManager : MonoBehaviour {
 
 	void Awake() {
 		instance = this;
-		for (int i = 0; i < BGM_CH_MAX; i++) {
-			bgmSource[i] = gameObject.AddComponent<AudioSource>();
-			bgmSource[i].loop = true;
-			bgmId[i] = -1;
-		}
+		bgmSource = gameObject.AddComponent<AudioSource>();
+		bgmSource.loop = true;
 		for (int i = 0; i < SE_CH_MAX; i++) {
 			seSource[i] = gameObject.AddComponent<AudioSource>();
 		}
@@ -80,9 +76,7 @@ public class SoundManager : MonoBehaviour {
 		get { return bgmVolume; }
 		set {
 			bgmVolume = value;
-			foreach (AudioSource source in bgmSource) {
-				source.volume = value;
-			}
+			bgmSource.volume = value;
 		}
 	}
 
@@ -105,32 +99,29 @@ public class SoundManager : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Plays BGM number bgm_id on channel 0, looping, in place of what plays there.
+	/// Plays BGM number bgm_id, looping, in place of what plays.
 	/// </summary>
 	public void playBGM(int bgm_id) {
-		AudioSource source = bgmSource[0];
-		source.Stop();
-		source.clip = Resources.Load<AudioClip>(BGM_PATH + bgm_id.ToString("D3"));
-		source.volume = bgmVolume;
-		bgmId[0] = -1;
-		if (source.clip != null) {
-			source.Play();
-			bgmId[0] = bgm_id - 1;
+		bgmSource.Stop();
+		bgmSource.clip = Resources.Load<AudioClip>(BGM_PATH + bgm_id.ToString("D3"));
+		bgmSource.volume = bgmVolume;
+		bgmId = -1;
+		if (bgmSource.clip != null) {
+			bgmSource.Play();
+			bgmId = bgm_id - 1;
 		}
 	}
 
 	/// <summary>
-	/// The BGM playing on channel: its number - 1, or -1 when none plays.
+	/// The BGM playing (there is one channel, 0): its number - 1, or -1 when none plays.
 	/// </summary>
 	public int getPlayingBgmId(int channel) {
-		return bgmId[channel];
+		return bgmId;
 	}
 
 	public void KillAllBGM() {
-		for (int i = 0; i < BGM_CH_MAX; i++) {
-			bgmSource[i].Stop();
-			bgmId[i] = -1;
-		}
+		bgmSource.Stop();
+		bgmId = -1;
 	}
 
 	public bool RegisterSeClip(AudioClip[] m_seClip) {

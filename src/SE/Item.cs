@@ -1,16 +1,16 @@
 namespace SE
 {
     /// <summary>
-    /// Item types and item ids as the server's records number them (see Define.ITEM_TYPE_*).
+    /// Define's item types and item ids under the names ResultGetItemIcon uses.
     /// </summary>
     public class Item
     {
         public enum ItemType
         {
-            RECOVERY_ITEM = 1,      // consumables
-            PART_WATER = 14,        // jewels
-            CHIP_SPIRIT = 15,       // material
-            MAIN_GEM = 16,          // orbs (growth keys)
+            RECOVERY_ITEM = Define.ITEM_TYPE_ITEM,
+            PART_WATER = Define.ITEM_TYPE_GAME_JEWEL,
+            CHIP_SPIRIT = Define.ITEM_TYPE_MATERIAL,
+            MAIN_GEM = Define.ITEM_TYPE_ORB,
         }
 
         /// <summary>
@@ -18,9 +18,9 @@ namespace SE
         /// </summary>
         public enum ItemId
         {
-            RECOVERY_ITEM_ETHER = 1,            // recovery drink
-            RECOVERY_ITEM_STAMINA_TICKET = 2,   // roulette ticket
-            RECOVERY_ITEM_AP = 3,               // AP drink
+            RECOVERY_ITEM_ETHER = Define.ITEM.EXP_POTION,
+            RECOVERY_ITEM_STAMINA_TICKET = Define.ITEM.SPIN,
+            RECOVERY_ITEM_AP = Define.ITEM.AP_POTION,
         }
     }
 }
