@@ -30,9 +30,7 @@ namespace UnityEngine {
 	public class Animator : Experimental.Director.DirectorPlayer {
 		const float StateLength = 1f;
 		string state;
-		// Integer parameters, in lists so that Instantiate gives the copy its own.
-		readonly List<string> intNames = new List<string>();
-		readonly List<int> intValues = new List<int>();
+		readonly Dictionary<string, int> m_ints = new Dictionary<string, int>();	// integer parameters
 
 		internal Animator() { }
 
@@ -43,12 +41,9 @@ namespace UnityEngine {
 			set { Advance(); playSpeed = value; }
 		}
 
-		public int GetInteger(string name) { int i = intNames.IndexOf(name); return i < 0 ? 0 : intValues[i]; }
+		public int GetInteger(string name) { int v; m_ints.TryGetValue(name, out v); return v; }
 
-		public void SetInteger(string name, int value) {
-			int i = intNames.IndexOf(name);
-			if (i < 0) { intNames.Add(name); intValues.Add(value); } else intValues[i] = value;
-		}
+		public void SetInteger(string name, int value) { m_ints[name] = value; }
 
 		// A state other than the current one starts from its beginning; the current one plays on.
 		public void Play(string stateName) {

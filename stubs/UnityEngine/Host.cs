@@ -407,9 +407,9 @@ namespace UnityEngine {
 			}
 		}
 
-		// Objects in the copied tree become their copies; arrays, lists and serializable classes (and the
-		// engine's own, like UnityEvent) are copied with their elements; delegates on copied objects are
-		// pointed at the copies; anything else is shared.
+		// Objects in the copied tree become their copies; arrays, lists, dictionaries and serializable classes
+		// (and the engine's own, like UnityEvent) are copied with their elements; delegates on copied objects
+		// are pointed at the copies; anything else is shared.
 		static object CopyValue(object v, Dictionary<object, object> map) {
 			if (v == null) return null;
 			Type t = v.GetType();
@@ -435,11 +435,13 @@ namespace UnityEngine {
 				for (int i = 0; i < a.Length; i++) na.SetValue(CopyValue(a.GetValue(i), map), i);
 				return na;
 			}
-			if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) {
-				IList nl = (IList)Activator.CreateInstance(t);
-				map[v] = nl;
-				foreach (object e in (IList)v) nl.Add(CopyValue(e, map));
-				return nl;
+			Type g = t.IsGenericType ? t.GetGenericTypeDefinition() : null;
+			if (g == typeof(List<>) || g == typeof(Dictionary<,>)) {
+				object n = Activator.CreateInstance(t);
+				map[v] = n;
+				if (v is IList) foreach (object e in (IList)v) ((IList)n).Add(CopyValue(e, map));
+				else foreach (DictionaryEntry e in (IDictionary)v) ((IDictionary)n).Add(CopyValue(e.Key, map), CopyValue(e.Value, map));
+				return n;
 			}
 			if (t.Assembly == typeof(Object).Assembly || (t.IsDefined(typeof(SerializableAttribute), false) && (t.Namespace == null || !t.Namespace.StartsWith("System")))) {
 				object n = RuntimeHelpers.GetUninitializedObject(t);
