@@ -54,7 +54,7 @@ namespace UnityEngine {
 		}
 
 		// Resumes after Pause, starts over after Stop or the end.
-		public void Play() { if (stamp < 0f) stamp = Time.time; }
+		public void Play() { Advance(); if (stamp < 0f) stamp = Time.time; }
 		public void Pause() { Advance(); stamp = -1f; }
 		public void Stop() { stamp = -1f; elapsed = 0f; }
 	}
