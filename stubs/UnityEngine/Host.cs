@@ -337,8 +337,6 @@ namespace UnityEngine {
 			return go;
 		}
 
-		internal static IEnumerable<string> PrefabPaths() { return prefabMakers.Keys; }
-
 		// Instantiate: a GameObject's whole tree with copies of its components, references into the tree
 		// pointing at the copies; a component copies its GameObject and returns the copy's component.
 		internal static Object Clone(Object original, bool place, Vector3 position, Quaternion rotation) {
