@@ -53,18 +53,14 @@ namespace UnityEngine {
 }
 
 namespace UnityEngine {
-	// A downloaded bundle: its contents can't be read here, so each art asset asked for is a blank one of the asked
-	// type; a prefab (GameObject or component) is not found (null).
+	// A downloaded bundle: its contents can't be read here, so each asset asked for is a blank one of the asked
+	// type (the bundles hold art: a load as plain Object gives a blank texture).
 	public class AssetBundle : Object {
 		internal AssetBundle() { }
 
 		public AssetBundleRequest LoadAssetAsync(string name, System.Type type) {
-			Object asset = null;
-			if (type != typeof(GameObject) && !typeof(Component).IsAssignableFrom(type)) {
-				// The bundles hold art: a load as plain Object gives the blank texture.
-				asset = (Object)System.Activator.CreateInstance(type == typeof(Object) ? typeof(Texture2D) : type, true);
-				asset.name = name;
-			}
+			Object asset = (Object)System.Activator.CreateInstance(type == typeof(Object) ? typeof(Texture2D) : type, true);
+			asset.name = name;
 			return new AssetBundleRequest(asset);
 		}
 	}
@@ -72,7 +68,7 @@ namespace UnityEngine {
 	public class AssetBundleRequest : AsyncOperation {
 		internal AssetBundleRequest(Object asset) {
 			this.asset = asset;
-			allAssets = asset == null ? new Object[0] : new Object[] { asset };
+			allAssets = new Object[] { asset };
 			m_done = true;
 		}
 
