@@ -338,14 +338,12 @@ namespace UnityEngine {
 		}
 
 		// Instantiate: a GameObject's whole tree with copies of its components, references into the tree
-		// pointing at the copies; a component copies its GameObject and returns the copy's component.
+		// pointing at the copies; an asset (not a GameObject) gets a shallow copy.
 		internal static Object Clone(Object original, bool place, Vector3 position, Quaternion rotation) {
 			if (original == null) throw new ArgumentException("The Object you want to instantiate is null.");
 			GameObject src = original as GameObject;
-			if (original is Component) src = ((Component)original).gameObject;
 			if (src == null) {
 				Object copy = (Object)s_clone.Invoke(original, null);
-				copy.m_destroyed = false;
 				copy.name = original.name + "(Clone)";
 				return copy;
 			}
@@ -359,7 +357,7 @@ namespace UnityEngine {
 				root.transform.rotation = rotation;
 			}
 			RefreshTree(root);
-			return (Object)map[original];
+			return root;
 		}
 
 		static MethodInfo s_clone = typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic);
