@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine's GameObject: a named node holding a Transform and components, with its
-// active state, lookups by name and path, and component search.
+// active state, lookup by name, and component search.
 using System;
 using System.Collections.Generic;
 
@@ -88,9 +88,9 @@ namespace UnityEngine {
 			return default(T);
 		}
 
-		// By the type's name (or full name).
+		// By the type's name.
 		public Component GetComponent(string type) {
-			foreach (Component c in m_components) if (c.GetType().Name == type || c.GetType().FullName == type) return c;
+			foreach (Component c in m_components) if (c.GetType().Name == type) return c;
 			return null;
 		}
 
@@ -124,17 +124,9 @@ namespace UnityEngine {
 			foreach (Transform child in transform.m_children) child.gameObject.Collect(list);
 		}
 
-		// An active object by name, or by path "a/b" ("/a/b" starts at a root object).
+		// An active object by name.
 		public static GameObject Find(string name) {
-			bool rooted = name.StartsWith("/");
-			string[] path = name.Split(new char[] { '/' }, StringSplitOptions.RemoveEmptyEntries);
-			if (path.Length == 0) return null;
-			foreach (GameObject go in Engine.LoadedObjects()) {
-				if (go.name != path[0] || (rooted && go.transform.m_parent != null)) continue;
-				Transform t = go.transform;
-				for (int i = 1; i < path.Length && t != null; i++) t = t.Child(path[i]);
-				if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
-			}
+			foreach (GameObject go in Engine.LoadedObjects()) if (go.name == name && go.activeInHierarchy) return go;
 			return null;
 		}
 	}
