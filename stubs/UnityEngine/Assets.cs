@@ -5,8 +5,8 @@ namespace UnityEngine {
 	public class Texture : Object {
 		internal Texture() { }
 
-		public int width { get; set; }
-		public int height { get; set; }
+		public int width { get; }
+		public int height { get; }
 	}
 
 	public class Texture2D : Texture {

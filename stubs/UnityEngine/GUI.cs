@@ -5,7 +5,7 @@ using System.Collections.Generic;
 namespace UnityEngine {
 	public static class GUI {
 		public static int depth { get; set; }
-		public static GUISkin skin { get; set; } = new GUISkin();
+		public static GUISkin skin { get; } = new GUISkin();
 
 		public static void Box(Rect position, string text) { }
 		public static bool Button(Rect position, string text) { return false; }

@@ -7,9 +7,8 @@ namespace UnityEngine {
 
 		public void Set(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
 
-		// Moving an edge keeps the opposite edge where it is, as in Unity.
-		public float xMin { get { return x; } set { width += x - value; x = value; } }
-		public float yMin { get { return y; } set { height += y - value; y = value; } }
-		public float yMax { get { return y + height; } set { height = value - y; } }
+		public float xMin { get { return x; } }
+		public float yMin { get { return y; } }
+		public float yMax { get { return y + height; } }
 	}
 }

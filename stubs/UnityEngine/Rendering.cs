@@ -14,10 +14,9 @@ namespace UnityEngine {
 		// Reading the material of a renderer that has none gives it a blank one.
 		public Material material {
 			get { if (mats.Length == 0) mats = new Material[] { new Material() }; return mats[0]; }
-			set { if (mats.Length == 0) mats = new Material[] { value }; else mats[0] = value; }
 		}
 
-		public Material[] materials { get { return mats; } set { mats = value ?? new Material[0]; } }
+		public Material[] materials { get { return mats; } }
 	}
 
 	public class SpriteRenderer : Renderer {
@@ -48,10 +47,7 @@ namespace UnityEngine {
 		public bool isPlaying { get { Advance(); return stamp >= 0f; } }
 
 		// Playback position, the start delay not counted.
-		public float time {
-			get { Advance(); return elapsed > startDelay ? elapsed - startDelay : 0f; }
-			set { Advance(); elapsed = startDelay + value; }
-		}
+		public float time { get { Advance(); return elapsed > startDelay ? elapsed - startDelay : 0f; } }
 
 		// Resumes after Pause, starts over after Stop or the end.
 		public void Play() { Advance(); if (stamp < 0f) stamp = Time.time; }
@@ -92,7 +88,7 @@ namespace UnityEngine {
 	public class Canvas : Behaviour {
 		internal Canvas() { }
 
-		public int sortingOrder { get; set; }
+		public int sortingOrder { get; }
 	}
 
 	public class Collider2D : Behaviour { internal Collider2D() { } }

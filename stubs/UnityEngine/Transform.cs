@@ -13,10 +13,7 @@ namespace UnityEngine {
 
 		internal Transform() { }
 
-		public Transform parent {
-			get { return m_parent; }
-			set { SetParent(value, true); }
-		}
+		public Transform parent { get { return m_parent; } }
 
 		internal Transform root {
 			get { Transform t = this; while (t.m_parent != null) t = t.m_parent; return t; }

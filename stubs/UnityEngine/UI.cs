@@ -51,7 +51,7 @@ namespace UnityEngine.UI {
 
 		internal Button() { }
 
-		public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
+		public ButtonClickedEvent onClick { get; } = new ButtonClickedEvent();
 	}
 
 	public class InputField : Selectable {
@@ -68,7 +68,7 @@ namespace UnityEngine.UI {
 		public bool inertia { get; set; } = true;
 		public float scrollSensitivity { get; set; } = 1f;
 		public float horizontalNormalizedPosition { get; set; }
-		public float verticalNormalizedPosition { get; set; }
+		public float verticalNormalizedPosition { get; }
 	}
 
 	public class ContentSizeFitter : UIBehaviour {
