@@ -28,8 +28,6 @@ namespace UnityEngine {
 
 		public static bool operator !=(Object x, Object y) { return !(x == y); }
 
-		public static implicit operator bool(Object o) { return o != null; }
-
 		public static T Instantiate<T>(T original) where T : Object {
 			return (T)Engine.Clone(original, false, Vector3.zero, Quaternion.identity);
 		}
