@@ -225,7 +225,7 @@ namespace UnityEngine {
 					continue;
 				}
 				object y = top.Current;
-				if (y is IEnumerator && !(y is CustomYieldInstruction)) { c.m_stack.Push((IEnumerator)y); continue; }
+				if (y is IEnumerator) { c.m_stack.Push((IEnumerator)y); continue; }
 				c.m_wait = y;
 				if (y is WaitForSeconds) c.m_until = Time.m_time + ((WaitForSeconds)y).m_seconds;
 				return;
@@ -254,8 +254,6 @@ namespace UnityEngine {
 				Teardown(go);
 				Transform t = go.transform;
 				if (t.m_parent != null) t.m_parent.m_children.Remove(t);
-			} else if (obj is Transform) {
-				// Unity doesn't destroy a Transform on its own.
 			} else if (obj is Component) {
 				Component c = (Component)obj;
 				Down(c);

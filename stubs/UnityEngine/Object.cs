@@ -49,11 +49,10 @@ namespace UnityEngine {
 			if (obj != null) Engine.DestroyNow(obj);
 		}
 
-		// The first object of the type on an active GameObject in a loaded scene.
+		// The first component of the type on an active GameObject in a loaded scene.
 		public static Object FindObjectOfType(Type type) {
 			foreach (GameObject go in Engine.LoadedObjects()) {
 				if (!go.activeInHierarchy) continue;
-				if (type.IsInstanceOfType(go)) return go;
 				foreach (Component c in go.m_components) if (type.IsInstanceOfType(c)) return c;
 			}
 			return null;
@@ -62,9 +61,7 @@ namespace UnityEngine {
 		// Moves the object's root into the scene that unloading never touches.
 		public static void DontDestroyOnLoad(Object target) {
 			GameObject go = target as GameObject;
-			if (target is Component) go = ((Component)target).gameObject;
-			if (go == null || go.m_asset) return;
-			go.transform.root.gameObject.m_scene = Engine.ddol;
+			if (go != null) go.transform.root.gameObject.m_scene = Engine.ddol;
 		}
 	}
 
