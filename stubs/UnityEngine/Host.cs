@@ -36,15 +36,11 @@ namespace UnityEngine {
 			return cond();
 		}
 
-		// Runs a at the start of the next frame (callable from any thread).
-		public static void Later(Action a) {
-			lock (Engine.later) Engine.later.Add(a);
-		}
+		// Runs a at the start of the next frame.
+		public static void Later(Action a) { Engine.later.Add(a); }
 
 		// RunFrame waits up to 100 ms for tracked unfinished tasks before running the frame.
-		public static void TrackTask(Task t) {
-			lock (Engine.tasks) Engine.tasks.Add(t);
-		}
+		public static void TrackTask(Task t) { Engine.tasks.Add(t); }
 
 		// Destroys every object (OnDisable/OnDestroy are called) and forgets scenes, registrations, pending
 		// calls and input; time goes back to 0.
@@ -61,8 +57,8 @@ namespace UnityEngine {
 			Engine.prefabMakers.Clear();
 			Engine.prefabs.Clear();
 			Engine.placeholders.Clear();
-			lock (Engine.later) Engine.later.Clear();
-			lock (Engine.tasks) Engine.tasks.Clear();
+			Engine.later.Clear();
+			Engine.tasks.Clear();
 			Input.Reset();
 			Time.m_time = 0;
 			Engine.frame = 0;
@@ -90,14 +86,11 @@ namespace UnityEngine {
 
 		// One frame: pending Later actions, input, Start, Update, coroutines, LateUpdate, destroys, scene loads.
 		internal static void RunFrame() {
-			Task[] wait;
-			lock (tasks) { tasks.RemoveAll(t => t.IsCompleted); wait = tasks.ToArray(); }
-			if (wait.Length > 0) {
-				try { Task.WaitAll(wait, 100); } catch (Exception) { }
-			}
+			tasks.RemoveAll(t => t.IsCompleted);
+			if (tasks.Count > 0) Task.WaitAll(tasks.ToArray(), 100);
 			frame++;
-			Action[] now;
-			lock (later) { now = later.ToArray(); later.Clear(); }
+			Action[] now = later.ToArray();
+			later.Clear();
 			foreach (Action a in now) {
 				try { a(); } catch (Exception e) { LogException(e); }
 			}
@@ -110,12 +103,7 @@ namespace UnityEngine {
 			}
 			foreach (MonoBehaviour mb in Behaviours()) if (mb.m_on && mb.m_started && !mb.m_destroyed) Call(mb, "Update");
 			foreach (MonoBehaviour mb in Behaviours()) {
-				foreach (Coroutine c in mb.m_coroutines.ToArray()) {
-					if (c.m_done || c.m_frame >= frame) continue;
-					bool ready;
-					try { ready = Ready(c); } catch (Exception e) { LogException(e); Finish(c); continue; }
-					if (ready) Step(c);
-				}
+				foreach (Coroutine c in mb.m_coroutines.ToArray()) if (!c.m_done && c.m_frame < frame && Ready(c)) Step(c);
 			}
 			foreach (MonoBehaviour mb in Behaviours()) if (mb.m_on && mb.m_started && !mb.m_destroyed) Call(mb, "LateUpdate");
 			FlushDestroys();
