@@ -12,8 +12,8 @@ using UnityEngine.SceneManagement;
 namespace UnityEngine {
 	public static class Host {
 		// Set by Application.Quit() and Application.OpenURL().
-		public static bool QuitRequested { get; set; }
-		public static string LastOpenedURL { get; set; }
+		public static bool QuitRequested { get; internal set; }
+		public static string LastOpenedURL { get; internal set; }
 
 		// When scene `name` loads, build() runs; the GameObjects it creates are the scene's objects.
 		public static void RegisterScene(string name, Action build) { Engine.sceneBuilders[name] = build; }
@@ -40,7 +40,7 @@ namespace UnityEngine {
 		public static void Later(Action a) { Engine.later.Add(a); }
 
 		// RunFrame waits up to 100 ms for tracked unfinished tasks before running the frame.
-		public static void TrackTask(Task t) { Engine.tasks.Add(t); }
+		internal static void TrackTask(Task t) { Engine.tasks.Add(t); }
 
 		// Destroys every object (OnDisable/OnDestroy are called) and forgets scenes, registrations, pending
 		// calls and input; time goes back to 0.
