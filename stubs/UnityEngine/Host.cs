@@ -92,7 +92,7 @@ namespace UnityEngine {
 			Action[] now = later.ToArray();
 			later.Clear();
 			foreach (Action a in now) {
-				try { a(); } catch (Exception e) { LogException(e); }
+				try { a(); } catch (Exception e) { Debug.Log(e); }
 			}
 			Input.NextFrame();
 			foreach (MonoBehaviour mb in Behaviours()) {
@@ -192,11 +192,7 @@ namespace UnityEngine {
 				s_methods[key] = m;
 			}
 			if (m == null) return;
-			try { m.Invoke(mb, args); } catch (TargetInvocationException e) { LogException(e.InnerException); }
-		}
-
-		internal static void LogException(Exception e) {
-			Console.Out.WriteLine(e.ToString());
+			try { m.Invoke(mb, args); } catch (TargetInvocationException e) { Debug.Log(e.InnerException); }
 		}
 
 		// Runs a coroutine until it yields something to wait on, or ends.
@@ -205,7 +201,7 @@ namespace UnityEngine {
 			while (true) {
 				IEnumerator top = c.m_stack.Peek();
 				bool more;
-				try { more = top.MoveNext(); } catch (Exception e) { LogException(e); Finish(c); return; }
+				try { more = top.MoveNext(); } catch (Exception e) { Debug.Log(e); Finish(c); return; }
 				if (c.m_done) return;
 				if (!more) {
 					c.m_stack.Pop();
@@ -302,7 +298,7 @@ namespace UnityEngine {
 				SceneData before = building;
 				building = data;
 				deferDepth++;
-				try { build(); } catch (Exception e) { LogException(e); }
+				try { build(); } catch (Exception e) { Debug.Log(e); }
 				building = before;
 				EndDefer();
 			}

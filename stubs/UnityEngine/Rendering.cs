@@ -77,10 +77,7 @@ namespace UnityEngine {
 	public static class RectTransformUtility {
 		// The screen point (through the camera, or as is with none) in the rect's local space, on the rect's plane.
 		public static bool ScreenPointToLocalPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector2 localPoint) {
-			Vector3 w = cam != null ? cam.ScreenToWorldPoint(screenPoint) : (Vector3)screenPoint;
-			Quaternion r = rect.rotation;
-			Vector3 l = Quaternion.Rotate(new Quaternion(-r.x, -r.y, -r.z, r.w), w - rect.position), s = rect.lossyScale;
-			localPoint = new Vector2(s.x == 0f ? 0f : l.x / s.x, s.y == 0f ? 0f : l.y / s.y);
+			localPoint = rect.InverseTransformPoint(cam != null ? cam.ScreenToWorldPoint(screenPoint) : (Vector3)screenPoint);
 			return true;
 		}
 	}

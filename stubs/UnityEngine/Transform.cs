@@ -123,12 +123,13 @@ namespace UnityEngine {
 				Vector3 s = m_parent.lossyScale, l = m_localPosition;
 				return m_parent.position + Quaternion.Rotate(m_parent.rotation, new Vector3(l.x * s.x, l.y * s.y, l.z * s.z));
 			}
-			set {
-				if (m_parent == null) { m_localPosition = value; return; }
-				Vector3 s = m_parent.lossyScale;
-				Vector3 l = Quaternion.Rotate(Inverse(m_parent.rotation), value - m_parent.position);
-				m_localPosition = new Vector3(Div(l.x, s.x), Div(l.y, s.y), Div(l.z, s.z));
-			}
+			set { m_localPosition = m_parent == null ? value : m_parent.InverseTransformPoint(value); }
+		}
+
+		// A world point in this transform's local space: the position maths above, undone.
+		internal Vector3 InverseTransformPoint(Vector3 point) {
+			Vector3 s = lossyScale, l = Quaternion.Rotate(Inverse(rotation), point - position);
+			return new Vector3(Div(l.x, s.x), Div(l.y, s.y), Div(l.z, s.z));
 		}
 
 		public Quaternion rotation {
