@@ -4,18 +4,18 @@ using System.Collections.Generic;
 
 namespace UnityEngine.Experimental.Director {
 	public class DirectorPlayer : Behaviour {
-		internal double stateTime;  // seconds into the current state
-		float stamp = -1f;          // Time.time when stateTime was last brought up to date
-		internal float playSpeed = 1f;
+		internal double m_stateTime;	// seconds into the current state
+		float m_stamp = -1f;		// Time.time when m_stateTime was last brought up to date
+		internal float m_playSpeed = 1f;
 
 		internal DirectorPlayer() { }
 
 		internal void Advance() {
-			if (stamp >= 0f) stateTime += (Time.time - stamp) * playSpeed;
-			stamp = Time.time;
+			if (m_stamp >= 0f) m_stateTime += (Time.time - m_stamp) * m_playSpeed;
+			m_stamp = Time.time;
 		}
 
-		public void SetTime(double time) { Advance(); stateTime = time; }
+		public void SetTime(double time) { Advance(); m_stateTime = time; }
 	}
 }
 
@@ -29,7 +29,7 @@ namespace UnityEngine {
 
 	public class Animator : Experimental.Director.DirectorPlayer {
 		const float StateLength = 1f;
-		string state;
+		string m_state;
 		readonly Dictionary<string, int> m_ints = new Dictionary<string, int>();	// integer parameters
 
 		internal Animator() { }
@@ -37,8 +37,8 @@ namespace UnityEngine {
 		public RuntimeAnimatorController runtimeAnimatorController { get; set; }
 
 		public float speed {
-			get { return playSpeed; }
-			set { Advance(); playSpeed = value; }
+			get { return m_playSpeed; }
+			set { Advance(); m_playSpeed = value; }
 		}
 
 		public int GetInteger(string name) { int v; m_ints.TryGetValue(name, out v); return v; }
@@ -48,13 +48,13 @@ namespace UnityEngine {
 		// A state other than the current one starts from its beginning; the current one plays on.
 		public void Play(string stateName) {
 			Advance();
-			if (stateName != state) { state = stateName; stateTime = 0; }
+			if (stateName != m_state) { m_state = stateName; m_stateTime = 0; }
 		}
 
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) {
 			Advance();
-			string path = state == null ? "" : state.Contains(".") ? state : "Base Layer." + state;
-			return new AnimatorStateInfo(state == null ? 0 : StringToHash(path), (float)(stateTime / StateLength));
+			string path = m_state == null ? "" : m_state.Contains(".") ? m_state : "Base Layer." + m_state;
+			return new AnimatorStateInfo(m_state == null ? 0 : StringToHash(path), (float)(m_stateTime / StateLength));
 		}
 
 		// FNV-1a over the UTF-16 code units: the same name always gives the same hash.

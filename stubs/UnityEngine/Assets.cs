@@ -1,6 +1,8 @@
 // Stand-in for the Unity engine's art and data assets (Sprite, Texture, Texture2D, AudioClip, Material, Font,
 // TextAsset, RuntimeAnimatorController): blank holders, since the project ships no art; internal constructors
 // serve the placeholders that Resources hands out.
+using System;
+
 namespace UnityEngine {
 	public class Texture : Object {
 		internal Texture() { }
@@ -50,16 +52,14 @@ namespace UnityEngine {
 	public class RuntimeAnimatorController : Object {
 		internal RuntimeAnimatorController() { }
 	}
-}
 
-namespace UnityEngine {
 	// A downloaded bundle: its contents can't be read here, so each asset asked for is a blank one of the asked
 	// type (the bundles hold art: a load as plain Object gives a blank texture).
 	public class AssetBundle : Object {
 		internal AssetBundle() { }
 
-		public AssetBundleRequest LoadAssetAsync(string name, System.Type type) {
-			Object asset = (Object)System.Activator.CreateInstance(type == typeof(Object) ? typeof(Texture2D) : type, true);
+		public AssetBundleRequest LoadAssetAsync(string name, Type type) {
+			Object asset = (Object)Activator.CreateInstance(type == typeof(Object) ? typeof(Texture2D) : type, true);
 			asset.name = name;
 			return new AssetBundleRequest(asset);
 		}
@@ -73,6 +73,6 @@ namespace UnityEngine {
 		}
 
 		public Object asset { get; }
-		public Object[] allAssets { get; }  // with its sub-assets (a blank asset has none); for the asset-bundle loader stand-in (Plugins)
+		public Object[] allAssets { get; }	// with its sub-assets (a blank asset has none); for the asset-bundle loader stand-in (Plugins)
 	}
 }

@@ -274,14 +274,14 @@ namespace UnityEngine {
 			return null;
 		}
 
-		// Builds the scene from what the host registered, then Awake/OnEnable for its objects; the operation is
-		// done and coroutines waiting on it go on at once (before the new objects' Start, as in Unity).
 		internal struct Load {
 			internal string name;
 			internal bool single;
 			internal AsyncOperation op;
 		}
 
+		// Builds the scene from what the host registered, then Awake/OnEnable for its objects; the operation is
+		// done and coroutines waiting on it go on at once (before the new objects' Start, as in Unity).
 		static void LoadScene(Load load) {
 			string name = load.name;
 			AsyncOperation op = load.op;

@@ -29,8 +29,8 @@ namespace UnityEngine {
 
 	public class ParticleSystem : Component {
 		const float Duration = 1f;
-		float elapsed;      // seconds since Play, the start delay included
-		float stamp = -1f;  // Time.time when elapsed was last brought up to date; -1 while not running
+		float m_elapsed;	// seconds since Play, the start delay included
+		float m_stamp = -1f;	// Time.time when m_elapsed was last brought up to date; -1 while not running
 
 		internal ParticleSystem() { }
 
@@ -38,21 +38,21 @@ namespace UnityEngine {
 		public Color startColor { get; set; } = Color.white;
 
 		void Advance() {
-			if (stamp < 0f) return;
-			elapsed += Time.time - stamp;
-			stamp = Time.time;
-			if (elapsed >= startDelay + Duration) { stamp = -1f; elapsed = 0f; }
+			if (m_stamp < 0f) return;
+			m_elapsed += Time.time - m_stamp;
+			m_stamp = Time.time;
+			if (m_elapsed >= startDelay + Duration) { m_stamp = -1f; m_elapsed = 0f; }
 		}
 
-		public bool isPlaying { get { Advance(); return stamp >= 0f; } }
+		public bool isPlaying { get { Advance(); return m_stamp >= 0f; } }
 
 		// Playback position, the start delay not counted.
-		public float time { get { Advance(); return elapsed > startDelay ? elapsed - startDelay : 0f; } }
+		public float time { get { Advance(); return m_elapsed > startDelay ? m_elapsed - startDelay : 0f; } }
 
 		// Resumes after Pause, starts over after Stop or the end.
-		public void Play() { Advance(); if (stamp < 0f) stamp = Time.time; }
-		public void Pause() { Advance(); stamp = -1f; }
-		public void Stop() { stamp = -1f; elapsed = 0f; }
+		public void Play() { Advance(); if (m_stamp < 0f) m_stamp = Time.time; }
+		public void Pause() { Advance(); m_stamp = -1f; }
+		public void Stop() { m_stamp = -1f; m_elapsed = 0f; }
 	}
 
 	public class Camera : Behaviour {
