@@ -107,7 +107,7 @@ namespace GameServer
 			}
 		}
 
-		/// <summary>Runs one API call and returns its reply: the reply class's lists and rc, err, err_p, uid, server_time.</summary>
+		/// <summary>Runs one API call and returns its reply: the reply class's lists and rc, err, err_p, server_time.</summary>
 		JObject Call(Dictionary<string, string> f)
 		{
 			JObject res;
@@ -119,7 +119,6 @@ namespace GameServer
 			if (res["rc"] == null) res["rc"] = 0;
 			if (res["err"] == null) res["err"] = "";
 			res["err_p"] = "";
-			if (res["uid"] == null) res["uid"] = Int(f, "user_id");
 			res["server_time"] = Now();
 			return res;
 		}
@@ -242,8 +241,7 @@ namespace GameServer
 			if (u == null) return Error(3, "E-0003");
 			return new JObject {
 				["usr_entry"] = Arr(u.Entry), ["usr_player"] = Arr(u.Players), ["usr_formation"] = Arr(u.Formations),
-				["usr_item"] = Arr(u.Items), ["usr_shop"] = new JArray(), ["usr_collection"] = Arr(u.Collections),
-				["usr_option"] = Arr(u.Option), ["usr_stage_record"] = new JArray(), ["usr_exepisode"] = new JArray(),
+				["usr_item"] = Arr(u.Items), ["usr_collection"] = Arr(u.Collections), ["usr_option"] = Arr(u.Option),
 				["usr_battle_map"] = Arr(u.BattleMaps),
 			};
 		}
@@ -255,8 +253,7 @@ namespace GameServer
 			if (u == null) return Error(3, "E-0003");
 			if (u.TakeOverId == null) {
 				const string chars = "abcdefghijkmnpqrstuvwxyz23456789";
-				do u.TakeOverId = new string(Enumerable.Range(0, 10).Select(i => chars[random.Next(chars.Length)]).ToArray());
-				while (Users.Values.Any(o => o != u && o.TakeOverId == u.TakeOverId));
+				u.TakeOverId = new string(Enumerable.Range(0, 10).Select(i => chars[random.Next(chars.Length)]).ToArray());
 			}
 			u.TakeOverPassword = Str(f, "password");
 			return new JObject { ["udata"] = u.TakeOverId };
@@ -264,7 +261,7 @@ namespace GameServer
 
 		JObject TakeOverExe(Dictionary<string, string> f)
 		{
-			User u = Users.Values.FirstOrDefault(o => o.TakeOverId != null && o.TakeOverId == Str(f, "take_over_id") && o.TakeOverPassword == Str(f, "password"));
+			User u = Users.Values.FirstOrDefault(o => o.TakeOverId == Str(f, "take_over_id") && o.TakeOverPassword == Str(f, "password"));
 			if (u == null) return Error(6, "E-0064");
 			return new JObject { ["uid"] = u.Id };
 		}
@@ -313,7 +310,7 @@ namespace GameServer
 			User u = UserOf(f);
 			if (u == null) return Error(3, "E-0003");
 			foreach (string k in new[] { "bgm_volume", "se_volume", "voice_volume", "scroll_button", "push_disable", "facebook_disable", "twitter_disable", "stp_disable" })
-				if (f.ContainsKey(k) && Int(f, k) != -1) u.Option[k] = Int(f, k);
+				if (Int(f, k) != -1) u.Option[k] = Int(f, k);
 			return new JObject { ["usr_option"] = Arr(u.Option) };
 		}
 
@@ -408,8 +405,8 @@ namespace GameServer
 			}
 			u.Entry["tutorial_id"] = Int(f, "tutorial_id");
 			return new JObject {
-				["gacha_item"] = drawn, ["bonus_item"] = new JArray(), ["upd_char_list"] = new JArray(), ["char_list"] = Arr(u.Players),
-				["item_list"] = Arr(u.Items), ["usr_entry"] = Arr(u.Entry), ["collection_list"] = Arr(u.Collections),
+				["gacha_item"] = drawn, ["char_list"] = Arr(u.Players), ["item_list"] = Arr(u.Items), ["usr_entry"] = Arr(u.Entry),
+				["collection_list"] = Arr(u.Collections),
 			};
 		}
 
