@@ -45,6 +45,7 @@ namespace GameServer
 		const string TimeFormat = "yyyy-MM-dd HH:mm:ss";
 		const int BpRecoverySeconds = 10 * 60;	// Define.BP_RECOVERY_TIME
 		const int TicketItemId = 2;				// the roulette ticket (RouletteWin)
+		const int ApPotionItemId = 3;			// the AP recovery item (Define.ITEM.AP_POTION)
 
 		public int Port { get; private set; }
 		/// <summary>The store: every user by user id.</summary>
@@ -204,7 +205,8 @@ namespace GameServer
 		}
 
 		// --- APIs --------------------------------------------------------------------------------
-		// rc as the client's comments give them: 3 no such data, 5 too few items (or jewels), 6 auth.
+		// rc as Protocol.ReturnCode names them: 3 no such data, 5 too few items (the gacha's material
+		// too), 12 too few jewels; and 6 auth.
 
 		JObject CreateUserID(Dictionary<string, string> f)
 		{
@@ -319,12 +321,12 @@ namespace GameServer
 		{
 			User u = UserOf(f);
 			if (u == null) return Error(3, "E-0003");
-			if (!TakeJewels(u, -Int(f, "add_jewel"))) return Error(5, "E-0005");
+			if (!TakeJewels(u, -Int(f, "add_jewel"))) return Error(12, "E-0012");
 			AddMaterial(u, Num(f, "add_material"));
 			return new JObject { ["usr_entry"] = Arr(u.Entry) };
 		}
 
-		// The AP recovery item (3) refills bp and the reply then carries the entry (one object, as
+		// The AP recovery item refills bp and the reply then carries the entry (one object, as
 		// useItem_Res has it); other items act on the client's side.
 		JObject UseItem(Dictionary<string, string> f)
 		{
@@ -334,7 +336,7 @@ namespace GameServer
 			if (u.ItemNum(id) < num) return Error(5, "E-0005");
 			AddItem(u, id, -num);
 			JObject res = new JObject { ["item_list"] = Arr(u.Items), ["char_list"] = Arr(u.Players) };
-			if (id == 3) {
+			if (id == ApPotionItemId) {
 				u.Entry["bp"] = u.Entry["bp_max"];
 				u.Entry["last_bp_edit"] = Now();
 				res["usr_entry"] = u.Entry.DeepClone();
@@ -366,10 +368,11 @@ namespace GameServer
 			return new JObject { ["item_list"] = Arr(u.Items), ["usr_entry"] = Arr(u.Entry), ["char_list"] = Arr(u.Players), ["collection_list"] = Arr(u.Collections) };
 		}
 
-		// Charges what the client computed from the gacha's cost_type (0 material, 1 jewels:
-		// spend_material from the free ones, spend_jewel from the paid ones; 2 roulette tickets),
-		// then draws gacha_num prizes: slot k by item_idk_rate, the prize being the k-th
-		// mst_gacha_item row whose gacha_item_id is the gacha's id.
+		// Charges by the gacha's cost_type: 0 spend_material material, 1 spend_material free jewels
+		// (game_jewel), both with spend_jewel paid ones, as the client computed them; 2 spend_amount
+		// roulette tickets per draw, counted here (the client sends 0 and 0). Then draws gacha_num
+		// prizes: slot k by item_idk_rate, the prize being the k-th mst_gacha_item row whose
+		// gacha_item_id is the gacha's id.
 		JObject ExecuteAndRegisterGacha(Dictionary<string, string> f)
 		{
 			User u = UserOf(f);
@@ -379,13 +382,12 @@ namespace GameServer
 			if (gacha == null) return Error(3, "E-0003");
 			int spendJewel = Int(f, "spend_jewel"), spendMaterial = Int(f, "spend_material"), costType = (int)gacha["cost_type"];
 			int tickets = (int)gacha["spend_amount"] * num;
-			AddMaterial(u, Num(f, "add_material"));
-			if (costType == 0 && (Material(u) < spendMaterial || (int)u.Entry["social_jewel"] < spendJewel)
-			 || costType == 1 && ((int)u.Entry["game_jewel"] < spendMaterial || (int)u.Entry["social_jewel"] < spendJewel)
-			 || costType == 2 && u.ItemNum(TicketItemId) < tickets) {
-				AddMaterial(u, -Num(f, "add_material"));
+			double add = Num(f, "add_material");
+			if (costType == 0 && Material(u) + add < spendMaterial || costType == 2 && u.ItemNum(TicketItemId) < tickets)
 				return Error(5, "E-0005");
-			}
+			if ((int)u.Entry["social_jewel"] < spendJewel || costType == 1 && (int)u.Entry["game_jewel"] < spendMaterial)
+				return Error(12, "E-0012");
+			AddMaterial(u, add);
 			if (costType == 0) AddMaterial(u, -spendMaterial);
 			if (costType == 1) u.Entry["game_jewel"] = (int)u.Entry["game_jewel"] - spendMaterial;
 			if (costType == 2) AddItem(u, TicketItemId, -tickets);
