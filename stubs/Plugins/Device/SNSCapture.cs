@@ -3,8 +3,6 @@
 // there, which stands for the device's picture storage.
 using System;
 using System.IO;
-using System.IO.Compression;
-using System.Text;
 using UnityEngine;
 
 public class SNSCapture {
@@ -29,7 +27,7 @@ public class SNSCapture {
 	public void StartCaptureScreenshot() {
 		finished = false;
 		Host.Later( () => {
-			File.WriteAllBytes( GetScreenshotFilePath(), BlankPng( 1, 1 ) );
+			File.WriteAllBytes( GetScreenshotFilePath(), BlankPng );
 			finished = true;
 		} );
 	}
@@ -44,49 +42,9 @@ public class SNSCapture {
 		File.Copy( GetScreenshotFilePath(), Path.Combine( dir, "screenshot_" + DateTime.Now.ToString( "yyyyMMddHHmmssfff" ) + ".png" ), true );
 	}
 
-	// A black RGB image: signature, IHDR, IDAT (zlib-packed rows, each led by filter byte 0), IEND.
-	static byte[] BlankPng( int width, int height ) {
-		MemoryStream ms = new MemoryStream();
-		ms.Write( new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 }, 0, 8 );
-		byte[] ihdr = new byte[13];
-		PutInt( ihdr, 0, width );
-		PutInt( ihdr, 4, height );
-		ihdr[8] = 8;	// bit depth
-		ihdr[9] = 2;	// colour type RGB
-		WriteChunk( ms, "IHDR", ihdr );
-		MemoryStream packed = new MemoryStream();
-		using( ZLibStream z = new ZLibStream( packed, CompressionLevel.Optimal, true ) ){
-			byte[] row = new byte[1 + width * 3];
-			for( int y = 0; y < height; y++ ) z.Write( row, 0, row.Length );
-		}
-		WriteChunk( ms, "IDAT", packed.ToArray() );
-		WriteChunk( ms, "IEND", new byte[0] );
-		return ms.ToArray();
-	}
-
-	static void WriteChunk( Stream s, string type, byte[] data ) {
-		byte[] head = new byte[8];
-		PutInt( head, 0, data.Length );
-		Encoding.ASCII.GetBytes( type, 0, 4, head, 4 );
-		s.Write( head, 0, 8 );
-		s.Write( data, 0, data.Length );
-		uint crc = 0xFFFFFFFF;
-		crc = Crc( crc, head, 4, 4 );
-		crc = Crc( crc, data, 0, data.Length );
-		byte[] tail = new byte[4];
-		PutInt( tail, 0, (int)~crc );
-		s.Write( tail, 0, 4 );
-	}
-
-	static uint Crc( uint crc, byte[] b, int start, int count ) {
-		for( int i = start; i < start + count; i++ ){
-			crc ^= b[i];
-			for( int k = 0; k < 8; k++ ) crc = ( crc & 1 ) != 0 ? ( crc >> 1 ) ^ 0xEDB88320 : crc >> 1;
-		}
-		return crc;
-	}
-
-	static void PutInt( byte[] b, int at, int v ) {
-		b[at] = (byte)( v >> 24 ); b[at + 1] = (byte)( v >> 16 ); b[at + 2] = (byte)( v >> 8 ); b[at + 3] = (byte)v;
-	}
+	// A 1x1 black RGB PNG.
+	static readonly byte[] BlankPng = {
+		137, 80, 78, 71, 13, 10, 26, 10, 0, 0, 0, 13, 73, 72, 68, 82, 0, 0, 0, 1, 0, 0, 0, 1, 8, 2, 0, 0, 0, 144, 119, 83, 222,
+		0, 0, 0, 12, 73, 68, 65, 84, 120, 218, 99, 96, 96, 96, 0, 0, 0, 4, 0, 1, 200, 234, 235, 249, 0, 0, 0, 0, 73, 69, 78, 68, 174, 66, 96, 130
+	};
 }
