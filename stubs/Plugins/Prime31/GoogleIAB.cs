@@ -124,10 +124,6 @@ namespace Prime31 {
 			this.originalJson = originalJson;
 			this.signature = signature;
 		}
-
-		public override string ToString() {
-			return string.Format( "<GooglePurchase> productId: {0}, originalJson: {1}, signature: {2}", productId, originalJson, signature );
-		}
 	}
 
 	public class GoogleSkuInfo {
