@@ -11,9 +11,10 @@ namespace SE.NetClient {
 
 	/// <summary>
 	/// Every call to the game server. Each API method queues a form POST (field "api" is the
-	/// method's name, then its arguments; user_id where the call needs one); requests go out one
-	/// at a time. A reply with rc 0 or 6 goes to the call's callback, or is kept under its key for
-	/// GetMasterTable; a failed request or another rc goes to the error callback instead.
+	/// method's name, then its named arguments, not the pN ones; user_id where the call needs
+	/// one); requests go out one at a time. A reply with rc 0 or 6 goes to the call's callback, or
+	/// is kept under its key for GetMasterTable; a failed request or another rc goes to the error
+	/// callback instead.
 	/// </summary>
 	public class ServerControl : MonoBehaviour {
 		private class Request {
@@ -138,7 +139,7 @@ namespace SE.NetClient {
 		}
 
 		public void GetUserInfo(int[] user_ids, uint p1, string p2, Action<string> callback) {
-			Call("GetUserInfo", callback, "user_ids", "[" + string.Join(",", Array.ConvertAll(user_ids, id => id.ToString())) + "]", "p1", p1, "p2", p2);
+			Call("GetUserInfo", callback, "user_ids", "[" + string.Join(",", Array.ConvertAll(user_ids, id => id.ToString())) + "]");
 		}
 
 		public void RegistTakeOverInfo(string userId, string password, object p2, Action<string> callback) {
@@ -150,16 +151,16 @@ namespace SE.NetClient {
 		public void TakeOverExe(string userId, string password, string p2, string p3, Action<string> callback) {
 			Request r = NewRequest("TakeOverExe", false);
 			r.callback = callback;
-			Send(r, "take_over_id", userId, "password", password, "date", p2, "p3", p3);
+			Send(r, "take_over_id", userId, "password", password);
 		}
 
 		public void SetPlayerAndEntry(Dictionary<string, string> sendQueue, double gameMat, int p2, int p3, int island_id, int island_id_max, int tower_num, object p7, Action<string> callback) {
-			Call("SetPlayerAndEntry", callback, "player_list", Utility.Json.Serialize(sendQueue), "add_material", gameMat, "p2", p2, "p3", p3,
+			Call("SetPlayerAndEntry", callback, "player_list", Utility.Json.Serialize(sendQueue), "add_material", gameMat,
 				"island_id", island_id, "island_id_max", island_id_max, "tower_num", tower_num);
 		}
 
 		public void SetTutorialData(short tutorial_id, string tutorial_flag_list, int p2, int p3, int tutorial_add_jewel, object p5, Action<string> callback) {
-			Call("SetTutorialData", callback, "tutorial_id", tutorial_id, "tutorial_flag_list", tutorial_flag_list, "p2", p2, "p3", p3, "add_jewel", tutorial_add_jewel);
+			Call("SetTutorialData", callback, "tutorial_id", tutorial_id, "tutorial_flag_list", tutorial_flag_list, "add_jewel", tutorial_add_jewel);
 		}
 
 		/// <summary>
@@ -174,7 +175,7 @@ namespace SE.NetClient {
 		/// add_jewel is the change of jewels: the continue's price as a negative number.
 		/// </summary>
 		public void SetContinue(double addMaterial, int p1, int add_jewel, object p3, Action<string> callback) {
-			Call("SetContinue", callback, "add_material", addMaterial, "p1", p1, "add_jewel", add_jewel);
+			Call("SetContinue", callback, "add_material", addMaterial, "add_jewel", add_jewel);
 		}
 
 		public void useItem(int item_id, int player_id, int item_num, object p3, Action<string> callback) {
@@ -189,7 +190,7 @@ namespace SE.NetClient {
 		/// items: it_tpN, it_idN, it_nmN (item type, id, count), it_lvN, it_exN for N = 1, 2, ...
 		/// </summary>
 		public void GetItem(int p0, int p1, int p2, Dictionary<string, string> items, object p4, Action<string> callback) {
-			Call("GetItem", callback, "p0", p0, "p1", p1, "p2", p2, "item_list", Utility.Json.Serialize(items));
+			Call("GetItem", callback, "item_list", Utility.Json.Serialize(items));
 		}
 
 		public void ExecuteAndRegisterGacha(int gachaId, int gachaNum, int spend_jewel, int spend_material, double addMaterial, int tutorialId, object p6, Action<string> callback) {
@@ -202,7 +203,7 @@ namespace SE.NetClient {
 		}
 
 		public void PurchaseChargingMoney(string id, int mflag, string receipt, string signature, string buydate, string p5, Action<string> callback) {
-			Call("PurchaseChargingMoney", callback, "product_id", id, "mflag", mflag, "receipt", receipt, "signature", signature, "buydate", buydate, "p5", p5);
+			Call("PurchaseChargingMoney", callback, "product_id", id, "mflag", mflag, "receipt", receipt, "signature", signature, "buydate", buydate);
 		}
 
 		//----------------------------------------------------------
