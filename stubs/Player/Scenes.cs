@@ -2,9 +2,10 @@
 // this builds what the "boot", "modules" and "title" scenes hold, as their files would: each scene
 // class on its "script" object, the Canvas and EventSystem, the resident objects of "modules", and
 // the objects that those scripts' serialized fields name and that the code from boot to the title's
-// start button touches. Later scenes load empty here: "home" (SceneMain's scene, which the title
-// loads next) is built by the tests, as are "defence", "opening", "configure" and "settings"; "map"
-// and "episode" have no script in this code base.
+// start button touches; the tests add the windows that a tap on the title opens. Later scenes load
+// empty here: "home" (SceneMain's scene, which the title loads next) is built by the tests, as are
+// "defence", "opening", "configure" and "settings"; "map" and "episode" have no script in this code
+// base.
 using System;
 using System.Reflection;
 using UnityEngine;
@@ -14,13 +15,13 @@ public static class Scenes {
 	public static void RegisterAll() {
 		Host.RegisterScene("boot", Boot);
 		Host.RegisterScene("modules", Modules);
-		Host.RegisterScene("title", Title);
+		Host.RegisterScene("title", () => Title());
 	}
 
 	// The logo: a fade panel over the screen, and two objects hidden as not yet made when it ends.
 	static void Boot() {
-		Transform canvas = new GameObject("Canvas", typeof(Canvas)).transform;
-		SceneBoot boot = new GameObject("script").AddComponent<SceneBoot>();
+		Transform canvas;
+		SceneBoot boot = Script<SceneBoot>(out canvas);
 		boot.otherObj = new GameObject[] { Obj("Other1", canvas), Obj("Other2", canvas) };
 		boot.fadeObj = Obj("Fade", canvas, typeof(Image));
 		new GameObject("EventSystem");
@@ -54,13 +55,20 @@ public static class Scenes {
 
 	// The title: version text, the "push start" sign and the now-loading sign of the master load. The
 	// windows that a tap opens (subMenu 0, 1 and 3, the name input, the mask) aren't on the way there.
-	static void Title() {
-		Transform canvas = new GameObject("Canvas", typeof(Canvas)).transform;
-		SceneTitle title = new GameObject("script").AddComponent<SceneTitle>();
+	public static SceneTitle Title() {
+		Transform canvas;
+		SceneTitle title = Script<SceneTitle>(out canvas);
 		title.textObj = new Text[] { Obj("Version", canvas, typeof(Text)).GetComponent<Text>() };
 		title.push_obj = Obj("PushStart", canvas);
 		title.subMenu = new GameObject[] { null, null, Obj("NowLoading", canvas), null };
 		new GameObject("EventSystem");
+		return title;
+	}
+
+	// A scene's "script" object with its scene class, and the Canvas that SceneBase looks for.
+	public static T Script<T>(out Transform canvas) where T : SceneBase {
+		canvas = new GameObject("Canvas", typeof(Canvas)).transform;
+		return new GameObject("script").AddComponent<T>();
 	}
 
 	static GameObject Obj(string name, Transform parent, params Type[] components) {

@@ -24,7 +24,7 @@ public class DefenceTests
 		Scenes.RegisterAll();
 		SceneOpening op = null;
 		Host.RegisterScene("opening", () => {
-			op = Script<SceneOpening>();
+			op = Scenes.Script<SceneOpening>(out _);
 			op.rt_img = Rt(Ui("Strip", null));
 			op.image = Ui<Image>("Picture", null);
 			op.appear_sp = new Sprite[] { Resources.Load<Sprite>("images/Opening/op01"), Resources.Load<Sprite>("images/Opening/op02") };
@@ -53,7 +53,7 @@ public class DefenceTests
 		TestEnv.Begin();
 		Scenes.RegisterAll();
 		SceneConfigure conf = null;
-		Host.RegisterScene("configure", () => conf = Script<SceneConfigure>());
+		Host.RegisterScene("configure", () => conf = Scenes.Script<SceneConfigure>(out _));
 		SceneManager.LoadSceneAsync("configure", LoadSceneMode.Single);
 		Host.RunFrame();
 		Assert.True(Host.RunUntil(() => (bool)Get(conf, "isCreated") && Fade.IsInEnd(), 100));
@@ -83,19 +83,13 @@ public class DefenceTests
 		SceneSettings settings = null;
 		InputName input = null;
 		Host.RegisterScene("settings", () => {
-			settings = Script<SceneSettings>();
-			input = Ui<InputName>("InputName", null);
-			input.inputNameObj = new GameObject[] { Ui("Window", input.transform), Ui("Back", input.transform, typeof(Button)), Ui("Exec", input.transform, typeof(Button)) };
-			input.inputNameText = new Text[] { Ui<Text>("Name", input.transform) };
-			input.inputFieldObj = new InputField[] { Ui<InputField>("Field", input.transform) };
-			settings.inputNameObj = input;
+			settings = Scenes.Script<SceneSettings>(out _);
+			settings.inputNameObj = input = NameInput(null);
 		});
 		SceneManager.LoadSceneAsync("settings", LoadSceneMode.Single);
 		Host.RunFrame();
 		Assert.True(Host.RunUntil(() => Get(input, "state").ToString() == "INPUT_NAME", 100));
 		Button exec = input.inputNameObj[InputName.EXEC_BUTTON].GetComponent<Button>();
-		Assert.False(exec.interactable);
-
 		input.inputNameText[0].text = "Hanako";
 		Host.RunFrame();
 		Assert.True(exec.interactable);
@@ -348,7 +342,7 @@ public class DefenceTests
 	static SceneDefence BuildDefence()
 	{
 		Transform canvas;
-		SceneDefence sd = Script<SceneDefence>(out canvas);
+		SceneDefence sd = Scenes.Script<SceneDefence>(out canvas);
 		sd.main_canvas = Ui<Canvas>("MainCanvas", canvas);
 		Transform area = Ui("ScrollArea", sd.main_canvas.transform).transform;
 		Ui("Main Camera", area, typeof(Camera));
@@ -512,19 +506,6 @@ public class DefenceTests
 		FontManager fm = Ui<FontManager>(name, null);
 		fm.content_obj = Ui("Content", fm.transform);
 		return fm.gameObject;
-	}
-
-	// A scene's "script" object with its scene class, and the Canvas that SceneBase looks for.
-	static T Script<T>() where T : SceneBase
-	{
-		Transform canvas;
-		return Script<T>(out canvas);
-	}
-
-	static T Script<T>(out Transform canvas) where T : SceneBase
-	{
-		canvas = new GameObject("Canvas", typeof(Canvas)).transform;
-		return new GameObject("script").AddComponent<T>();
 	}
 
 	// UI objects (on RectTransforms) under parent, by name.

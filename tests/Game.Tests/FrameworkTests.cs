@@ -35,10 +35,7 @@ public class FrameworkTests
 		TestEnv.Begin();
 		Scenes.RegisterAll();
 		foreach (string name in new[] { "first", "second" }) {
-			Host.RegisterScene(name, () => {
-				new GameObject("script").AddComponent<TestScene>();
-				new GameObject("Canvas", typeof(Canvas));
-			});
+			Host.RegisterScene(name, () => Scenes.Script<TestScene>(out _));
 		}
 		SceneManager.LoadSceneAsync("first", LoadSceneMode.Single);
 		Assert.True(Host.RunUntil(() => Module.IsLoaded(), 10));

@@ -358,8 +358,8 @@ public class MainSceneTests : IDisposable
 	// What the main scene holds: the script with the objects its fields name, under one canvas.
 	static void BuildHome()
 	{
-		Transform canvas = Ui("Canvas", null, typeof(Canvas)).transform;
-		SceneMain m = main = new GameObject("script").AddComponent<SceneMain>();
+		Transform canvas;
+		SceneMain m = main = Scenes.Script<SceneMain>(out canvas);
 		new GameObject("EventSystem");
 		m.cam = new GameObject("Main Camera").AddComponent<Camera>();
 		m.main_canvas = m.ui_canvas = canvas.GetComponent<Canvas>();

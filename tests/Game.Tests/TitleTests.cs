@@ -250,12 +250,12 @@ public class TitleTests
 		Host.RegisterPrefab("Prefab/PopUpWins", () => Popup(null).gameObject);
 	}
 
+	// The start's title (Scenes.Title) with the windows that a tap opens: the terms (subMenu 0) with
+	// their policy and privacy pages, the take-over (1) and its success (3), the name input, the mask.
 	static void Title()
 	{
-		Transform canvas = Ui("Canvas", null, typeof(Canvas)).transform;
-		SceneTitle title = new GameObject("script").AddComponent<SceneTitle>();
-		title.textObj = new[] { Ui<Text>("Version", canvas) };
-		title.push_obj = Ui("PushStart", canvas);
+		SceneTitle title = Scenes.Title();
+		Transform canvas = title.push_obj.transform.parent;
 		title.mask_obj = Ui("Mask", canvas);
 		title.rootObj = canvas.gameObject;
 		PolicyWin policy = Ui<PolicyWin>("PolicyWin", canvas);
@@ -266,14 +266,10 @@ public class TitleTests
 		UsrIdSuccess success = Ui<UsrIdSuccess>("UsrIdSuccess", canvas);
 		success.usrIdObj = new[] { success.gameObject };
 		success.usrIdText = new[] { Ui<Text>("Message", success.transform) };
-		title.subMenu = new[] { policy.gameObject, UsrId(canvas).gameObject, Ui("NowLoading", canvas), success.gameObject };
-		InputName input = Ui<InputName>("InputName", canvas);
-		InputField field = Ui<InputField>("Name", input.transform);
-		input.inputFieldObj = new[] { field };
-		input.inputNameText = new[] { Ui<Text>("Text", field.transform) };
-		input.inputNameObj = new[] { input.gameObject, null, Ui("OK", input.transform, typeof(Button)) };
-		title.inputNameObj = input;
-		new GameObject("EventSystem");
+		title.subMenu[0] = policy.gameObject;
+		title.subMenu[1] = UsrId(canvas).gameObject;
+		title.subMenu[3] = success.gameObject;
+		title.inputNameObj = NameInput(canvas);
 	}
 
 	// Registration (mode 0) reads the two typed passwords from usrIdText 0 and 1, the take-over
