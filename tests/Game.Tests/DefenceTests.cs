@@ -369,7 +369,7 @@ public class DefenceTests
 		Ui("PointerCursor", ui, typeof(Animator));
 		Kids(Ui("Gage", Ui("RaderGage", ui).transform).transform, "MarkList");
 		Kids(Ui("BossHPGage", ui).transform, "gage");
-		sd.scrollButtonObj = new GameObject[] { ScrollButton("ScrollRight", ui), ScrollButton("ScrollLeft", ui) };
+		sd.scrollButtonObj = new GameObject[] { ScrollButton("ScrollRight", ui, false), ScrollButton("ScrollLeft", ui, true) };
 		sd.ui_chest_list_rt = Rt(Ui("ChestBox", ui));
 		sd.ui_chest_collect_ankers = Array.ConvertAll(Kids(sd.ui_chest_list_rt, "1", "2", "3", "4", "5"), Rt);
 
@@ -392,32 +392,11 @@ public class DefenceTests
 		return sd;
 	}
 
-	// A scroll button with the three corners of its triangle.
-	static GameObject ScrollButton(string name, Transform parent)
-	{
-		scrollMenu b = Ui(name, parent, typeof(Image), typeof(scrollMenu)).GetComponent<scrollMenu>();
-		b.pointObj = Kids(b.transform, "A", "B", "C");
-		Rt(b.pointObj[0]).anchoredPosition = new Vector2(1000, 1000);
-		Rt(b.pointObj[1]).anchoredPosition = new Vector2(1100, 1000);
-		Rt(b.pointObj[2]).anchoredPosition = new Vector2(1000, 1100);
-		return b.gameObject;
-	}
-
 	// The prefabs that the battle instantiates, each with the children and fields the code uses.
 	static void RegisterPrefabs()
 	{
-		Host.RegisterPrefab("Prefab/FontNum32x64", () => Ui("Num", null, typeof(Image)));
-		Host.RegisterPrefab("Prefab/FontText", () => Font("FontText"));
-		Host.RegisterPrefab("Prefab/MetreLine", () => Font("MetreLine"));
-		for (int i = 1; i <= 4; i++) {
-			Host.RegisterPrefab("Prefab/UNIT_" + i, () => Ui("Unit", null, typeof(Image)));
-		}
-		Host.RegisterPrefab("Prefab/ServentIcon", () => {
-			ServentContent sc = Ui("Icon", null, typeof(Image), typeof(ServentContent)).GetComponent<ServentContent>();
-			sc.formObj = Ui("Form", sc.transform);
-			sc.battleMaskObj = Kids(sc.transform, "Mask0", "Mask1", "Mask2");
-			return sc.gameObject;
-		});
+		CommonPrefabs();
+		Host.RegisterPrefab("Prefab/MetreLine", () => FontPrefab("MetreLine"));
 		Host.RegisterPrefab("Prefab/GetItemIcon", () => {
 			GetItemIcon gi = Ui("GetItemIcon", null, typeof(Image), typeof(GetItemIcon)).GetComponent<GetItemIcon>();
 			gi.subObj = Kids(gi.transform, "Item", "Num");
@@ -465,8 +444,8 @@ public class DefenceTests
 			return m.gameObject;
 		});
 
-		// The windows of the result: the item list, the continue window with its help, the popup, and
-		// the tutorial's.
+		// The windows of the result: the item list, the continue window with its help, and the
+		// tutorial's.
 		Host.RegisterPrefab("Prefab/GetItemList", () => {
 			GetItemList l = Ui<GetItemList>("GetItemList", null);
 			l.subObj = Kids(l.transform, "Window");
@@ -496,22 +475,7 @@ public class DefenceTests
 			h.subObj[1].AddComponent<Text>();
 			return h.gameObject;
 		});
-		Host.RegisterPrefab("Prefab/PopUpWins", () => Popup(null).gameObject);
 		TutorialPrefabs();
-	}
-
-	// A number in images: FontManager and the object its digits go under.
-	static GameObject Font(string name)
-	{
-		FontManager fm = Ui<FontManager>(name, null);
-		fm.content_obj = Ui("Content", fm.transform);
-		return fm.gameObject;
-	}
-
-	// UI objects (on RectTransforms) under parent, by name.
-	static GameObject[] Kids(Transform parent, params string[] names)
-	{
-		return Array.ConvertAll(names, n => Ui(n, parent));
 	}
 
 	static RectTransform Rt(GameObject obj)

@@ -68,7 +68,7 @@ public class FrameworkTests
 	public void BackKeyOpensQuitPopupUnderPopupParentAndOkQuits()
 	{
 		StartFirst();
-		Host.RegisterPrefab("Prefab/PopUpWins", () => TestEnv.Popup(null).gameObject);
+		TestEnv.CommonPrefabs();
 
 		Input.SetKey(KeyCode.Escape, true);
 		Host.RunFrame();

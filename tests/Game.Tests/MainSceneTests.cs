@@ -442,7 +442,7 @@ public class MainSceneTests : IDisposable
 		ServentScrollView list = Ui<ServentScrollView>("List", win.transform);
 		list.content_obj = Ui("Content", list.transform);
 		list.rootCanvas = m.ui_canvas;
-		list.partsObj = Objs("Part", list.transform, 4);
+		list.partsObj = Kids(list.transform, "Part", 4);
 		m.ssv = new ServentScrollView[] { list };
 		m.SubObj = new GameObject[4];
 		for (int i = 0; i < 4; i++) {
@@ -452,14 +452,14 @@ public class MainSceneTests : IDisposable
 			fw.content_obj = Ui("Content", fw.transform);
 			fw.root_obj = m.rootObj;
 			fw.mask_obj = Ui("Mask", canvas);
-			fw.frameObj = Pair("Frame", fw.transform);
+			fw.frameObj = Kids(fw.transform, "Frame", 2);
 			// The recovery count goes under the drink part [5]; the two recovery buttons are wired as
 			// the prefab wires them.
 			fw.partsObj = new GameObject[] { Ui("Chara", fw.transform, typeof(Image)), Ui("LU", fw.transform), Ui("RD", fw.transform),
 				Ui("TemoNum", fw.transform), Ui("Recovery", fw.transform), Ui("Recovery2", fw.transform, typeof(RecoveryButton)) };
 			fw.partsObj[1].transform.localPosition = new Vector3(-70, -90, 0);
 			fw.partsObj[2].transform.localPosition = new Vector3(70, 90, 0);
-			fw.partsObj[5].GetComponent<RecoveryButton>().partObj = Objs("Part", fw.partsObj[5].transform, 3);
+			fw.partsObj[5].GetComponent<RecoveryButton>().partObj = Kids(fw.partsObj[5].transform, "Part", 3);
 			fw.button = new Button[] { Ui<Button>("RecoveryButton", fw.transform), Ui<Button>("DrinkButton", fw.partsObj[5].transform) };
 			fw.button[0].onClick.AddListener(fw.OnRecoveryButtonClick);
 			fw.button[1].onClick.AddListener(fw.OnRecovery2ButtonClick);
@@ -504,15 +504,6 @@ public class MainSceneTests : IDisposable
 		return p;
 	}
 
-	static GameObject ScrollButton(string name, Transform parent, bool left)
-	{
-		GameObject o = Ui(name, parent, typeof(Image), typeof(scrollMenu));
-		scrollMenu s = o.GetComponent<scrollMenu>();
-		s.scrollLeft = left;
-		s.pointObj = new GameObject[] { Ui("P0", o.transform), Ui("P1", o.transform), Ui("P2", o.transform) };
-		return o;
-	}
-
 	// Digits drawn by a FontManager on a new object under parent.
 	static FontManager Font(string name, Transform parent, params Type[] components)
 	{
@@ -530,8 +521,7 @@ public class MainSceneTests : IDisposable
 	// The prefabs the jobs load: each with the components and children its code reads.
 	static void RegisterPrefabs()
 	{
-		Host.RegisterPrefab("Prefab/FontText", () => Font("FontText", null).gameObject);
-		Host.RegisterPrefab("Prefab/FontNum32x64", () => Ui("FontNum", null, typeof(Image)));
+		CommonPrefabs();
 		Host.RegisterPrefab("Prefab/Mine", () => {
 			GameObject o = Ui("Mine", null, typeof(Image), typeof(Mask), typeof(MineObject));
 			Ui("Mine", o.transform, typeof(Image));
@@ -556,16 +546,8 @@ public class MainSceneTests : IDisposable
 			return o;
 		});
 		Host.RegisterPrefab("Prefab/Material", () => Ui("Material", null, typeof(Image), typeof(MaterialObject)));
-		Host.RegisterPrefab("Prefab/PopUpWins", () => Popup(null).gameObject);
 		Host.RegisterPrefab("Prefab/TemotteIcon", () => Ui("TemotteIcon", null, typeof(Image)));
-		Host.RegisterPrefab("Prefab/ServentIcon", () => {
-			ServentContent sc = Ui("ServentIcon", null, typeof(Image), typeof(ServentContent)).GetComponent<ServentContent>();
-			sc.statusObj = Pair("Status", sc.transform);
-			sc.formObj = Ui("Form", sc.transform);
-			return sc.gameObject;
-		});
 		Host.RegisterPrefab("Prefab/Formation", () => Ui("Formation", null, typeof(Image)));
-		for (int i = 1; i <= 4; i++) Host.RegisterPrefab("Prefab/UNIT_" + i, () => Ui("Unit", null, typeof(Image)));
 		Host.RegisterPrefab("Prefab/GachaBar", () => {
 			// The handle first; [6] the ten-draw button.
 			gachaBar b = Ui("GachaBar", null, typeof(Image), typeof(gachaBar)).GetComponent<gachaBar>();
@@ -612,29 +594,29 @@ public class MainSceneTests : IDisposable
 		ConfigPrefab();
 		Host.RegisterPrefab("Prefab/UserInfo", () => {
 			UsrInfoWin w = Ui<UsrInfoWin>("UserInfo", null);
-			w.usrInfoObj = Objs("Obj", w.transform, UsrInfoWin.USR_INFO_OBJ_MAX);
-			w.textObj = Objs("Text", w.transform, UsrInfoWin.TEXT_OBJ_MAX);
+			w.usrInfoObj = Kids(w.transform, "Obj", UsrInfoWin.USR_INFO_OBJ_MAX);
+			w.textObj = Kids(w.transform, "Text", UsrInfoWin.TEXT_OBJ_MAX);
 			w.textObj[UsrInfoWin.TEXT_OBJ_NAME].AddComponent<Text>();
 			return w.gameObject;
 		});
 		Host.RegisterPrefab("Prefab/MailWin", () => {
 			MailWin w = Ui<MailWin>("MailWin", null);
-			w.mailWinObj = Objs("Obj", w.transform, MailWin.MAIL_WIN_OBJ_MAX);
+			w.mailWinObj = Kids(w.transform, "Obj", MailWin.MAIL_WIN_OBJ_MAX);
 			w.content_obj = Ui("Content", w.mailWinObj[MailWin.SCROLL_VIEW].transform);
 			w.finalPosObj = Ui("Final", w.content_obj.transform);
 			return w.gameObject;
 		});
 		Host.RegisterPrefab("Prefab/StageIcon", () => {
 			StageIcon icon = Ui<StageIcon>("StageIcon", null);
-			icon.iconObj = Objs("Obj", icon.transform, StageIcon.OBJ_MAX);
+			icon.iconObj = Kids(icon.transform, "Obj", StageIcon.OBJ_MAX);
 			icon.iconObj[StageIcon.OBJ_RANGE_TEXT].AddComponent<Text>();
 			icon.iconObj[StageIcon.OBJ_WAVE_TEXT].AddComponent<Text>();
 			return icon.gameObject;
 		});
 		Host.RegisterPrefab("Prefab/BPWin", () => {
 			BPWin w = Ui<BPWin>("BPWin", null);
-			w.bpWinObj = Objs("BP", w.transform, BPWin.BPWIN_MAX);
-			w.bpWinBaseObj = Objs("Base", w.transform, 5);
+			w.bpWinObj = Kids(w.transform, "BP", BPWin.BPWIN_MAX);
+			w.bpWinBaseObj = Kids(w.transform, "Base", 5);
 			w.bpWinTimerObj = new GameObject[] { Ui("Timer", w.transform), Ui("TimerText", w.transform, typeof(Text)) };
 			w.bpWinRecoveryObj = Ui("Recovery", w.transform);
 			return w.gameObject;
@@ -644,16 +626,6 @@ public class MainSceneTests : IDisposable
 			Host.RegisterPrefab("Prefab/" + effect, () => Ui(effect, null, typeof(ParticleSystem), typeof(ParticleSystemRenderer)));
 		}
 		Host.RegisterPrefab("Prefab/Tower", () => Ui("Tower", null, typeof(Image), typeof(Tower)));
-	}
-
-	internal static GameObject[] Objs(string name, Transform parent, int n)
-	{
-		return Enumerable.Range(0, n).Select(i => Ui(name + i, parent)).ToArray();
-	}
-
-	static GameObject[] Pair(string name, Transform parent, params Type[] components)
-	{
-		return new GameObject[] { Ui(name + "0", parent, components), Ui(name + "1", parent, components) };
 	}
 
 	static RectTransform Rt(string name, Transform parent)

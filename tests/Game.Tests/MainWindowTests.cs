@@ -263,12 +263,12 @@ public class MainWindowTests
 
 		ServentDetail d = Ui<ServentDetail>("Detail", null);
 		d.myObject = new[] { Ui("Mine", d.transform), Ui("Back", d.transform), Ui("Voice", d.transform, typeof(Button)) };
-		d.subObject = Objs("Sub", d.transform, 5);
+		d.subObject = Kids(d.transform, "Sub", 5);
 		d.serventObj = Ui("Servent", d.transform);
 		d.servent_img = d.serventObj.AddComponent<Image>();
 		Text[] texts = Array.ConvertAll(new[] { "Detail", "Name", "Name2", "Nick" }, n => Ui(n, d.transform, typeof(Text)).GetComponent<Text>());
 		d.detail_text = texts[0]; d.name_text = texts[1]; d.name_text2 = texts[2]; d.nick_name_text = texts[3];
-		d.textGameObj = Objs("TextObj", d.transform, 3);
+		d.textGameObj = Kids(d.transform, "TextObj", 3);
 		d.nameObject = new[] { Ui("Attr", d.transform, typeof(Image)), Ui("Rare", d.transform, typeof(Image)) };
 		Host.RunFrame();
 		d.DispOn(1);

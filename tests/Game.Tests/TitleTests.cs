@@ -247,7 +247,7 @@ public class TitleTests
 				Ui("Exec", d.transform, typeof(Button)), Ui("Cancel", d.transform, typeof(Button)) };
 			return d.gameObject;
 		});
-		Host.RegisterPrefab("Prefab/PopUpWins", () => Popup(null).gameObject);
+		CommonPrefabs();
 	}
 
 	// The start's title (Scenes.Title) with the windows that a tap opens: the terms (subMenu 0) with
