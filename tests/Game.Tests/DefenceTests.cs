@@ -184,14 +184,14 @@ public class DefenceTests
 	}
 
 	// The first-clear bonus is queued at the start only while the stage (202, second of map 2) is not
-	// cleared: no battle map, or one where fewer stages of map 2 are cleared; not when map 2 has
-	// both stages cleared or a later map is reached.
+	// cleared (with no battle map at all, the won battle above has it): with a battle map where fewer
+	// stages of map 2 are cleared; not when map 2 has both stages cleared or a later map is reached.
 	[Fact]
 	public void FirstClearBonusIsQueuedOnlyForAStageNotYetCleared()
 	{
-		int?[][] cases = { new int?[] { null, null, 1 }, new int?[] { 2, 1, 1 }, new int?[] { 2, 2, 0 }, new int?[] { 3, 0, 0 } };
-		foreach (int?[] c in cases) {
-			Resident("1111111111", 0, c[0] == null ? null : new JObject { ["user_id"] = 0, ["world_id"] = 1, ["map_id"] = c[0], ["stage_clear"] = c[1] });
+		int[][] cases = { new[] { 2, 1, 1 }, new[] { 2, 2, 0 }, new[] { 3, 0, 0 } };
+		foreach (int[] c in cases) {
+			Resident("1111111111", 0, new JObject { ["user_id"] = 0, ["world_id"] = 1, ["map_id"] = c[0], ["stage_clear"] = c[1] });
 			SceneDefence sd = LoadDefence(202);
 			Assert.True(Host.RunUntil(() => Units(sd) != null, 10));
 			Assert.Equal(c[2], Get(sd, "getItemCount"));

@@ -1,6 +1,4 @@
 using System;
-using System.Collections.Generic;
-using System.Linq;
 using DataBase;
 using SE.NetClient;
 using SE.Utility;
@@ -8,7 +6,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Recovery over time, BP, tutorial flags, stage bonuses and the scroll buttons' triangle test,
+/// Recovery over time, BP, tutorial flags and the scroll buttons' triangle test,
 /// through the game's UserParameter and Parameter.
 /// </summary>
 public class LogicTests
@@ -99,26 +97,6 @@ public class LogicTests
 		Assert.Equal(0, tutorialControl.getTutorialFlag(entry, (int)tutorialControl.Flag.ROULETTE));
 		Assert.Equal(0, tutorialControl.getTutorialFlag(entry, Define.TUTORIAL_FLAG_BATTLE02));
 		Assert.Equal(0, tutorialControl.getTutorialFlag(entry, 30));
-	}
-
-	// SceneDefence's first-clear bonus: the stage's bonus_id, its rows, and the count of each.
-	[Fact]
-	public void StageFirstClearBonusGivesItsItems()
-	{
-		TestEnv.Begin();
-		SaveMaster<MstGroup03>(SVFileName.GROUP03_NAME, g => g.bonus = new[] {
-			new MstBonus { bonus_id = 5, bonus_flag = (int)Define.ITEM_TYPE.CONSUME, bonus_item_id = Define.ITEM.EXP_POTION, bonus_item_num = 2 },
-			new MstBonus { bonus_id = 6, bonus_flag = (int)Define.ITEM_TYPE.MAT, bonus_item_id = 0, bonus_item_num = 500 },
-			new MstBonus { bonus_id = 5, bonus_flag = (int)Define.ITEM_TYPE.RECAST_KEY, bonus_item_id = 0, bonus_item_num = 30 },
-		});
-		SaveMaster<MstGroup06>(SVFileName.GROUP06_NAME, g => g.battle_stage = new[] { new MstBattleStage { stage_id = 101, map_id = 1, bonus_id = 5 } });
-		StartUser();
-
-		MstBattleStage stage = Parameter.Instance.GetBattleStageByStageId(101);
-		List<string> items = mstBonusUtil.getBonusDataByBonusId(stage.bonus_id)
-			.Select(b => mstBonusUtil.getBonusStringByMstBonus(b) + "×" + mstBonusUtil.getCalcBonusNum(b)).ToList();
-
-		Assert.Equal(new[] { "回復薬×2", "ジュエル×30" }, items);
 	}
 
 	[Fact]

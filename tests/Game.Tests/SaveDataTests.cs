@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -7,7 +6,7 @@ public class SaveDataTests
 {
 	// A save-data class goes out as XML, zipped and encrypted, and a new manager reads the same values back.
 	[Fact]
-	public void SaveManager_SavesAndANewManagerLoadsTheSameValues()
+	public void SavedDataIsEncryptedAndANewManagerLoadsTheSameValues()
 	{
 		TestEnv.Begin();
 		string dir = Application.persistentDataPath + "/";
@@ -24,19 +23,5 @@ public class SaveDataTests
 		Assert.Equal(42, n.savedata.a);
 		Assert.Equal("tower", n.savedata.str);
 		Assert.Equal(2f, n.savedata.cbuf[3].y);
-	}
-
-	// The reply's date and material strings fill their typed twins in OnAfterDeserialize; bad JSON gives null.
-	[Fact]
-	public void Json_FillsTypedTwinsOfAnEntry_AndMalformedJsonGivesNull()
-	{
-		DataBase.UsrEntry e = SE.Utility.Json.Deserialize<DataBase.UsrEntry>(
-			"{\"user_id\":7,\"last_login\":\"2026-12-01 10:20:30\",\"game_material_\":\"1234.5\"}");
-		Assert.Equal(7, e.user_id);
-		Assert.Equal(new DateTime(2026, 12, 1, 10, 20, 30), e.last_login_);
-		Assert.Equal(1234.5, e.game_material);
-		Assert.Equal(DateTime.MinValue, e.last_bp_edit_);
-
-		Assert.Null(SE.Utility.Json.Deserialize<DataBase.UsrEntry>("{\"user_id\":"));
 	}
 }

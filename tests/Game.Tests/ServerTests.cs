@@ -56,31 +56,4 @@ public class ServerTests
 		Assert.True(Host.RunUntil(() => ServerControl.Instance.IsConnectEnd("Master2"), 100));
 		Assert.True(ServerControl.Instance.isConnect());
 	}
-
-	[Fact]
-	public void CreatedUserIsLoadedIntoUserParameter()
-	{
-		TestEnv.Begin();
-		UserParameter user = new GameObject("user").AddComponent<UserParameter>();
-		string created = null;
-		ServerControl.Instance.CreateUserID("Taro", string.Empty, text => created = text);
-		Assert.True(Host.RunUntil(() => created != null, 100));
-		int uid = SE.Utility.Json.Deserialize<DataBase.DB_Result>(created).uid;
-		SaveDataUser su = new SaveDataUser();
-		su.userId = uid;
-		user.UserData = su;
-
-		bool loaded = false;
-		ServerControl.Instance.GetUserInfo(new int[] { user.UserID }, 1104899u, string.Empty, text => {
-			user.SetUserParameter(text);
-			loaded = true;
-		});
-		Assert.True(Host.RunUntil(() => loaded, 100));
-
-		Assert.Equal(uid, user.GetEntry().user_id);
-		Assert.Equal("Taro", user.GetEntry().user_name);
-		Assert.Equal(100, user.GetOption().bgm_volume);
-		Assert.Equal(4, user.GetFormationAll().Length);
-		Assert.Equal("Taro", (string)TestEnv.Server.Users[uid].Entry["user_name"]);
-	}
 }

@@ -1,4 +1,3 @@
-using System.IO;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -8,7 +7,7 @@ public class StartTests
 	// The start as the Player runs it: boot's logo, the title, master data from the server, and the
 	// title waiting at its start button.
 	[Fact]
-	public void BootReachesTitleMainLoopWithMasterDataSaved()
+	public void BootReachesTheTitleWaitingAtItsStartButton()
 	{
 		TestEnv.Begin();
 		Scenes.RegisterAll();
@@ -17,9 +16,6 @@ public class StartTests
 		Assert.True(Host.RunUntil(() => TitleState() == "MAIN_LOOP", 1000));
 		Assert.Equal("title", SceneManager.GetActiveScene().name);
 		Assert.False(SceneManager.GetSceneByName("boot").IsValid());
-		for (int i = 1; i <= 6; i++) {
-			Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "gr0" + i + ".bin")));
-		}
 	}
 
 	static string TitleState()

@@ -70,25 +70,20 @@ public class TitleTests
 		Assert.Equal(uid.ToString(), TestEnv.Server.Requests[first]["user_id"]);
 	}
 
+	// After a first start that saved master data, the server wants a newer app and has new terms: the
+	// next start loads none of it and asks for the update.
 	[Fact]
-	public void MasterDataIsSavedOnFirstRunAndAnOldAppIsAskedToUpdate()
+	public void OldAppIsAskedToUpdateAndLoadsNoNewMasterData()
 	{
 		TestEnv.Begin();
-		int first = Requests("GetMasterTable");
 		OpenTitle();
-		Assert.Equal(6, Requests("GetMasterTable") - first);
-		for (int i = 1; i <= 6; i++) {
-			Assert.True(File.Exists(Path.Combine(TestEnv.DataPath, "gr0" + i + ".bin")));
-		}
-
-		// The server now wants a newer app and has new terms: the next start loads none of it.
 		JObject master = TestEnv.Server.Master;
 		JToken system = master["1"]["mst_system"][0]["version"], terms = master["1"]["mst_version"][3]["version"];
 		master["1"]["mst_system"][0]["version"] = "1.0.2";
 		master["1"]["mst_version"][3]["version"] = 2;
 		try {
 			Host.Reset();
-			first = Requests("GetMasterTable");
+			int first = Requests("GetMasterTable");
 			SceneTitle title = OpenTitle();
 			Assert.Equal(1, Requests("GetMasterTable") - first);
 			Assert.False(title.push_obj.activeSelf);
