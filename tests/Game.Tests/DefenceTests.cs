@@ -88,13 +88,13 @@ public class DefenceTests
 		});
 		SceneManager.LoadSceneAsync("settings", LoadSceneMode.Single);
 		Host.RunFrame();
-		Assert.True(Host.RunUntil(() => Get(input, "state").ToString() == "INPUT_NAME", 100));
+		Assert.True(Host.RunUntil(() => State(input) == "INPUT_NAME", 100));
 		Button exec = input.inputNameObj[InputName.EXEC_BUTTON].GetComponent<Button>();
 		input.inputNameText[0].text = "Hanako";
 		Host.RunFrame();
 		Assert.True(exec.interactable);
 		input.OnExecButtonClick();
-		Assert.True(Host.RunUntil(() => Get(settings, "state").ToString() == "SCENE_END", 60));
+		Assert.True(Host.RunUntil(() => State(settings) == "SCENE_END", 60));
 		Assert.True(input.IsSuccess());
 		Assert.Equal("Hanako", input.getUserName());
 	}
@@ -134,7 +134,7 @@ public class DefenceTests
 		// Its chests (mst_boss_bonus: 10 jewels, and 20 orbs one time in two) follow the stage's
 		// items in BattleResult, and the server keeps them.
 		List<DataBase.MstBossBonus> chests = (List<DataBase.MstBossBonus>)Get(boss, "mstBossBonus2");
-		Assert.True(Play(sd, true, null, () => Get(sd, "state").ToString() == "RESULT_WIN_WAIT", 8000));
+		Assert.True(Play(sd, true, null, () => State(sd) == "RESULT_WIN_WAIT", 8000));
 		Assert.Equal(0f, boss.GetHp());
 		JObject sent;
 		lock (TestEnv.Server) {
@@ -159,7 +159,7 @@ public class DefenceTests
 	{
 		User u = Resident("1111111111", 0);
 		SceneDefence sd = LoadDefence(202);
-		Assert.True(Play(sd, true, null, () => Get(sd, "state").ToString() == "RESULT_WIN_WAIT", 1500));
+		Assert.True(Play(sd, true, null, () => State(sd) == "RESULT_WIN_WAIT", 1500));
 
 		Dictionary<string, string> sent;
 		lock (TestEnv.Server) {
@@ -178,7 +178,7 @@ public class DefenceTests
 		GetItemList list = (GetItemList)Get(sd, "resultGetItemList");
 		Assert.Equal(new[] { "成長のカギ", "ジュエル" }, Array.ConvertAll(list.contentObj.GetComponentsInChildren<ResultGetItemIcon>(), i => i.subObj[2].GetComponent<Text>().text));
 
-		Assert.True(Host.RunUntil(() => Get(list, "state").ToString() == "GET_ITEM", 30));
+		Assert.True(Host.RunUntil(() => State(list) == "GET_ITEM", 30));
 		list.OkButton();
 		Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == "map", 60));
 	}
@@ -237,7 +237,7 @@ public class DefenceTests
 		User u = Resident("1111000000", 0);
 		SceneDefence sd = LoadDefence(202);
 		List<int> opened = new List<int>();
-		Assert.True(Play(sd, true, opened, () => Get(sd, "state").ToString() == "RESULT_WIN_WAIT", 2500));
+		Assert.True(Play(sd, true, opened, () => State(sd) == "RESULT_WIN_WAIT", 2500));
 		Assert.Equal(new[] { 500, 510, 520, 530, 540, 550 }, opened);
 		Assert.Equal("1111111111", (string)u.Entry["tutorial_flag_list"]);
 		Assert.Equal("1111111111", UserParameter.Instance.GetEntry().tutorial_flag_list);
@@ -257,7 +257,7 @@ public class DefenceTests
 	static bool ContinueAsks(SceneDefence sd)
 	{
 		ContinueWin win = (ContinueWin)Get(sd, "continueWin");
-		return win != null && Get(win, "state").ToString() == "CONTINUE";
+		return win != null && State(win) == "CONTINUE";
 	}
 
 	// Runs the battle until done() (true) or maxFrames (false), doing the player's part: with fight,
@@ -268,12 +268,12 @@ public class DefenceTests
 		for (int i = 0; i < maxFrames && !done(); i++) {
 			Host.RunFrame();
 			TutorialWin tw = (TutorialWin)Get(sd, "TutorialWinObject");
-			if (tw != null && Get(tw, "state").ToString() == "TUTORIAL") {
+			if (tw != null && State(tw) == "TUTORIAL") {
 				tutorials.Add((int)Get(tw, "tutorialId"));
 				tw.onOkButton();
 			}
 			BattleServent unit = Units(sd).FindServentFromIdx(0);
-			if (fight && Get(sd, "state").ToString() == "NONE" && unit != null && unit.GetState() == BattleCharaBase.State.WAIT
+			if (fight && State(sd) == "NONE" && unit != null && unit.GetState() == BattleCharaBase.State.WAIT
 				&& (Units(sd).FindEnemyFromIdx(0) != null || Units(sd).FindBossFromIdx(0) != null)) {
 				Swipe(sd, unit);
 			}

@@ -11,14 +11,6 @@ using Xunit;
 /// </summary>
 public class LogicTests
 {
-	// Master groups saved where Parameter reads them, as a master load leaves them.
-	static void SaveMaster<T>(string file, Action<T> fill) where T : class, new()
-	{
-		SaveManager<T> sm = new SaveManager<T>(Application.persistentDataPath + "/", file);
-		fill(sm.savedata);
-		sm.Save();
-	}
-
 	static UserParameter StartUser()
 	{
 		new GameObject("param").AddComponent<Parameter>();
@@ -30,10 +22,11 @@ public class LogicTests
 	public void TiredWorkerRecoversOnceItsDateHasPassed()
 	{
 		TestEnv.Begin();
-		SaveMaster<MstGroup02>(SVFileName.GROUP02_NAME, g => {
-			g.character = new[] { new MstCharacter { character_id = 1, param_type = (int)Parameter.TemotteType.SERVENT } };
-			g.forge_param = new[] { new MstForgeParam { char_id = 1, forge_id = 2, recovery = 8f } };
-		});
+		// Master group 2 saved where Parameter reads it, as a master load leaves it.
+		TestEnv.Save(new MstGroup02 {
+			character = new[] { new MstCharacter { character_id = 1, param_type = (int)Parameter.TemotteType.SERVENT } },
+			forge_param = new[] { new MstForgeParam { char_id = 1, forge_id = 2, recovery = 8f } },
+		}, SVFileName.GROUP02_NAME);
 		UserParameter user = StartUser();
 		user.SetAndUpdatePlayer(new[] { new UsrPlayer { player_id = 7, character_id = 1, recovery_level = 2, recovery_offset = 2f,
 			hp = 1000f, hp_max = 1000f, temo_count = 6, temo_max_count = 5, temo_offset = 1 } });

@@ -96,11 +96,11 @@ public class MainSceneTests : IDisposable
 		pause.Invoke(main, new object[] { false });
 
 		PopupWindow popup = main.PopupObj[0].GetComponent<PopupWindow>();
-		Assert.True(Host.RunUntil(() => Get(main, "state").ToString() == "GET_MATERIAL_WAIT", 100));
+		Assert.True(Host.RunUntil(() => State(main) == "GET_MATERIAL_WAIT", 100));
 		Assert.EndsWith("』を離れている間に3個の資材を取得しました", popup.popupText[0].text);
 		Host.RunFrames(12);
 		popup.popupObj[PopupWindow.EXEC_BUTTON].GetComponent<Button>().onClick.Invoke();
-		Assert.True(Host.RunUntil(() => Get(main, "state").ToString() == "NONE", 30));
+		Assert.True(Host.RunUntil(() => State(main) == "NONE", 30));
 		main.homeButton();
 		Assert.True(Host.RunUntil(() => (string)u.Entry["game_material_"] == "3", 60));
 		Assert.Equal(3, UserParameter.Instance.GetEntry().game_material);

@@ -13,17 +13,9 @@ public class StartTests
 		Scenes.RegisterAll();
 		SceneManager.LoadSceneAsync("boot", LoadSceneMode.Single);
 
-		Assert.True(Host.RunUntil(() => TitleState() == "MAIN_LOOP", 1000));
+		SceneTitle title = null;
+		Assert.True(Host.RunUntil(() => (title = (SceneTitle)Object.FindObjectOfType(typeof(SceneTitle))) != null && TestEnv.State(title) == "MAIN_LOOP", 1000));
 		Assert.Equal("title", SceneManager.GetActiveScene().name);
 		Assert.False(SceneManager.GetSceneByName("boot").IsValid());
-	}
-
-	static string TitleState()
-	{
-		SceneTitle title = (SceneTitle)Object.FindObjectOfType(typeof(SceneTitle));
-		if (title == null) {
-			return null;
-		}
-		return TestEnv.Get(title, "state").ToString();
 	}
 }

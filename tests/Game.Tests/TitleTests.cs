@@ -324,8 +324,7 @@ public class TitleTests
 	// A user of an earlier run: made on the server, its id and entry saved on this device.
 	static int SavedUser(string name)
 	{
-		string reply = Call(cb => SE.NetClient.ServerControl.Instance.CreateUserID(name, string.Empty, cb));
-		int uid = SE.Utility.Json.Deserialize<DataBase.DB_Result>(reply).uid;
+		int uid = CreateUser(name);
 		Save(new SaveDataUser { userId = uid }, "savedata_user.bin");
 		UsrParam param = new UsrParam();
 		param.Initialize();
@@ -340,23 +339,11 @@ public class TitleTests
 		win.inputFieldObj[1].text = win.inputText[1].text = second;
 	}
 
-	static void Save<T>(T data, string file) where T : class, new()
-	{
-		SaveManager<T> sm = new SaveManager<T>(Application.persistentDataPath + "/", file);
-		sm.savedata = data;
-		sm.Save();
-	}
-
 	static T Load<T>(string file) where T : class, new()
 	{
 		SaveManager<T> sm = new SaveManager<T>(Application.persistentDataPath + "/", file);
 		sm.Load();
 		return sm.savedata;
-	}
-
-	static string State(object window)
-	{
-		return Get(window, "state").ToString();
 	}
 
 	static string MasterText(string table, int row)
