@@ -299,17 +299,17 @@ public class DefenceTests
 
 	// --- the host's part ---------------------------------------------------------------------------
 
-	// A new player (TestEnv.NewUser) whose store holds first a worker of character 1 in the
-	// formation's first slot, quick for a short battle (its offsets), and the tutorial flags, jewels
-	// and battle map asked for.
+	// A new player (TestEnv.NewUser) who has hired a worker of character 1 into the formation's first
+	// slot, quick for a short battle (its offsets), with the tutorial flags, jewels and battle map
+	// asked for.
 	static User Resident(string flags, int jewels, JObject battleMap = null)
 	{
 		return NewUser(u => {
+			JObject p = Hire(u, 1);
 			lock (TestEnv.Server) {
-				u.Players.Add(new JObject { ["player_id"] = 1, ["user_id"] = u.Id, ["character_id"] = 1, ["hp"] = 100, ["hp_max"] = 100,
-					["move_level"] = 1, ["work_level"] = 1, ["stamina_level"] = 1, ["recovery_level"] = 1, ["temo_level"] = 1,
-					["move_offset"] = 250, ["temo_offset"] = 29, ["work_offset"] = 90 });
-				u.Formations[0]["player_id_1"] = 1;
+				p["move_offset"] = 250;
+				p["temo_offset"] = 29;
+				p["work_offset"] = 90;
 				u.Entry["tutorial_flag_list"] = flags;
 				u.Entry["game_jewel"] = jewels;
 				if (battleMap != null) {

@@ -346,15 +346,6 @@ public class MainSceneTests : IDisposable
 		return u;
 	}
 
-	// A character given to the user and put in the first team's first slot.
-	internal static JObject Hire(User u, int characterId)
-	{
-		Give(2, characterId, 1);
-		JObject p = u.Players.Last();
-		u.Formations[0]["player_id_1"] = p["player_id"];
-		return p;
-	}
-
 	// What the main scene holds: the script with the objects its fields name, under one canvas.
 	static void BuildHome()
 	{
