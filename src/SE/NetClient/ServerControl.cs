@@ -11,8 +11,8 @@ namespace SE.NetClient {
 
 	/// <summary>
 	/// Every call to the game server. Each API method queues a form POST (field "api" is the
-	/// method's name, then its named arguments, not the pN ones; user_id where the call needs
-	/// one); requests go out one at a time. A reply with rc 0 or 6 goes to the call's callback, or
+	/// method's name, then the arguments the server reads; user_id where the call needs one);
+	/// requests go out one at a time. A reply with rc 0 or 6 goes to the call's callback, or
 	/// is kept under its key for GetMasterTable; a failed request or another rc goes to the error
 	/// callback instead.
 	/// </summary>
