@@ -378,11 +378,23 @@ public class ABMBufferManager : ABMManager
 				else if(ABMM_OBJECT_STATUS.object_not_found == GetObjectsStatus(loop))
 				{
 					CleanObjects(loop);
+					deleteElementOfBuffIndex(loop);
 					return loop;
 				}
 			}
 			
 			return -1;
+		}
+
+		/// <summary>
+		/// 指定したバッファIndexを参照しているアセット情報を削除する
+		/// </summary>
+		private static void deleteElementOfBuffIndex(int a_buffIndex)
+		{
+			foreach(listMng_anAsstBdl l_anAsstBdl in _listDt)
+			{
+				l_anAsstBdl.asset.RemoveAll(l_anAsst => l_anAsst.buffIndex == a_buffIndex);
+			}
 		}
 	}
 }
