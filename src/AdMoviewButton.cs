@@ -116,6 +116,10 @@ public class AdMoviewButton : MonoBehaviour {
         if (state == State.MAIN)
         {
             SoundManager.Instance.playSE(5);
+            if (AMC != null)
+            {
+                AMC();
+            }
         }
     }
 
@@ -125,7 +129,7 @@ public class AdMoviewButton : MonoBehaviour {
     /// </summary>
     public void SetButtonClick(AdMovieClickCallback amc)
     {
-        // Stored here, but the click handler shown only plays a sound.
+        // Stored here and invoked by the click handler in MAIN state.
         AMC = amc;        
     }
 
