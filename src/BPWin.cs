@@ -279,6 +279,7 @@ public class BPWin : MonoBehaviour {
 			// A null result is stored as rc -1 so callers still see an error.
 			if(res == null){
 				Debug.Log(this.ToString() + " : rc-1");
+				state				= State.BPRECOVERY_EXEC;
 				err_result			= new DataBase.DB_Result();
 				err_result.rc		= -1;
 			}else{
