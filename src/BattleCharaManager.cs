@@ -517,9 +517,9 @@ public class BattleCharaManager
 		int[] ylines		= new int[ 4 ] { 2, 1, 0, 3 };
 		if ( bs != null )
 		{
-			// The removal uses GetLineIdx() - 1, while the Set below uses GetLineIdx(). The two
-			// calls work on different lines.
-			servent_line_manager.Del( bs.GetLineIdx() - 1, bs.GetId() );
+			// The removal frees the current line; ReInitServent then puts the line back to
+			// idx for the Set below.
+			servent_line_manager.Del( bs.GetLineIdx(), bs.GetId() );
 			bs.ReInitServent();
 
 			int m_idx = servent_line_manager.Set( bs.GetLineIdx(), bs.GetId() );
