@@ -14,9 +14,12 @@ public class BattleServent : BattleCharaBase {
 
     private DataBase.UsrPlayer usr_player = null;    // ユーザデータ
 
+    private float ini_start_pos_y = 0f;    // 初期化時の列位置Y
+
     // 初期化 //
     public void Init(RectTransform i_rt, RectTransform i_hp_gage_rt, RectTransform i_guide_rt, RectTransform[] i_attack_effect_rt, RectTransform i_attribute_rt, DataBase.UsrPlayer i_usr_player, int i_idx, int i_attribute, int i_line_idx, int i_inner_line_idx, Vector2 i_pos) {
         usr_player = i_usr_player;
+        ini_start_pos_y = i_pos.y;
         Init(i_rt, i_hp_gage_rt, i_attack_effect_rt, i_attribute_rt, usr_player.character_id, i_idx, i_attribute, i_line_idx, i_inner_line_idx, i_pos);
 
         // 操作案内生成 //
@@ -507,6 +510,7 @@ public class BattleServent : BattleCharaBase {
 
         // たま初期化 //
         line_idx = idx;
+        start_pos.y = ini_start_pos_y;    // 初期化位置の列も戻しておく
         SetHp(GetMstHp());
     }
 
