@@ -151,6 +151,10 @@ public class BossBarrier : MonoBehaviour
     {
         animeTimer2 = -1;
         animeCount2 = 0;
+        if (moveState == MoveState.Apear)
+        {
+            animeCount = 0;
+        }
         moveState = MoveState.Clear;
 
 		for (int i = 0; i < 4; i++) {
