@@ -244,9 +244,10 @@ public class ChestManager {
 	public void ReleaseChest(Chest del_ch)
 	{
 		if(del_ch != null){
-			// This matches on enemy_idx alone, so the first listed chest with that index is
-			// destroyed, whatever its wave_no.
-			ReleaseChest(del_ch.enemy_idx);
+			// Only the given chest is removed from the list and destroyed.
+			if(chest_list.Remove(del_ch)){
+				UnityEngine.Object.Destroy(del_ch.rt.gameObject);	// オブジェクト削除
+			}
 		}
 	}
 
