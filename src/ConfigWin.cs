@@ -154,7 +154,8 @@ public class ConfigWin : MonoBehaviour
 			break;
 		case State.CONFIG_OUT:
 			{
-				// Only bgm, se and scroll_button are compared with the copies taken in Initialize.
+				// Only bgm, se and scroll_button are compared with the copies taken in Initialize or
+				// refreshed after the last successful save.
 				// If any differ, the close animation waits for the server save to answer.
 				UsrOption	nowoption = UserParameter.Instance.GetOption();
 				if(
@@ -839,6 +840,9 @@ public class ConfigWin : MonoBehaviour
 			// Any success response moves on to the close animation. setOption_res is kept but does
 			// not change the state.
 			state = State.CONFIG_OUT2;
+			backupOption.bgm_volume = option.bgm_volume;
+			backupOption.se_volume  = option.se_volume;
+			backupOption.scroll_button  = option.scroll_button;
 
 			//1.32 add リクエスト終了
 			ServerControl.Instance.SetErrorCallBack((errorCallBack)null);
