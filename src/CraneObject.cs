@@ -745,7 +745,7 @@ public class CraneObject : MonoBehaviour
 				}
 				else
 				{
-					usrEntry = null;
+					usrEntry = UserParameter.Instance.GetEntry();
 				}
 				usrPlayer = gacha_item_res.char_list;
 				if ((usrPlayer != null) && (usrPlayer.GetLength(0) != 0))
