@@ -2,6 +2,7 @@ namespace DataBase
 {
     using SE.Extensions;
     using System;
+    using System.Globalization;
     using UnityEngine;
 
     /// <summary>
@@ -111,11 +112,23 @@ namespace DataBase
             {
                 this.area_change3_start_date_ = DateTime.Parse(this.area_change3_start_date);
             }
-            // Parsing follows the device's current culture, so a decimal separator that differs
-            // from the server's can make double.Parse throw or misread the value.
+            if(!CSharpExtensions.IsNullOrEmpty(this.last_buy_date))
+            {
+                this.last_buy_date_ = DateTime.Parse(this.last_buy_date);
+            }
+            if(!CSharpExtensions.IsNullOrEmpty(this.created))
+            {
+                this.created_ = DateTime.Parse(this.created);
+            }
+            if(!CSharpExtensions.IsNullOrEmpty(this.modified))
+            {
+                this.modified_ = DateTime.Parse(this.modified);
+            }
+            // Parsing uses the invariant culture, so the server's dot decimal separator is read
+            // the same on every device.
             if(!CSharpExtensions.IsNullOrEmpty(this.game_material_))
             {
-                this.game_material = double.Parse(this.game_material_);
+                this.game_material = double.Parse(this.game_material_, CultureInfo.InvariantCulture);
             }
         }
 
