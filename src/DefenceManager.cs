@@ -1798,7 +1798,7 @@ public class DefenceManager
 				if (enemy_ary[i].IsInitialized())
 				{
 					//表示非表示
-					rader_map.SetEnemyMarkVisible(i, enemy_ary[i].IsVisible());
+					rader_map.SetEnemyMarkVisible(enemy_ary[i].GetIdx(), enemy_ary[i].IsVisible());
 
 					if (enemy_ary[i].IsVisible())
 					{
