@@ -242,16 +242,15 @@ public class EffectManager
     /// <param name="is_force"></param>
     public void ReleaseEffectGroup(int group_id, bool is_force)
     {
-        foreach (EffectObject eff in effect_list)
+        foreach (EffectObject eff in effect_list.ToArray())
         {
             if (eff == null)
             {
                 continue;
             }
 
-            // Only the first effect found with the group id is released, because the loop stops
-            // after the first match; this also keeps the list from changing while it is being
-            // enumerated.
+            // Every effect found with the group id is released; the loop runs over a copy of the
+            // list, so entries can be removed from the list while it is being enumerated.
             if (eff.group_id == group_id)
             {
                 if (is_force)
@@ -261,7 +260,6 @@ public class EffectManager
                 
                 eff.Destroy(is_force);
 				effect_list.Remove(eff);
-                break;
             }
         }
     }
