@@ -17,6 +17,7 @@ public class EffectObject : MonoBehaviour
     public bool is_play = false;            // 現在再生中か？
 
     private int loop_cnt = 0;               // ループのカウント
+    private bool is_resume_play = false;    // 処理再開始時に再生するか？
 
 	/// <summary>
 	/// 生成
@@ -77,6 +78,7 @@ public class EffectObject : MonoBehaviour
         if (is_exe_stop == false)
         {
             // Only particle system 0 is paused and resumed; any other children keep running.
+            is_resume_play = is_play && !IsEnd(0);
             Pause(0);
             is_exe_stop = true;
         }
@@ -89,7 +91,7 @@ public class EffectObject : MonoBehaviour
     {
         if (is_exe_stop == true)
         {
-            Play(0);
+            if (is_resume_play) Play(0);
             is_exe_stop = false;
         }
     }
