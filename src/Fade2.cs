@@ -20,6 +20,7 @@ public class Fade2 : MonoBehaviour
     State state;
     float speed;
     float work_value;
+    bool initialized;
 
     public State FadeState
     {
@@ -47,6 +48,9 @@ public class Fade2 : MonoBehaviour
 
     void Start()
     {
+        if (initialized) {
+            return;
+        }
         work_value = 0.0f;
         if (image == null) {
             image = GetComponent<Image>();
@@ -55,12 +59,14 @@ public class Fade2 : MonoBehaviour
         image.color = new Color(0.0f, 0.0f, 0.0f, 0.0f);
         image.enabled = false;
         speed = DEFAULT_SPD;
+        initialized = true;
     }
 
     public void Initialize()
     {
-        // Start runs again when Unity calls it, which resets alpha and speed after they were set
-        // through Initialize.
+        // When Unity calls Start after this, it does nothing, so alpha and speed set after
+        // Initialize are kept.
+        initialized = false;
         Start();
     }
 
