@@ -235,9 +235,9 @@ public class HeaderPanel : MonoBehaviour {
 		if( num != bef_orb_num ) {
 			bef_orb_num = num;
 			// Example: from 100 to 1100 the step is +100, so the count reaches the target in 10
-			// calls. A gap under 10 gives a step of 0, and the count then stays short of the
-			// target.
+			// calls. A gap under 10 uses a step of 1 toward the target.
 			add_orb_num = (bef_orb_num - current_orb_num) / 10;
+			if( add_orb_num == 0 ) add_orb_num = (bef_orb_num > current_orb_num) ? 1 : -1;
 		}
 
 		if( current_orb_num != bef_orb_num ) {
@@ -271,6 +271,7 @@ public class HeaderPanel : MonoBehaviour {
 		if( num != bef_jewel_num ) {
 			bef_jewel_num = num;
 			add_jewel_num = (bef_jewel_num - current_jewel_num) / 10;
+			if( add_jewel_num == 0 ) add_jewel_num = (bef_jewel_num > current_jewel_num) ? 1 : -1;
 		}
 		if( current_jewel_num != bef_jewel_num ) {
 			current_jewel_num += add_jewel_num;
