@@ -33,6 +33,13 @@ public class HttpRequest : MonoBehaviour {
 
             yield return (www);
 
+            if (!string.IsNullOrEmpty(www.error)) {
+                Debug.Log("HttpRequest failed: " + www.error);
+                callback(null);
+                Destroy(this);
+                yield break;
+            }
+
             callback(www.text);
             Destroy(this);
         }
