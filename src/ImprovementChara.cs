@@ -321,14 +321,14 @@ public class ImprovementChara : ServentChara
 
 	/// <summary>
 	/// Takes the first attribute from 1 to 5 among characters 0 to 3; characters with no attribute
-	/// are skipped. A null entry in those slots would throw.
+	/// are skipped. Empty slots are skipped too.
 	/// </summary>
 	public int GetMineAttribute() {
 		// 置く前に、店長番頭が居るかどうか探して、番頭の属性を取得
 		for (int i = 0; i < 4; i++) {
 			ServentChara serv = TemotteManager.FindServentCharaFromIndex (i);
 			// 属性を持つ場合にはその属性を使う
-			if (serv.GetAttribute() > 0 && serv.GetAttribute() < 6) {
+			if (serv != null && serv.GetAttribute() > 0 && serv.GetAttribute() < 6) {
 				return serv.GetAttribute();
 			}
 		}
