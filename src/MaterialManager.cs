@@ -179,11 +179,11 @@ public class MaterialManager
     // 中断データロード
     public static void BackupLoad(SuspendParam suspendParam)
     {
-        // Index i is passed to AddMaterialValue as it is, 0-based, while Collect passes the
-        // 1-based id.
+        // Index i is converted to the 1-based id before it is passed to AddMaterialValue, as
+        // Collect passes the 1-based id.
         for (int i = 0; i < 8; i++)
         {
-            SceneMain.AddMaterialValue(i, suspendParam.materialCount[i]);
+            SceneMain.AddMaterialValue(i + 1, suspendParam.materialCount[i]);
         }
     }
 }
