@@ -205,7 +205,7 @@ public class MaterialObject : MonoBehaviour
             // The first branch runs when no character is found or the character's type is not 3;
             // only type 3 uses the stamina roll.
             if (chara == null || chara.GetParamType() != 3) { // 炭の男
-	            if (id != 6 || id != 7)
+	            if (id != 6 && id != 7)
 	            {
 	                if (map_param.mine_hit_rate > 0)
 	                {
