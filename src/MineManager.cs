@@ -269,10 +269,14 @@ public class MineManager
 
 		if (nowIdx < max)
 		{
-			// This loop ends only when nowIdx reaches max. If max exceeds the qualifying slots,
-			// both sides run out and it never exits.
+			// This loop ends when nowIdx reaches max or when both sides run out of slots.
 			while (true)
 			{
+				if ((i_l < 0) && (i_r >= ((int)HaremMapObject.ID.MAX)))
+				{
+					break;
+				}
+
 				if (i_l >= 0)
 				{
 					// NORMAL2 is checked before NORMAL1 going left and after it going right. That
