@@ -378,23 +378,26 @@ public class PopupWindow : MonoBehaviour {
     }
 
     /// <summary>
-    /// Unlike the handler above, this one does not check whether closing has started, and it always
-    /// reports status 0.
+    /// Reports status 0, and is ignored once closing has started.
     /// </summary>
     public void OnBackButton2Click(){
-        SoundManager.Instance.playSE(2);
-        state = State.POPUP_OUT_BEFORE;
-        ExecStatus = 0;
+        if(state != State.POPUP_OUT && state != State.POPUP_OUT_BEFORE && state != State.POPUP_OUT_WAIT){
+            SoundManager.Instance.playSE(2);
+            state = State.POPUP_OUT_BEFORE;
+            ExecStatus = 0;
+        }
     }
     
     /// <summary>
-    /// Reports status 1 whether or not closing has already started.
+    /// Reports status 1, and is ignored once closing has started.
     /// </summary>
     public void OnBackButtonExec(){
-        if (buttonMode == 2) SoundManager.Instance.playSE(57);
-        else SoundManager.Instance.playSE(5);
+        if(state != State.POPUP_OUT && state != State.POPUP_OUT_BEFORE && state != State.POPUP_OUT_WAIT){
+            if (buttonMode == 2) SoundManager.Instance.playSE(57);
+            else SoundManager.Instance.playSE(5);
 
-        state = State.POPUP_OUT_BEFORE;
-        ExecStatus = 1;
+            state = State.POPUP_OUT_BEFORE;
+            ExecStatus = 1;
+        }
     }
 }
