@@ -63,6 +63,9 @@ namespace UnityEngine {
 			asset.name = name;
 			return new AssetBundleRequest(asset);
 		}
+
+		// The bundle holds nothing here, so there is nothing to free.
+		public void Unload(bool unloadAllLoadedObjects) { }
 	}
 
 	public class AssetBundleRequest : AsyncOperation {

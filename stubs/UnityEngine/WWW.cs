@@ -62,6 +62,12 @@ namespace UnityEngine {
 				return bundle;
 			}
 		}
+
+		// Frees what was read.
+		public void Dispose() {
+			data = null;
+			bundle = null;
+		}
 	}
 
 	public class WWWForm {

@@ -321,6 +321,13 @@ namespace SE.NetClient {
 			url = "file://" + file_name;
 			
 			if(this.read_servent_num != this.read_servent_num_bef){
+				if(bundle != null) {
+					bundle.Unload(false);
+					bundle = null;
+				}
+				if(r_www != null) {
+					r_www.Dispose();
+				}
 				r_www = new WWW(url);
 			}
 		}
@@ -329,6 +336,10 @@ namespace SE.NetClient {
 			// Reads the bundle from the current r_www; the same request serves every clip of one
 			// pack.
 			bundle  = r_www.assetBundle;
+			if(bundle == null) {
+				is_read_asset = false;
+				yield break;
+			}
 			// Asset names follow "Vo{pack:000}_{idx:000}", e.g. pack 12 and index 3 give
 			// "Vo012_003".
 			string  f_name = string.Format("Vo{0:000}_{1:000}", read_servent_num, read_idx);
