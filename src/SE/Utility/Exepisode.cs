@@ -54,10 +54,9 @@ namespace SE.Utility
 		public DataBase.MstExepisode[] GetEnableExepisode()
 		{
 			int nowCount = 0;
-			// The result buffer holds at most 100 episodes; a 101st enabled episode would throw
-			// IndexOutOfRangeException at the store below.
-			DataBase.MstExepisode[] enableMstExepisode = new DataBase.MstExepisode[100];
-			for (int i = 0; i < 100; i++)
+			// The result buffer is sized to the master array, so every enabled episode fits.
+			DataBase.MstExepisode[] enableMstExepisode = new DataBase.MstExepisode[mstExepisode.Length];
+			for (int i = 0; i < enableMstExepisode.Length; i++)
 			{
 				enableMstExepisode[i] = new DataBase.MstExepisode();
 			}
