@@ -1923,9 +1923,10 @@ public class SceneDefence : SceneBase
 			
 			// Without storage permission, a popup is shown instead and the menus are not moved.
 			if( false == PermissionUtility.Check( PermissionUtility.EnumPermission.WRITE_EXTERNAL_STORAGE )){
+				nextState2 = State2.NONE;
 				state2 = State2.CAPTURE_NOT_PERMISSION;
 			}else{
-				nextState2 = state2;
+				nextState2 = State2.NONE;
 				state2 = State2.CAPTURE_OUT;
 				hp_mod.HeaderPanelOut();
 			}
