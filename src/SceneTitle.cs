@@ -276,8 +276,8 @@ public class SceneTitle : SceneBase {
 					if(inputNameObj.IsSuccess()){
 						// サーバーに接続
 						var nm = inputNameObj.getUserName();
-						// On success MakeEnd moves to READ_WAIT; on failure NameError only logs,
-						// so state stays USER_MAKE and the title waits with no way out.
+						// On success MakeEnd moves to READ_WAIT; on failure NameError logs and
+						// returns the title to MAIN_LOOP.
 						m_corCreateID = StartCoroutine( CreateUserID( MakeEnd, NameError, nm ) );
 						state = State.USER_MAKE;
 					}else{
@@ -548,8 +548,13 @@ public class SceneTitle : SceneBase {
 	private DataBase.DB_Result m_dbUserIdRes;
 	private int m_dbWaitCount;
 	IEnumerator CreateUserID( UnityAction<int> next, UnityAction<int> error, string name ) {
+		bool WwwEnd = false;
+		bool WwwError = false;
+		int ErrorRc = -1;
 		SE.NetClient.ServerControl.Instance.SetErrorCallBack((DataBase.DB_Result res)=>{
 			if(res == null) {
+				WwwError = true;
+				WwwEnd = true;
 				Debug.Log(this.ToString()+" : rc-1"); return;
 			}
 			switch(res.rc) {
@@ -565,18 +570,25 @@ public class SceneTitle : SceneBase {
 				case 10:break;
 			}
 			Debug.Log(this.ToString()+" : rc"+res.rc + " " + res.err);
+			ErrorRc = res.rc;
+			WwwError = true;
+			WwwEnd = true;
 		});
-		bool WwwEnd = false;
 		string ReciveText = string.Empty;
 		SE.NetClient.ServerControl.Instance.CreateUserID(name, string.Empty,(string text) => {
 			WwwEnd = true;
 			ReciveText = text;
 		} );
-		// Polls once per frame until the response callback fires; it has no timeout.
+		// Polls once per frame until the response or error callback fires; it has no timeout.
 		do {
 			yield return null;
 		} while(false == WwwEnd);
 
+		if(WwwError) {
+			error( ErrorRc );
+			SE.NetClient.ServerControl.Instance.SetErrorCallBack(null);
+			yield break;
+		}
 		m_dbUserIdRes = SE.Utility.Json.Deserialize<DataBase.DB_Result>(ReciveText);
 		// m_dbWaitCount is only decremented here and never read.
 		m_dbWaitCount--;
@@ -595,6 +607,9 @@ public class SceneTitle : SceneBase {
 
 	private void NameError(int id) {
 		Debug.Log("CreateID Error:" + id);
+		push_obj.SetActive(true);
+		state = State.MAIN_LOOP;
+		mask_obj.SetActive(false);
 	}
 
 	private DataBase.TakeOverExe_Res m_dbTakeOverRes;
