@@ -107,7 +107,9 @@ public class ServentImg2Control : MonoBehaviour {
 			// nothing, and the same id can occupy two slots.
 			if (serventId[i] == 0) {
 				serventId[i] = servent_id;
-				eraseServentId = -1;
+				if (eraseServentId == servent_id) {
+					eraseServentId = -1;
+				}
 
 				// The id is zero-padded to six digits, so id 34 loads images/EventServent/000034.
 				string path_img = string.Format("images/EventServent/{0:000000}", servent_id);
@@ -205,9 +207,11 @@ public class ServentImg2Control : MonoBehaviour {
 			return;
 		}
 
-		// Only exit modes 3, 4, 6 and 7 set the erase mark; any other mode cancels an erase that
-		// is still pending.
-		eraseServentId = -1;
+		// Only exit modes 3, 4, 6 and 7 set the erase mark; any other mode for the same portrait
+		// cancels its erase that is still pending.
+		if (eraseServentId == servent_id) {
+			eraseServentId = -1;
+		}
 		for (int i = 0; i < serventImageMax; i++) {
 			if (serventId[i] == servent_id) {
 				ServentImage2 serventImg_0 = serventImg[i].GetComponent<ServentImage2> ();
