@@ -71,8 +71,8 @@ public class ServentScrollView : MonoBehaviour {
     private Vector2[]					DropPositionLU = new Vector2[8];
     private Vector2[]					DropPositionRD = new Vector2[8];
 	/// <summary>
-	/// Scroll target per icon, filled in child order by UpdateScrollContentSize; more than 100
-	/// icons would index past the end.
+	/// Scroll target per icon, filled in child order by UpdateScrollContentSize; the table grows
+	/// when more than 100 icons are laid out.
 	/// </summary>
 	private Vector2[]					scrollPosTbl = new Vector2[100];
 	private SE.Utility.MovePosition		moveObject = new SE.Utility.MovePosition();
@@ -296,7 +296,7 @@ public class ServentScrollView : MonoBehaviour {
 				prefab_resource3[formId-1] = Resources.Load(PREFAB_PATH3+formId) as GameObject;
 			}
 			prefab2 = (GameObject)Instantiate(prefab_resource3[formId-1]);
-            prefab2.transform.SetParent(content.formObj.transform, false);
+            prefab2.transform.SetParent(icon.transform, false);
 			prefab2.name = "form_num";
 		}
 
@@ -520,6 +520,9 @@ public class ServentScrollView : MonoBehaviour {
 			t.GetComponent<RectTransform>().anchoredPosition = pos;
 			// Target moves the content so the icon's left edge sits 40 units in from the left; for
 			// the example x=214 that is -106.
+			if ( idxSum >= scrollPosTbl.Length ) {
+				System.Array.Resize( ref scrollPosTbl, scrollPosTbl.Length * 2 );
+			}
 			scrollPosTbl[idxSum++] = new Vector2( - ( pos.x - (content_width / 2.0f) ) + 40.0f , pos.y);
 			if ( x_max < x ) {
 				x_max = x;
