@@ -114,7 +114,7 @@ public class SplitCamera {
 				{
 					if(this.move_target[i] != null){
 						//!< ターゲットに追従
-						this.SetPos(1, this.move_target[i].GetPos().x + this.cam_pos_offset[i].x, this.move_target[i].GetPos().y);
+						this.SetPos(i, this.move_target[i].GetPos().x + this.cam_pos_offset[i].x, this.move_target[i].GetPos().y);
 					}
 				}
 				break;
