@@ -22,7 +22,7 @@ public class TalkPanel : MonoBehaviour
     {
         // Advances only while the shown text differs from the stored line; TalkFlush makes them
         // equal, which stops it.
-        if(talk_str != talk_text.text)
+        if(talk_str != null && talk_str != talk_text.text)
         {
             // seek_spd is a fraction of a character per frame; at 0.1, str_cnt rises by one every
             // ten frames.
@@ -31,6 +31,7 @@ public class TalkPanel : MonoBehaviour
             {
                 seek -= 1;
                 str_cnt++;
+                talk_text.text = talk_str.Substring(0, Mathf.Min(str_cnt, talk_str.Length));
             }
         }
     }
