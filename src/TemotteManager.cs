@@ -236,9 +236,11 @@ public class TemotteManager {
 			}
 
 			if( old_sc != null) {
+				home_departure_list.Remove(old_sc);
 				ReleaseServentChara(old_sc);
 			}
 			if( new_sc != null) {
+				home_departure_list.Remove(new_sc);
 				ReleaseServentChara(new_sc);
 			}
 
