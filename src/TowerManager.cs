@@ -1283,7 +1283,7 @@ public class TowerManager
         {
             if (max == 0)
             {
-                // Row k matches when the sum of the earlier rows' tower_max is below tower_num and
+                // Row k matches when the previous row's tower_max is below tower_num and
                 // tower_num is at most row k's own tower_max. Only the first row accepts 0.
                 // Example with rows 5 and 12: tower_num 3 gives row 0, 8 gives row 1, and a value
                 // that matches no row returns null.
@@ -1302,7 +1302,7 @@ public class TowerManager
                 }
             }
 
-            max += mm.tower_max;
+            max = mm.tower_max;
         }
 
         return map;
