@@ -229,6 +229,25 @@ public class DefenceTests
 		Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == "map", 120));
 	}
 
+	// The capture button slides the menus out, takes the shot and opens the capture menu; once it
+	// closes the menus slide back. Pressed again while they slide, it takes another, and after that
+	// the battle's menu is idle again.
+	[Fact]
+	public void CaptureAgainWhileTheMenusSlideBackEndsWithTheMenuIdle()
+	{
+		Resident("1111111111", 0);
+		SceneDefence sd = LoadDefence(202);
+		Assert.True(Host.RunUntil(() => Manager(sd) != null && Manager(sd).IsStart(), 300));
+		CaptureMenu menu = sd.CaptureMenuObj.GetComponent<CaptureMenu>();
+		for (int shot = 0; shot < 2; shot++) {
+			sd.CaptureButton();
+			Assert.True(Host.RunUntil(() => sd.CaptureMenuObj.activeSelf && State(menu) == "UNIT", 60));
+			menu.OnBackButtonClick();
+			Assert.True(Host.RunUntil(() => Get(sd, "state2").ToString() == "CAPTURE_IN_WAIT", 60));
+		}
+		Assert.True(Host.RunUntil(() => Get(sd, "state2").ToString() == "NONE", 60));
+	}
+
 	// With the battle flags 4-9 unset, each battle tutorial opens once in its turn (start, gauge,
 	// first unit out, first unit sent, first fight, win) and the flags are saved on the server.
 	[Fact]
@@ -389,6 +408,13 @@ public class DefenceTests
 		sd.resultGetItem = Ui("ResultGetItem", canvas);
 		sd.configMask = Ui("ConfigMask", canvas);
 		sd.shopGameObject = Kids(canvas, "Shop0", "JewelShop");
+		CaptureMenu cm = Ui<CaptureMenu>("CaptureMenu", canvas);
+		cm.material_text_obj = Ui("Material", cm.transform);
+		cm.back_obj = Ui("Back", cm.transform, typeof(Button));
+		cm.root_obj = sd.rootObj;
+		cm.gameObject.SetActive(false);
+		sd.CaptureMenuObj = cm.gameObject;
+		sd.CaptureMaskObj = Ui("CaptureMask", canvas);
 		return sd;
 	}
 
