@@ -304,6 +304,22 @@ public class MainSceneTests : IDisposable
 		Assert.Equal(0, (int)u.Option["se_volume"]);
 		Assert.Equal(1, (int)u.Option["scroll_button"]);
 		Assert.Equal(100, (int)u.Option["voice_volume"]);
+
+		// Opening the user info saves the SE switched on; switched off again after it, closing
+		// sends that too.
+		win = OpenConfig();
+		Press(win, ConfigWin.CONFIGOBJ_SWITCH_SE);
+		win.OnUsrInfoButtonClick();
+		UsrInfoWin info = null;
+		Assert.True(Host.RunUntil(() => (info = main.configRootObj.GetComponentInChildren<UsrInfoWin>()) != null, 30));
+		Assert.Equal(100, (int)u.Option["se_volume"]);
+		Host.RunFrames(12);
+		info.OnBackButtonClick();
+		Assert.True(Host.RunUntil(() => State(win) == "CONFIG", 60));
+		Press(win, ConfigWin.CONFIGOBJ_SWITCH_SE);
+		Press(win, ConfigWin.CONFIGOBJ_BACK_BUTTON);
+		Assert.True(Host.RunUntil(() => win == null, 60));
+		Assert.Equal(0, (int)u.Option["se_volume"]);
 	}
 
 	static ConfigWin OpenConfig()
