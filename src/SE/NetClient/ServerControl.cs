@@ -2,6 +2,7 @@ namespace SE.NetClient {
 	using System;
 	using System.Collections;
 	using System.Collections.Generic;
+	using System.Globalization;
 	using UnityEngine;
 
 	/// <summary>
@@ -98,7 +99,8 @@ namespace SE.NetClient {
 		private void Send(Request r, params object[] fields) {
 			for(int i = 0; i < fields.Length; i += 2) {
 				object v = fields[i + 1];
-				r.form.AddField((string)fields[i], v == null ? string.Empty : v.ToString());
+				// Numbers go out with the dot that the server reads, whatever the device's language.
+				r.form.AddField((string)fields[i], v == null ? string.Empty : Convert.ToString(v, CultureInfo.InvariantCulture));
 			}
 			queue.Add(r);
 			if(current == null) {
