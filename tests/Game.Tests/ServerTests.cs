@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using SE.NetClient;
@@ -55,5 +57,22 @@ public class ServerTests
 		// The queue goes on: the next request still gets its reply.
 		Assert.True(Host.RunUntil(() => ServerControl.Instance.IsConnectEnd("Master2"), 100));
 		Assert.True(ServerControl.Instance.isConnect());
+	}
+
+	// On a device whose language writes decimals with a comma, material still goes both ways with
+	// the server's dot: the entry's 12.5 reads as 12.5, and 2.5 more is sent as 2.5.
+	[Fact]
+	public void MaterialTravelsWithADotUnderACommaLanguage()
+	{
+		CultureInfo before = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+		try {
+			GameServer.User u = TestEnv.NewUser(e => e.Entry["game_material_"] = "12.5");
+			Assert.Equal(12.5, UserParameter.Instance.GetEntry().game_material);
+			TestEnv.Call(cb => ServerControl.Instance.SetPlayerAndEntry(new Dictionary<string, string>(), 2.5, 0, 0, 1, 1, 0, null, cb));
+			Assert.Equal("15", (string)u.Entry["game_material_"]);
+		} finally {
+			CultureInfo.CurrentCulture = before;
+		}
 	}
 }
