@@ -32,7 +32,7 @@ public class MainSceneTests : IDisposable
 		Assert.True(at < 0, at < 0 ? "" : text.Substring(Math.Max(0, at - 40), Math.Min(600, text.Length - Math.Max(0, at - 40))));
 	}
 
-	// 1. The build button held (its pointer-down handler) charges the panel from the material; the
+	// The build button held (its pointer-down handler) charges the panel from the material; the
 	// full gauge builds the floor (on island 1 each costs 1000) and sends the cost to the server.
 	// Short of the next floor's cost, the held button leaves the panel waiting: nothing is sent.
 	[Fact]
@@ -59,7 +59,7 @@ public class MainSceneTests : IDisposable
 		Assert.Equal(sent, Requests("SetPlayerAndEntry"));
 	}
 
-	// 2. A worker digs a mine and a material drops; a tap on it collects it into
+	// A worker digs a mine and a material drops; a tap on it collects it into
 	// UserParameter.addMaterial, and leaving for home sends that to the server.
 	[Fact]
 	public void DugMaterialTappedIsCollectedAndSentOnLeaving()
@@ -79,7 +79,7 @@ public class MainSceneTests : IDisposable
 		Assert.Equal(worth, UserParameter.Instance.GetEntry().game_material);
 	}
 
-	// 2. Back from a pause of three and a half minutes with an auto collector in the team, the
+	// Back from a pause of three and a half minutes with an auto collector in the team, the
 	// scene asks the server's time, offers the collected material in a popup; on OK its count is
 	// sent with the next entry update and the server keeps it.
 	[Fact]
@@ -106,7 +106,7 @@ public class MainSceneTests : IDisposable
 		Assert.Equal(3, UserParameter.Instance.GetEntry().game_material);
 	}
 
-	// 3. A tired worker's balloon drink button: one drink fewer at the server, the worker full again.
+	// A tired worker's balloon drink button: one drink fewer at the server, the worker full again.
 	[Fact]
 	public void TiredWorkersDrinkButtonUsesADrinkAndRefillsHim()
 	{
@@ -125,7 +125,7 @@ public class MainSceneTests : IDisposable
 		Assert.False(drink.gameObject.activeInHierarchy);
 	}
 
-	// 3. The formation card of a tired worker: its recovery button fills him locally; its drink
+	// The formation card of a tired worker: its recovery button fills him locally; its drink
 	// button, confirmed, uses a drink at the server and fills him again.
 	[Fact]
 	public void FormationCardRecoversFreeAndWithADrink()
@@ -154,7 +154,7 @@ public class MainSceneTests : IDisposable
 		Assert.Equal(0, UserParameter.Instance.GetItemId(1).item_num);
 	}
 
-	// 4. The silver crane: one draw on its bar's handle costs 100 material at the server, and the
+	// The silver crane: one draw on its bar's handle costs 100 material at the server, and the
 	// drawn worker is shown and joins UserParameter's players and collection; ten draws show ten;
 	// short of a draw's cost, the player gets the notice and nothing is drawn.
 	[Fact]
@@ -209,7 +209,7 @@ public class MainSceneTests : IDisposable
 		return shown;
 	}
 
-	// 5. With a ticket, the roulette button opens the wheel; a spin draws the roulette gacha at
+	// With a ticket, the roulette button opens the wheel; a spin draws the roulette gacha at
 	// the server, which takes a ticket and gives the prize that the wheel then shows.
 	[Fact]
 	public void RouletteSpinUsesTicketAndGivesPrize()
@@ -238,7 +238,7 @@ public class MainSceneTests : IDisposable
 	static readonly Dictionary<int, string> Amounts = new Dictionary<int, string> {
 		{ 14, "game_jewel" }, { 15, "game_material_" }, { 16, "game_orb" } };
 
-	// 6. The header's jewel button opens the shop; a pack's buy button, confirmed, goes to billing.
+	// The header's jewel button opens the shop; a pack's buy button, confirmed, goes to billing.
 	// As billing answers by default (not paid) nothing is bought and the shop is back; paid, the
 	// server adds the pack's jewels.
 	[Fact]
@@ -273,7 +273,7 @@ public class MainSceneTests : IDisposable
 		Assert.True(main.shopGameObject[1].activeSelf);
 	}
 
-	// 7. The header's config button opens the settings; each switch changes UserParameter's option
+	// The header's config button opens the settings; each switch changes UserParameter's option
 	// and SoundManager's volume at once. Closing after the voice switch alone sends nothing; after
 	// the others it sends the changed options.
 	[Fact]

@@ -13,7 +13,7 @@ using static TestEnv;
 // inquiry, screenshot and share, and the windows that nothing opens.
 public class MainWindowTests
 {
-	// 8. The last tutorial step (14) opens the tutorial 120 window from master data; its two pages
+	// The last tutorial step (14) opens the tutorial 120 window from master data; its two pages
 	// are turned with taps on the mask, the jewel popup closes with a tap, and the step goes to 99
 	// at the server with the 300 tutorial jewels, held here too, and the header comes back.
 	[Fact]
@@ -40,7 +40,7 @@ public class MainWindowTests
 		Assert.True(main.hp_mod.gameObject.activeSelf);
 	}
 
-	// 9. From the second floor on the battle window shows BP (3 of 5 pips lit) and the time to the
+	// From the second floor on the battle window shows BP (3 of 5 pips lit) and the time to the
 	// next one; its button sends the material and players (SetPlayerAndEntry) and goes to the
 	// battle map, marked as entered from the main scene.
 	[Fact]
@@ -64,7 +64,7 @@ public class MainWindowTests
 		Assert.Equal("main", UserParameter.Instance.GetSuspendParameter().BattleMapBack);
 	}
 
-	// 10. The unit menu lists the players (Pick in slot 1, Shovel out of the team); the second time
+	// The unit menu lists the players (Pick in slot 1, Shovel out of the team); the second time
 	// it opens (from scale 0, where the cards' drop areas once collapsed), Shovel dragged onto the
 	// second card joins slot 2, and once the menu has closed the island makes his worker and sends
 	// it off with Pick's.
@@ -91,7 +91,7 @@ public class MainWindowTests
 		Assert.NotNull(TemotteManager.FindServentChara(2));
 	}
 
-	// 11. The config button's window opens the user info, which shows the name, material, workers
+	// The config button's window opens the user info, which shows the name, material, workers
 	// and items; back in the config window, the inquiry opens a mail to support that carries the
 	// name and the inquiry id (the user id in ten digits).
 	[Fact]
@@ -132,7 +132,7 @@ public class MainWindowTests
 		Assert.Contains("\nプレイヤー名：Tester\nお問い合わせＩＤ：" + user.Id.ToString("D10") + "\n", url);
 	}
 
-	// 12. The capture button clears the screen and takes the shot; in the capture menu, sharing
+	// The capture button clears the screen and takes the shot; in the capture menu, sharing
 	// with no app installed says so over the error mask, and saving stores the picture, closes the
 	// menu and the game goes on.
 	[Fact]
@@ -158,7 +158,7 @@ public class MainWindowTests
 		Assert.Single(Directory.GetFiles(Path.Combine(Application.persistentDataPath, "Pictures"), "*.png"));
 	}
 
-	// 13. The login bonus window on the second login: the calendar has each day's bonus from
+	// The login bonus window on the second login: the calendar has each day's bonus from
 	// master data (material, keys, items, jewels), the first day checked and today marked; the get
 	// button tells today's item, and the window closes after the popup.
 	[Fact]
@@ -187,7 +187,7 @@ public class MainWindowTests
 		Assert.True(Host.RunUntil(() => !w.IsActiveAndEnabled(), 40));
 	}
 
-	// 13. Side episodes: episode 101 wants Pick in the collection, so it unlocks for a player who
+	// Side episodes: episode 101 wants Pick in the collection, so it unlocks for a player who
 	// has him and not for one who has only Shovel; its list entry shows NEW and a tap hands the
 	// episode on.
 	[Fact]
@@ -216,7 +216,7 @@ public class MainWindowTests
 		Assert.Equal("101:1", tapped);
 	}
 
-	// 13. The stage window of map 1 for a player who has cleared its first stage: three stages
+	// The stage window of map 1 for a player who has cleared its first stage: three stages
 	// from master data, the first two open and the boss stage shut, each with its distance and BP,
 	// no way up yet, the team's leader shown; a tap on a stage hands its id on.
 	[Fact]
@@ -247,7 +247,7 @@ public class MainWindowTests
 		Assert.Equal(102, chosen);
 	}
 
-	// 13. A servant's detail once the voices are loaded (as the title loads them): name, nickname
+	// A servant's detail once the voices are loaded (as the title loads them): name, nickname
 	// and text from master data, and the voice button plays one of the servant's lines.
 	[Fact]
 	public void ServentDetailShowsTextsAndPlaysAVoice()
