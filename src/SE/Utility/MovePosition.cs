@@ -102,7 +102,7 @@ namespace SE.Utility
         public void CalcMoveValueGameObjectScale()
         {
             Vector2 vector = this.CalcMoveValue();
-            ((RectTransform) this.myObj.GetComponent<RectTransform>()).localScale = new Vector2(vector.x, vector.y);
+            this.myObj.GetComponent<RectTransform>().localScale = new Vector2(vector.x, vector.y);
         }
 
         public bool IsMoveEnd()
@@ -231,7 +231,7 @@ namespace SE.Utility
         public void SetMoveValueForGameObjectScale(MoveState Mode, GameObject obj, Vector2 start_scale, Vector2 end_scale, int MoveTime)
         {
             this.myObj = obj;
-            ((RectTransform) obj.GetComponent<RectTransform>()).localScale = new Vector2(start_scale.x, start_scale.y);
+            obj.GetComponent<RectTransform>().localScale = new Vector2(start_scale.x, start_scale.y);
             this.SetMoveValue(Mode, start_scale, end_scale, MoveTime);
         }
 
@@ -248,7 +248,7 @@ namespace SE.Utility
         public void SetMoveValueForGameObjectScaleNowScale(MoveState Mode, GameObject obj, Vector2 end_scale, int MoveTime)
         {
             this.myObj = obj;
-            this.SetMoveValue(Mode, ((RectTransform) obj.GetComponent<RectTransform>()).localScale, end_scale, MoveTime);
+            this.SetMoveValue(Mode, obj.GetComponent<RectTransform>().localScale, end_scale, MoveTime);
         }
 
         public enum MoveDirection
