@@ -62,7 +62,7 @@ public class SceneBoot : SceneBase {
 				break;
 			case State.FADE_IN_WAIT:
 				fadeTime--;
-				fadeObj.GetComponent<Image>().color = new Color(0, 0, 0, (((float)fadeTime / (float)fadeTimeMax)) * 1);
+				fadeObj.GetComponent<Image>().color = new Color(0, 0, 0, ((fadeTime / fadeTimeMax)) * 1);
 				if( fadeTime <= 0) {
 					state = State.LOGO_WAIT;
 					logoTime = logoTimeMax;
@@ -81,7 +81,7 @@ public class SceneBoot : SceneBase {
 			case State.FADE_OUT_WAIT:
 				// fadeTime is 0 at this point, so alpha climbs back to 1 over 30 frames.
 				fadeTime++;
-				fadeObj.GetComponent<Image>().color = new Color(0, 0, 0, (((float)fadeTime / (float)fadeTimeMax)) * 1);
+				fadeObj.GetComponent<Image>().color = new Color(0, 0, 0, ((fadeTime / fadeTimeMax)) * 1);
 				if( fadeTime >= fadeTimeMax) {
 					Fade.FadeOutEnd();
 					state = State.END;
