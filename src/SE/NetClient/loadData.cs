@@ -160,9 +160,9 @@ namespace SE.NetClient {
 						break;
 					}
 					string url = string.Empty;
-					if((int)Define.voice_server_dir == 1){
+					if(Define.voice_server_dir == 1){
 						url = "http://dev.voice-assets.example/AssetBundles/";
-					}else if((int)Define.voice_server_dir == 2){
+					}else if(Define.voice_server_dir == 2){
 						url = "http://staging.voice-assets.example/AssetBundles/";
 					}else{
 						url = "https://cdn.voice-assets.example/app/0.4/AssetBundles/";
