@@ -3039,7 +3039,7 @@ public class SceneMain : SceneBase {
 				
 				for (int i = 0; i < (int)crane_basket_out_num_frame_calc; i++) {
 					material_num = UnityEngine.Random.Range(1, 6);
-					material_obj = MaterialManager.MakeMaterialObject((int)material_num, 30, true);
+					material_obj = MaterialManager.MakeMaterialObject(material_num, 30, true);
 	
 					rt = scroll_bg_obj.GetComponent<RectTransform>();
 					posB     = new Vector2(-rt.anchoredPosition.x, 850f);
