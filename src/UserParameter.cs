@@ -258,8 +258,7 @@ public class UserParameter : MonoBehaviour
             return null;
         }
 
-        DataBase.UsrPlayer player = Array.Find(m_usrParam.savedata.player, m => m.character_id == chracter_id);
-        return player;
+        return Array.Find(m_usrParam.savedata.player, m => m.character_id == chracter_id);
     }
 
     public DataBase.UsrPlayer GetPlayerFromPlayerID(int player_id)
@@ -268,8 +267,7 @@ public class UserParameter : MonoBehaviour
         {
             return null;
         }
-        DataBase.UsrPlayer player = Array.Find(m_usrParam.savedata.player, m => m.player_id == player_id);
-        return player;
+        return Array.Find(m_usrParam.savedata.player, m => m.player_id == player_id);
     }
     public DataBase.UsrPlayer GetPlayerFromCharacterID(int charcter_id)
     {
@@ -277,8 +275,7 @@ public class UserParameter : MonoBehaviour
         {
             return null;
         }
-        DataBase.UsrPlayer player = Array.Find(m_usrParam.savedata.player, m => m.character_id == charcter_id);
-        return player;
+        return Array.Find(m_usrParam.savedata.player, m => m.character_id == charcter_id);
     }
 
     public UsrPlayer[] GetPlayerAll()
@@ -765,8 +762,7 @@ public class UserParameter : MonoBehaviour
 
     public UsrItem GetItemId(int item_id)
     {
-        UsrItem usrItem = Array.Find(m_usrParam.savedata.item, m => m.item_id == item_id);
-        return usrItem;
+        return Array.Find(m_usrParam.savedata.item, m => m.item_id == item_id);
     }
 
     /// <summary>
@@ -864,8 +860,7 @@ public class UserParameter : MonoBehaviour
 
     public UsrExepisode GetExepisode(int episode_id)
     {
-        UsrExepisode usrExepisode = Array.Find(m_usrParam.savedata.exepisode, m => m.episode_id == episode_id);
-        return usrExepisode;
+        return Array.Find(m_usrParam.savedata.exepisode, m => m.episode_id == episode_id);
     }
 
     /// <summary>
