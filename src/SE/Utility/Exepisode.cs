@@ -115,7 +115,7 @@ namespace SE.Utility
 						if (oneExepisode.need_character1 != 0)
 						{
 							//図鑑に登録されているかどうか
-							if (System.Array.FindIndex<DataBase.UsrCollection>(usrCollection, delegate(DataBase.UsrCollection m) { return m.item_type == 2 && m.item_id == oneExepisode.need_character1; }) < 0)
+							if (System.Array.FindIndex<DataBase.UsrCollection>(usrCollection, delegate(DataBase.UsrCollection m) { return m.item_type == Define.ITEM_TYPE_CHAR && m.item_id == oneExepisode.need_character1; }) < 0)
 							{
 								continue;	//条件未達成なので次へ
 							}
@@ -123,7 +123,7 @@ namespace SE.Utility
 						if (oneExepisode.need_character2 != 0)
 						{
 							//図鑑に登録されているかどうか
-							if (System.Array.FindIndex<DataBase.UsrCollection>(usrCollection, delegate(DataBase.UsrCollection m) { return m.item_type == 2 && m.item_id == oneExepisode.need_character2; }) < 0)
+							if (System.Array.FindIndex<DataBase.UsrCollection>(usrCollection, delegate(DataBase.UsrCollection m) { return m.item_type == Define.ITEM_TYPE_CHAR && m.item_id == oneExepisode.need_character2; }) < 0)
 							{
 								continue;	//条件未達成なので次へ
 							}
@@ -131,7 +131,7 @@ namespace SE.Utility
 						if (oneExepisode.need_character3 != 0)
 						{
 							//図鑑に登録されているかどうか
-							if (System.Array.FindIndex<DataBase.UsrCollection>(usrCollection, delegate(DataBase.UsrCollection m) { return m.item_type == 2 && m.item_id == oneExepisode.need_character3; }) < 0)
+							if (System.Array.FindIndex<DataBase.UsrCollection>(usrCollection, delegate(DataBase.UsrCollection m) { return m.item_type == Define.ITEM_TYPE_CHAR && m.item_id == oneExepisode.need_character3; }) < 0)
 							{
 								continue;	//条件未達成なので次へ
 							}
@@ -145,7 +145,7 @@ namespace SE.Utility
 						if (oneExepisode.need_character1 != 0)
 						{
 							//図鑑に登録されているかどうか
-							if (System.Array.FindIndex<DataBase.UsrCollection>(usrCollection, delegate(DataBase.UsrCollection m) { return m.item_type == 2 && m.item_id == oneExepisode.need_character1; }) >= 0)
+							if (System.Array.FindIndex<DataBase.UsrCollection>(usrCollection, delegate(DataBase.UsrCollection m) { return m.item_type == Define.ITEM_TYPE_CHAR && m.item_id == oneExepisode.need_character1; }) >= 0)
 							{
 								needFlag = true;
 							}
@@ -153,7 +153,7 @@ namespace SE.Utility
 						if (oneExepisode.need_character2 != 0)
 						{
 							//図鑑に登録されているかどうか
-							if (System.Array.FindIndex<DataBase.UsrCollection>(usrCollection, delegate(DataBase.UsrCollection m) { return m.item_type == 2 && m.item_id == oneExepisode.need_character2; }) >= 0)
+							if (System.Array.FindIndex<DataBase.UsrCollection>(usrCollection, delegate(DataBase.UsrCollection m) { return m.item_type == Define.ITEM_TYPE_CHAR && m.item_id == oneExepisode.need_character2; }) >= 0)
 							{
 								needFlag = true;
 							}
@@ -161,7 +161,7 @@ namespace SE.Utility
 						if (oneExepisode.need_character3 != 0)
 						{
 							//図鑑に登録されているかどうか
-							if (System.Array.FindIndex<DataBase.UsrCollection>(usrCollection, delegate(DataBase.UsrCollection m) { return m.item_type == 2 && m.item_id == oneExepisode.need_character3; }) >= 0)
+							if (System.Array.FindIndex<DataBase.UsrCollection>(usrCollection, delegate(DataBase.UsrCollection m) { return m.item_type == Define.ITEM_TYPE_CHAR && m.item_id == oneExepisode.need_character3; }) >= 0)
 							{
 								needFlag = true;
 							}
