@@ -457,8 +457,8 @@ public class SceneDefence : SceneBase
 		if ((int)state == (int)(State.NONE))
 		{
 			// menu_button
-			int flag3 = tutorialControl.getTutorialFlag( usrEntry, 3 );
-			int flag4 = tutorialControl.getTutorialFlag( usrEntry, 4 );
+			int flag3 = tutorialControl.getTutorialFlag( usrEntry, Define.TUTORIAL_FLAG_BATTLE_MAP );
+			int flag4 = tutorialControl.getTutorialFlag( usrEntry, Define.TUTORIAL_FLAG_BATTLE01 );
 			if (flag4 == 0) {
 				state = State.TUTORIAL01;
 				Debug.Log(flag3);
@@ -468,7 +468,7 @@ public class SceneDefence : SceneBase
 		//　チュートリアルリストの確認
 		if ((int)state == (int)(State.NONE))
 		{
-			int flag5 = tutorialControl.getTutorialFlag( usrEntry, 5 );
+			int flag5 = tutorialControl.getTutorialFlag( usrEntry, Define.TUTORIAL_FLAG_BATTLE02 );
 			if (flag5 == 0) {
 				if ( isGageMove ){
 					state = State.TUTORIAL02;
@@ -478,7 +478,7 @@ public class SceneDefence : SceneBase
 		//　チュートリアルリストの確認
 		if ((int)state == (int)(State.NONE))
 		{
-			int flag6 = tutorialControl.getTutorialFlag( usrEntry, 6 );
+			int flag6 = tutorialControl.getTutorialFlag( usrEntry, Define.TUTORIAL_FLAG_BATTLE03 );
 			if (flag6 == 0) {
 				BattleServent	bs = defence_manager.GetFirstAppearServent();
 				if ( bs != null ){
@@ -490,7 +490,7 @@ public class SceneDefence : SceneBase
 		if ((int)state == (int)(State.NONE))
 		{
 			// 行動指示
-			int flag7 = tutorialControl.getTutorialFlag( usrEntry, 7 );
+			int flag7 = tutorialControl.getTutorialFlag( usrEntry, Define.TUTORIAL_FLAG_BATTLE04 );
 			if (flag7 == 0) {
 					BattleServent	bs = defence_manager.GetFirstGoServent();
 					if ( bs != null ){
@@ -502,7 +502,7 @@ public class SceneDefence : SceneBase
 		if ((int)state == (int)(State.NONE))
 		{
 			// battle_area
-			int flag8 = tutorialControl.getTutorialFlag( usrEntry, 8 );
+			int flag8 = tutorialControl.getTutorialFlag( usrEntry, Define.TUTORIAL_FLAG_BATTLE05 );
 			if (flag8 == 0) {
 				BattleServent	bs = defence_manager.GetFirstBattleStartServent();
 				if ( bs != null ){
@@ -513,7 +513,7 @@ public class SceneDefence : SceneBase
 		//　チュートリアルリストの確認
 		if (state == State.RESULT_WIN)
 		{
-				int flag9 = tutorialControl.getTutorialFlag(usrEntry, 9);
+				int flag9 = tutorialControl.getTutorialFlag(usrEntry, Define.TUTORIAL_FLAG_BATTLE06);
 				if (flag9 == 0) {
 					state = State.TUTORIAL06;
 				}
@@ -650,7 +650,7 @@ public class SceneDefence : SceneBase
 			case State.TUTORIAL01_BEFORE_WAIT2:
 			{
 				if ( !TutorialWinObject.IsActiveAndEnabled() ) {
-					tutorialControl.setTutorialFlag( usrEntry, 4 );
+					tutorialControl.setTutorialFlag( usrEntry, Define.TUTORIAL_FLAG_BATTLE01 );
 					TutorialWinObject.Release();
 					nextState = State.NONE;
 					state = State.TUTORIAL_WAIT;
@@ -674,7 +674,7 @@ public class SceneDefence : SceneBase
 			case State.TUTORIAL02_BEFORE_WAIT2:
 			{
 				if ( !TutorialWinObject.IsActiveAndEnabled() ) {
-					tutorialControl.setTutorialFlag( usrEntry, 5 );
+					tutorialControl.setTutorialFlag( usrEntry, Define.TUTORIAL_FLAG_BATTLE02 );
 					TutorialWinObject.Release();
 					nextState = State.NONE;
 					state = State.TUTORIAL_WAIT;
@@ -698,7 +698,7 @@ public class SceneDefence : SceneBase
 			case State.TUTORIAL03_BEFORE_WAIT2:
 			{
 				if ( !TutorialWinObject.IsActiveAndEnabled() ) {
-					tutorialControl.setTutorialFlag( usrEntry, 6 );
+					tutorialControl.setTutorialFlag( usrEntry, Define.TUTORIAL_FLAG_BATTLE03 );
 					TutorialWinObject.Release();
 					nextState = State.NONE;
 					state = State.TUTORIAL_WAIT;
@@ -722,7 +722,7 @@ public class SceneDefence : SceneBase
 			case State.TUTORIAL04_BEFORE_WAIT2:
 			{
 				if ( !TutorialWinObject.IsActiveAndEnabled() ) {
-					tutorialControl.setTutorialFlag( usrEntry, 7 );
+					tutorialControl.setTutorialFlag( usrEntry, Define.TUTORIAL_FLAG_BATTLE04 );
 					TutorialWinObject.Release();
 					nextState = State.NONE;
 					state = State.TUTORIAL_WAIT;
@@ -746,7 +746,7 @@ public class SceneDefence : SceneBase
 			case State.TUTORIAL05_BEFORE_WAIT2:
 			{
 				if ( !TutorialWinObject.IsActiveAndEnabled() ) {
-					tutorialControl.setTutorialFlag( usrEntry, 8 );
+					tutorialControl.setTutorialFlag( usrEntry, Define.TUTORIAL_FLAG_BATTLE05 );
 					TutorialWinObject.Release();
 					nextState = State.NONE;
 					state = State.TUTORIAL_WAIT;
@@ -770,7 +770,7 @@ public class SceneDefence : SceneBase
 			case State.TUTORIAL06_BEFORE_WAIT2:
 			{
 				if ( !TutorialWinObject.IsActiveAndEnabled() ) {
-					tutorialControl.setTutorialFlag( usrEntry, 9 );
+					tutorialControl.setTutorialFlag( usrEntry, Define.TUTORIAL_FLAG_BATTLE06 );
 					TutorialWinObject.Release();
 					nextState = State.RESULT_WIN;
 					state = State.TUTORIAL_WAIT;
