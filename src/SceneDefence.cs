@@ -1878,10 +1878,10 @@ public class SceneDefence : SceneBase
 	}
 	
 	private SE.Utility.GetItemData[] GetItemSample = new SE.Utility.GetItemData[]
-	{new SE.Utility.GetItemData(){item_type = 1,item_id = 1,item_num = 1},
-	 new SE.Utility.GetItemData(){item_type = 14,item_num = 100},
-	 new SE.Utility.GetItemData(){item_type = 15,item_num = 1000},
-	 new SE.Utility.GetItemData(){item_type = 16,item_num = 200}};
+	{new SE.Utility.GetItemData(){item_type = Define.ITEM_TYPE_ITEM,item_id = Define.ITEM.EXP_POTION,item_num = 1},
+	 new SE.Utility.GetItemData(){item_type = Define.ITEM_TYPE_GAME_JEWEL,item_num = 100},
+	 new SE.Utility.GetItemData(){item_type = Define.ITEM_TYPE_MATERIAL,item_num = 1000},
+	 new SE.Utility.GetItemData(){item_type = Define.ITEM_TYPE_ORB,item_num = 200}};
 
 	public void ConfigButton(){
 		if ( is_wait ) {
