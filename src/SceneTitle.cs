@@ -82,9 +82,9 @@ public class SceneTitle : SceneBase {
 		textObj[0].text = "version 1.0.1";
 		SE.NetClient.ServerControl.Instance.AllDelQueue();
 		//演出用NowLoading OFF
-		Module.GetInstance().HideNowLoading(0);
-		Module.GetInstance().HideNowLoading(1);
-		Module.GetInstance().HideNowLoading(2);
+		Module.GetInstance().HideNowLoading(Define.NOW_LOADING_SERVER);
+		Module.GetInstance().HideNowLoading(Define.NOW_LOADING_SCENE);
+		Module.GetInstance().HideNowLoading(Define.NOW_LOADING_OTHER);
 		SE.NetClient.ServerControl.Instance.ForceConnectStateClear();
 		push_obj.SetActive(false);
 
@@ -164,9 +164,9 @@ public class SceneTitle : SceneBase {
                     if (loadError != null && loadError.rc != 0)
                     {
                         SE.NetClient.ServerControl.Instance.AllDelQueue();
-                        Module.GetInstance().HideNowLoading(0);
-                        Module.GetInstance().HideNowLoading(1);
-                        Module.GetInstance().HideNowLoading(2);
+                        Module.GetInstance().HideNowLoading(Define.NOW_LOADING_SERVER);
+                        Module.GetInstance().HideNowLoading(Define.NOW_LOADING_SCENE);
+                        Module.GetInstance().HideNowLoading(Define.NOW_LOADING_OTHER);
                         SE.NetClient.ServerControl.Instance.ForceConnectStateClear();
                 
                 		state = State.MASTER_CHECK;
@@ -174,9 +174,9 @@ public class SceneTitle : SceneBase {
                     else if (Parameter.Instance.IsOldAppVersion() == true)
                     {
                         SE.NetClient.ServerControl.Instance.AllDelQueue();
-                        Module.GetInstance().HideNowLoading(0);
-                        Module.GetInstance().HideNowLoading(1);
-                        Module.GetInstance().HideNowLoading(2);
+                        Module.GetInstance().HideNowLoading(Define.NOW_LOADING_SERVER);
+                        Module.GetInstance().HideNowLoading(Define.NOW_LOADING_SCENE);
+                        Module.GetInstance().HideNowLoading(Define.NOW_LOADING_OTHER);
                         SE.NetClient.ServerControl.Instance.ForceConnectStateClear();
                 
                 		is_old_app = true;
