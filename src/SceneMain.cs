@@ -701,11 +701,11 @@ public class SceneMain : SceneBase {
 		usrEntry = UserParameter.Instance.GetEntry();
 		// Any tutorial_id below 99 means the tutorial is still running. Below 11 the sub-menu is
 		// hidden entirely; from 11 to 98 it stays but its background image is hidden.
-		if (usrEntry.tutorial_id < 99) {		//< 0のときはroot
+		if (usrEntry.tutorial_id < Define.TUTORIAL_END) {		//< 0のときはroot
 			if (usrEntry.tutorial_id < 11) {	//< リセットして遊べるようにする
 				UnitMenuObj[2].SetActive(false);
 			}
-			else if (usrEntry.tutorial_id < 99) {
+			else if (usrEntry.tutorial_id < Define.TUTORIAL_END) {
 				UnitMenuObj[2].GetComponent<Image>().enabled = false;
 			}
 
@@ -736,7 +736,7 @@ public class SceneMain : SceneBase {
 		
 		hp_mod.gameObject.SetActive(true);
 		HeadderObj[1].SetActive(true);
-		if (usrEntry.tutorial_id < 99) {		//< 0のときはroot
+		if (usrEntry.tutorial_id < Define.TUTORIAL_END) {		//< 0のときはroot
 			hp_mod.gameObject.SetActive(false);
 			HeadderObj[1].SetActive(false);
 		}
@@ -780,7 +780,7 @@ public class SceneMain : SceneBase {
 		
 		// Only tutorial steps 1 and 9 start a tutorial window when the scene opens. Other steps
 		// are picked up later by the checks in onUpdate.
-		if (usrEntry.tutorial_id < 99) {
+		if (usrEntry.tutorial_id < Define.TUTORIAL_END) {
 			if (usrEntry.tutorial_id == 1) {
 				state = State.TUTORIAL01_BEFORE_WAIT;
 			}
@@ -1016,7 +1016,7 @@ public class SceneMain : SceneBase {
 		}
 		
 		//< 島３クリアー時ここでbpWinをアクティブにすれば良いと思う
-		if (bpWin != null && usrEntry.tutorial_id >= 99) {		//< 0のときはto_root
+		if (bpWin != null && usrEntry.tutorial_id >= Define.TUTORIAL_END) {		//< 0のときはto_root
 			if (!bpWin.gameObject.activeSelf) {
 				usrEntry = UserParameter.Instance.GetEntry();
 				if (usrEntry.island_id >= 3
@@ -1359,7 +1359,7 @@ public class SceneMain : SceneBase {
 				// 300 jewels are granted with the final tutorial step. UpdateTutorialData adds
 				// them locally only once the server accepts the request.
 				tutorial_add_jewel_connect = 300;
-				usrEntry.tutorial_id = 99;
+				usrEntry.tutorial_id = Define.TUTORIAL_END;
 				state = State.TUTORIAL_WAIT;
 			}
 			break;
@@ -2304,7 +2304,7 @@ public class SceneMain : SceneBase {
 			delegate(string jsonStr) {
 				Debug.Log("jsonStrSetPlayerAndEntry" + jsonStr);
 				update_param_res = Json.Deserialize<DataBase.UpdateParamRes>(jsonStr);
-				if (usrEntry.tutorial_id == 99) {		//< 0はroot		//< ここからの投入に変更）宝石増やす
+				if (usrEntry.tutorial_id == Define.TUTORIAL_END) {		//< 0はroot		//< ここからの投入に変更）宝石増やす
 					// The bonus is added to the server-side local jewel value before the entry is
 					// saved back.
 					usrEntry.game_jewel = UserParameter.Instance.GetEntry().game_jewel + tutorial_add_jewel_connect;
@@ -2322,7 +2322,7 @@ public class SceneMain : SceneBase {
 					MapScrollLock();
 				}
 					
-				if (usrEntry.tutorial_id == 99) {		//< 0はroot
+				if (usrEntry.tutorial_id == Define.TUTORIAL_END) {		//< 0はroot
 					hp_mod.gameObject.SetActive(true);
 					HeadderObj[1].SetActive(true);
 
@@ -3542,7 +3542,7 @@ public class SceneMain : SceneBase {
 	
 	public void mainMenuDisp() {
 		DataBase.UsrEntry entry = UserParameter.Instance.GetEntry();
-		if (entry.tutorial_id < 99) {		//< 0はroot
+		if (entry.tutorial_id < Define.TUTORIAL_END) {		//< 0はroot
 			UnitMenuObj[2].SetActive(true);
 			UnitMenuObj[2].GetComponent<Image>().enabled = false;
 		}
