@@ -718,7 +718,7 @@ public class SceneMain : SceneBase {
 		else {
 			int roulette_flag = tutorialControl.getTutorialFlag(usrEntry, (int)tutorialControl.Flag.ROULETTE);
 			if (roulette_flag != 0) {
-				DataBase.UsrItem temoPuni = UserParameter.Instance.GetItemId(2);
+				DataBase.UsrItem temoPuni = UserParameter.Instance.GetItemId(Define.ITEM.SPIN);
 				if (temoPuni != null
 				 && temoPuni.item_num != 0) {
 					HeadderObj[3].SetActive(true);
@@ -726,7 +726,7 @@ public class SceneMain : SceneBase {
 			}
 			else {
 				HeadderObj[3].SetActive(false);
-				DataBase.UsrItem temoPuni = UserParameter.Instance.GetItemId(2);
+				DataBase.UsrItem temoPuni = UserParameter.Instance.GetItemId(Define.ITEM.SPIN);
 				if (temoPuni != null
 				 && temoPuni.item_num != 0) {
 					HeadderObj[3].SetActive(true);
@@ -1030,7 +1030,7 @@ public class SceneMain : SceneBase {
 
 		//< ルーレット
 		if (state == SceneMain.State.NONE && !HeadderObj[3].activeSelf) {
-			DataBase.UsrItem temoPuni = UserParameter.Instance.GetItemId(2);
+			DataBase.UsrItem temoPuni = UserParameter.Instance.GetItemId(Define.ITEM.SPIN);
 			if (temoPuni != null
 			 && temoPuni.item_num != 0) {
 				HeadderObj[3].SetActive(true);
@@ -1041,7 +1041,7 @@ public class SceneMain : SceneBase {
 		// anything else. Any open unit menu is closed first.
 		if (state == SceneMain.State.NONE) {
 			if (roulette_flag == 0) {
-				DataBase.UsrItem temoPuni = UserParameter.Instance.GetItemId(2);
+				DataBase.UsrItem temoPuni = UserParameter.Instance.GetItemId(Define.ITEM.SPIN);
 				if (temoPuni != null
 				 && temoPuni.item_num != 0) {
 					if (sceneUnitGameObject != null) {
@@ -2073,7 +2073,7 @@ public class SceneMain : SceneBase {
 				moveObject2[2].SetMoveValueForGameObjectNowPosition(SE.Utility.MovePosition.MoveState.MoveLinier, SE.Utility.MovePosition.MoveDirection.MoveX, UnitMenuObj[2], BackupMenuPos[4], MENU_MOVE_TIME2);
 				
 				scrollMenuIn();
-				DataBase.UsrItem temoPuni = UserParameter.Instance.GetItemId(2);
+				DataBase.UsrItem temoPuni = UserParameter.Instance.GetItemId(Define.ITEM.SPIN);
 				if (temoPuni.item_num == 0) {
 					HeadderObj[3].SetActive(false);
 				}
@@ -2331,7 +2331,7 @@ public class SceneMain : SceneBase {
 					scroll_menu[1].scrollMenuRedisp(option.scroll_button);
 					UnitMenuObj[2].SetActive(true);
 					UnitMenuObj[2].GetComponent<Image>().enabled = true;
-					DataBase.UsrItem temoPuni = UserParameter.Instance.GetItemId(2);
+					DataBase.UsrItem temoPuni = UserParameter.Instance.GetItemId(Define.ITEM.SPIN);
 					if (temoPuni != null
 					 && temoPuni.item_num != 0) {
 						HeadderObj[3].SetActive(true);
