@@ -866,7 +866,7 @@ public class SceneMain : SceneBase {
 				Sprite sp = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), new Vector2(1, 1));
 				ChangeBackgroundEnd(sp);
 				isBgLoad = true;
-				Module.GetInstance().HideNowLoading(2, false);
+				Module.GetInstance().HideNowLoading(Module.NowLoadingType.CTLD, false);
 				Module.SetNowLoadingType(0);
 				Fade.FadeIn();
 			}
@@ -3497,7 +3497,7 @@ public class SceneMain : SceneBase {
 			isBgLoad = true;
 		}
 		else {
-			Module.GetInstance().ShowNowLoading(2);
+			Module.GetInstance().ShowNowLoading(Module.NowLoadingType.CTLD);
 			// id indexes the filename table, so it must be between 1 and 12.
 			bgFileName = backgroundFilename[id];
 			if (id == 12) {
