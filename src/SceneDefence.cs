@@ -292,7 +292,7 @@ public class SceneDefence : SceneBase
 		BackupMenuPos[2].y = UnitMenuObj[0].GetComponent<RectTransform>().anchoredPosition.y;
 
 		getItemCount = 0;
-		for ( int i = 0; i < 200; i++){
+		for ( int i = 0; i < Define.GET_ITEM_MAX; i++){
 			getItem[i] = new SE.Utility.GetItemData();
 		}
 		getItemPanel.Initialize();
@@ -1482,7 +1482,7 @@ public class SceneDefence : SceneBase
 	private float[] usrPlayerRecoveryParam = new float[4];
 	private int[] usrPlayerTemoParam = new int[4];
 	private MovePosition[] moveObject2 = new MovePosition[4];
-	private SE.Utility.GetItemData[] getItem = new SE.Utility.GetItemData[200];
+	private SE.Utility.GetItemData[] getItem = new SE.Utility.GetItemData[Define.GET_ITEM_MAX];
 	private int[] treasureCount = new int[6];
 	private bool firstFlag = true;
 	private SuspendParam suspendParam;
