@@ -51,7 +51,7 @@ public class TapObject{
 			GameObject hitDotObject = new GameObject();
 			this.hit_dot_objects[i] = hitDotObject.AddComponent<RectTransform>();
 			hitDotObject.name = string.Format("dot{0}", i + 1);
-			((RectTransform)this.hit_dot_objects[i]).SetParent(parent_rt, false);
+			this.hit_dot_objects[i].SetParent(parent_rt, false);
 			this.hit_dot_objects[i].sizeDelta = new Vector2(5f, 5f);
 			// Anchored at the bottom centre of the parent, so hit offsets are relative to that
 			// point.
