@@ -117,7 +117,7 @@ public class EffectMsg : MonoBehaviour
 	private void msgStart() {
 		switch (state) {
 		case State.START_START:
-			unitMoveObject.SetMoveValueForGameObjectScaleAndPositionZero( MovePosition.MoveState.MoveLinier, subObj[0], new Vector2( 1, 0 ), new Vector2( 1, 1 ), MOVE_TIME);
+			unitMoveObject.SetMoveValueForGameObjectScaleAndPositionZero( MovePosition.MoveState.MoveLinier, subObj[SUB_OBJ_START], new Vector2( 1, 0 ), new Vector2( 1, 1 ), MOVE_TIME);
 			state = State.START_WAIT;
 			break;
 		// The scale tween advances only while it is unfinished; the frame it reports done switches
@@ -148,9 +148,9 @@ public class EffectMsg : MonoBehaviour
 			// waitTime is -1, and C# % keeps the sign, so -1 % 6 = -1 and the banner ends hidden.
 			int wait = waitTime % 6;
 			if (wait < 3) {
-				subObj[0].SetActive( false );
+				subObj[SUB_OBJ_START].SetActive( false );
 			} else {
-				subObj[0].SetActive( true );
+				subObj[SUB_OBJ_START].SetActive( true );
 			}
 			break;
 		}
@@ -159,7 +159,7 @@ public class EffectMsg : MonoBehaviour
 	private void msgWave() {
 		switch (state) {
 		case State.WAVE_START:
-			unitMoveObject.SetMoveValueForGameObjectNowPosition( MovePosition.MoveState.MoveRetarded, MovePosition.MoveDirection.MoveX, subObj[1], new Vector2( 0, 0 ), MOVE_TIME);
+			unitMoveObject.SetMoveValueForGameObjectNowPosition( MovePosition.MoveState.MoveRetarded, MovePosition.MoveDirection.MoveX, subObj[SUB_OBJ_WAVE], new Vector2( 0, 0 ), MOVE_TIME);
 			state = State.WAVE_WAIT;
 			break;
 		case State.WAVE_WAIT:
@@ -179,7 +179,7 @@ public class EffectMsg : MonoBehaviour
 		case State.WAVE_OUT:
 			// Exits to the mirror of the entry offset: a banner that came in from +520 leaves to
 			// -520.
-			unitMoveObject.SetMoveValueForGameObjectNowPosition( MovePosition.MoveState.MoveAccel, MovePosition.MoveDirection.MoveX, subObj[1], new Vector2( -wavePos, 0 ), MOVE_TIME);
+			unitMoveObject.SetMoveValueForGameObjectNowPosition( MovePosition.MoveState.MoveAccel, MovePosition.MoveDirection.MoveX, subObj[SUB_OBJ_WAVE], new Vector2( -wavePos, 0 ), MOVE_TIME);
 			state = State.WAVE_OUT_WAIT;
 			break;
 		case State.WAVE_OUT_WAIT:
@@ -195,7 +195,7 @@ public class EffectMsg : MonoBehaviour
 	private void msgBoss() {
 		switch (state) {
 		case State.BOSS_START:
-			unitMoveObject.SetMoveValueForGameObjectScaleAndPositionZero( MovePosition.MoveState.MoveLinier, subObj[2], new Vector2( 1, 0 ), new Vector2( 1, 1 ), EffectMsg.MOVE_TIME);
+			unitMoveObject.SetMoveValueForGameObjectScaleAndPositionZero( MovePosition.MoveState.MoveLinier, subObj[SUB_OBJ_BOSS], new Vector2( 1, 0 ), new Vector2( 1, 1 ), EffectMsg.MOVE_TIME);
 			state = State.BOSS_WAIT;
 			break;
 		case State.BOSS_WAIT:
@@ -238,7 +238,7 @@ public class EffectMsg : MonoBehaviour
 			break;
 		case State.BOSS_FINAL:
 			// Reverses the opening: scale Y shrinks from 1 back to 0.
-			unitMoveObject.SetMoveValueForGameObjectScaleAndPositionZero( MovePosition.MoveState.MoveLinier, subObj[2], new Vector2( 1, 1 ), new Vector2( 1, 0 ), EffectMsg.MOVE_TIME);
+			unitMoveObject.SetMoveValueForGameObjectScaleAndPositionZero( MovePosition.MoveState.MoveLinier, subObj[SUB_OBJ_BOSS], new Vector2( 1, 1 ), new Vector2( 1, 0 ), EffectMsg.MOVE_TIME);
 			state = State.BOSS_FINAL_WAIT;
 			break;
 		case State.BOSS_FINAL_WAIT:
@@ -267,18 +267,18 @@ public class EffectMsg : MonoBehaviour
 	}
 
 	private void msgStartInit( int param ) {
-		subObj[0].SetActive( true );
-		subObj[1].SetActive( false );
-		subObj[2].SetActive( false );
+		subObj[SUB_OBJ_START].SetActive( true );
+		subObj[SUB_OBJ_WAVE].SetActive( false );
+		subObj[SUB_OBJ_BOSS].SetActive( false );
 		// Y scale 0 hides the start banner until the tween grows it.
-		startObj[0].GetComponent<RectTransform>().localScale = new Vector2( 1, 0);
+		startObj[START_OBJ_START].GetComponent<RectTransform>().localScale = new Vector2( 1, 0);
 		state = State.START_START;
 	}
 
 	private void msgWaveInit( int param ) {
-		subObj[0].SetActive( false );
-		subObj[1].SetActive( true );
-		subObj[2].SetActive( false );
+		subObj[SUB_OBJ_START].SetActive( false );
+		subObj[SUB_OBJ_WAVE].SetActive( true );
+		subObj[SUB_OBJ_BOSS].SetActive( false );
 		// Zero or a negative param selects the final-wave banner, which starts further right, at
 		// 640, than numbered waves at 520.
 		if (param <= 0) {
@@ -301,16 +301,16 @@ public class EffectMsg : MonoBehaviour
 			waveObj[WAVE_OBJ_WAVE1 + (param - 1)].SetActive( true );
 		}
 		// Places the banner off to the right before the slide-in to x 0.
-		subObj[1].GetComponent<RectTransform>().anchoredPosition = new Vector2( wavePos, 0);
+		subObj[SUB_OBJ_WAVE].GetComponent<RectTransform>().anchoredPosition = new Vector2( wavePos, 0);
 		state = State.WAVE_START;
 	}
 	
 	private void msgBossInit() {
-		subObj[0].SetActive( false );
-		subObj[1].SetActive( false );
-		subObj[2].SetActive( true );
+		subObj[SUB_OBJ_START].SetActive( false );
+		subObj[SUB_OBJ_WAVE].SetActive( false );
+		subObj[SUB_OBJ_BOSS].SetActive( true );
 		// Collapsed to zero height so the boss banner opens vertically.
-		subObj[2].GetComponent<RectTransform>().localScale = new Vector2( 1, 0);
+		subObj[SUB_OBJ_BOSS].GetComponent<RectTransform>().localScale = new Vector2( 1, 0);
 		// Base positions of the sliding bars, captured before any offset is applied.
 		Vector2 pos = bossObj[BOSS_OBJ_XUP].GetComponent<RectTransform>().anchoredPosition;
 		bossXUp = new Vector2( pos.x, pos.y);
