@@ -50,7 +50,7 @@ public class ContinueHelp : MonoBehaviour {
 			case State.CONTINUE_IN:
 				// This is a linear scale of subObj[SUB_OBJ_MINE] from 0 to 1 over MOVE_TIME
 				// frames.
-				unitMoveObject.SetMoveValueForGameObjectScale(MovePosition.MoveState.MoveLinier, subObj[0], new Vector2(0,0), new Vector2(1,1), MOVE_TIME);
+				unitMoveObject.SetMoveValueForGameObjectScale(MovePosition.MoveState.MoveLinier, subObj[SUB_OBJ_MINE], new Vector2(0,0), new Vector2(1,1), MOVE_TIME);
                 state = State.CONTINUE_IN_WAIT;
                 break;
 
@@ -65,7 +65,7 @@ public class ContinueHelp : MonoBehaviour {
                 break;
 
             case State.CONTINUE_OUT:
-                unitMoveObject.SetMoveValueForGameObjectScale(MovePosition.MoveState.MoveLinier, subObj[0], new Vector2(1, 1), new Vector2(0, 0), MOVE_TIME);
+                unitMoveObject.SetMoveValueForGameObjectScale(MovePosition.MoveState.MoveLinier, subObj[SUB_OBJ_MINE], new Vector2(1, 1), new Vector2(0, 0), MOVE_TIME);
                 state = State.CONTINUE_OUT_WAIT;
                 break;
 

@@ -121,7 +121,7 @@ public class GetItemList : MonoBehaviour
 			break;
 			
 		case State.GET_ITEM_LIST_IN:
-			unitMoveObject.SetMoveValueForGameObjectScaleAndPositionZero( MovePosition.MoveState.MoveLinier, subObj[0], new Vector2( 0, 0 ), new Vector2( 1, 1 ), MOVE_TIME);
+			unitMoveObject.SetMoveValueForGameObjectScaleAndPositionZero( MovePosition.MoveState.MoveLinier, subObj[SUB_OBJ_MINE], new Vector2( 0, 0 ), new Vector2( 1, 1 ), MOVE_TIME);
 			configMask.SetActive( true );
 			state = State.GET_ITEM_LIST_IN_WAIT;
 			break;
@@ -140,7 +140,7 @@ public class GetItemList : MonoBehaviour
 		case State.GET_ITEM_LIST_OUT_BEFORE_WAIT:
 			break;
 		case State.GET_ITEM_LIST_OUT2:
-			unitMoveObject.SetMoveValueForGameObjectScale( MovePosition.MoveState.MoveLinier, subObj[0], new Vector2(1,  1 ), new Vector2( 0, 0 ), MOVE_TIME);
+			unitMoveObject.SetMoveValueForGameObjectScale( MovePosition.MoveState.MoveLinier, subObj[SUB_OBJ_MINE], new Vector2(1,  1 ), new Vector2( 0, 0 ), MOVE_TIME);
 			state = State.GET_ITEM_LIST_OUT_WAIT;
 			break;
 		case State.GET_ITEM_LIST_OUT_WAIT:
@@ -168,7 +168,7 @@ public class GetItemList : MonoBehaviour
 		stageId = stage_id;
 		mstBattleStageAll = Parameter.Instance.GetBattleStageByMapIdAll( mapId );
 		// Zero scale so the opening tween grows the panel from nothing.
-		subObj[0].GetComponent<RectTransform>().localScale = new Vector2( 0, 0);
+		subObj[SUB_OBJ_MINE].GetComponent<RectTransform>().localScale = new Vector2( 0, 0);
 		// Rect.Set takes x, y, width and height, so xMin 0, yMin 10 and yMax 20.
 		Padding.Set(0, 10, 10, 10);
 		iconSize.x = 380;
