@@ -290,10 +290,10 @@ public class ContinueWin : MonoBehaviour {
 		CB = execCallBack;
 		usrEntry = UserParameter.Instance.GetEntry();
 		// The body starts at scale 0 so the CONTINUE_IN scale-up animation grows it from nothing.
-		subObj[0].GetComponent<RectTransform>().localScale = new Vector2(0, 0);
+		subObj[SUB_OBJ_MINE].GetComponent<RectTransform>().localScale = new Vector2(0, 0);
 
 		// Builds a 6-digit, size-40 gem counter inside subObj[1].
-		FMobject = DispParam(1, 6, 40);
+		FMobject = DispParam(SUB_OBJ_NUM, 6, 40);
 		FMobject.SetFigureLong(usrEntry.social_jewel+usrEntry.game_jewel);
 		mstSocialMoneyShop = Parameter.Instance.GetSocialMoneyShopAll();
 
