@@ -466,8 +466,7 @@ public class BattleBoss : BattleCharaBase
 				moveWait = 1;
 			}
 
-			int temp = (actionTimer - 1) / 2;
-			vSpeed = temp;
+			vSpeed = (actionTimer - 1) / 2;
 			// Spreads 20 * distance over the whole move, e.g. distance 3 over 30 frames moves 2
 			// per frame.
 			hSpeed = 20f * distance / actionTimer;
