@@ -348,7 +348,6 @@ public class RaderMap {
 	public Vector2 ConvPos( Vector2 pos ) {
 		// Maps world position to gauge pixels. x is scaled onto 400 units. y is shifted by 500 and
 		// scaled onto 38. With max_size (800, 100), (400, 600) gives (200, 38).
-		Vector2 new_pos = new Vector2(pos.x * 400 / max_size.x, (pos.y - 200 - (480 - 180)) * 38 / max_size.y);
-		return new_pos;
+		return new Vector2(pos.x * 400 / max_size.x, (pos.y - 200 - (480 - 180)) * 38 / max_size.y);
 	}
 }
