@@ -285,14 +285,12 @@ public class ChestManager {
 	/// </summary>
 	public Chest[] GetExistsChestArray()
 	{
-		Chest[] ret_chest_array = null;
 		if(chest_list.Count <= 0){
 			// An empty list gives null rather than an empty array. Otherwise the result is a copy,
 			// so callers can release chests while walking it.
 			return null;
 		}
-		ret_chest_array = chest_list.ToArray();
-		return ret_chest_array;
+		return chest_list.ToArray();
 	}
 
 	/// <summary>
