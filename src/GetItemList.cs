@@ -234,8 +234,7 @@ public class GetItemList : MonoBehaviour
 		// Rows are 80 high with a 10 gap. Example, idx 2: -10 - 40 - 160 - 20 = -230.
 		foreach( Transform my_transform in contentObj.transform ) {
 			ResultGetItemIcon button = my_transform.GetComponent<ResultGetItemIcon>();
-			ResultGetItemIcon mb = button;
-			int idx = mb.idx;
+			int idx = button.idx;
 			pos.x = padding.xMin + content_width / 2;
 			pos.y = -padding.yMin + -(content_height / 2) + -(idx * content_height);
 			if ( idx > 0 ) {
