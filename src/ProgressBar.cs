@@ -29,7 +29,7 @@ public class ProgressBar : MonoBehaviour {
 
     public static GameObject MakeProgressBar( Transform i_parent, long max_value = 0 ) {
         GameObject    obj;
-        GameObject    res = (GameObject)Resources.Load( "Prefab/ProgressBar" ) as GameObject;
+        GameObject    res = (GameObject)Resources.Load( "Prefab/ProgressBar" );
 
         obj = Instantiate( res );
         obj.transform.SetParent( i_parent, false );
