@@ -74,12 +74,12 @@ public class CollectChara : ServentChara {
         // row.
         for ( int i=0;i<size;i+=2 ){
             work.x = min_x;
-            work.y = START_Y - DELTA_Y * (int)( i / 2 );
+            work.y = START_Y - DELTA_Y * ( i / 2 );
 
             wall_point[ i ] = work;
 
             work.x          = max_x;
-            work.y          = START_Y - DELTA_Y * (int)( i / 2 );
+            work.y          = START_Y - DELTA_Y * ( i / 2 );
             wall_point[ i+1 ]  = work;
         }
     }
