@@ -168,7 +168,7 @@ public class TowerBuildPanel : MonoBehaviour
               else
               {
                 // Example: value 25 with next_build_num 100 scales the gauge to 0.25 in x.
-                float ratio = (float)value / (float)next_build_num;
+                float ratio = value / (float)next_build_num;
                 gage.localScale = new Vector2(ratio, 1.0f);
 
                 // temotte位置更新
