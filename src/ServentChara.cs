@@ -124,7 +124,7 @@ public class ServentChara : TemotteBase
 
             temotte_bef_cnt = 0;
 
-            hp_persent = ((float)usr_player.hp / hp_max) * 100f;
+            hp_persent = (usr_player.hp / hp_max) * 100f;
 
             CheckHp();
 
@@ -201,7 +201,7 @@ public class ServentChara : TemotteBase
             {
                 // hp_max of 0, when the forge entry is missing, makes this percentage infinite or
                 // NaN. Every percentage check then relies on float comparison rules.
-                hp_persent = ((float)usr_player.hp / hp_max) * 100f;
+                hp_persent = (usr_player.hp / hp_max) * 100f;
 
                 CheckHp();
 
@@ -1333,7 +1333,7 @@ public class ServentChara : TemotteBase
 			// Helper count grows linearly above the 10% floor: the first helper at 10%, then one
 			// more per 90/temotte_max percent. With temotte_max 9, 55% gives (45 / 10) + 1 = 5
 			// helpers. If temotte_max is 0, the divisor is infinite and the count stays at 1.
-			usr_player.temo_count = (short)(((float)(hp_persent - 10f) / (90f / temotte_max)) + 1);
+			usr_player.temo_count = (short)(((hp_persent - 10f) / (90f / temotte_max)) + 1);
 		}
 
         // Only param_type 0 is clamped to temotte_max. Other param types can keep the count that
