@@ -940,8 +940,7 @@ public class TemotteBase : MonoBehaviour
 	//==============================
 	protected virtual string GetAnimatorPath()
 	{
-		string		ani_path = string.Format( "Animation/Temotte/t{0:0000}/t{1:0000}", this.id, this.id );
-		return ani_path;
+		return string.Format( "Animation/Temotte/t{0:0000}/t{1:0000}", this.id, this.id );
 	}
 
 	protected void ChangeAnimator()
