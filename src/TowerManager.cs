@@ -1974,8 +1974,7 @@ public class TowerManager
             {
                 if(rt.gameObject.name == "GoalLine")
                 {
-                    Vector2 temp = rt.anchoredPosition;
-                    return temp.y;
+                    return rt.anchoredPosition.y;
                 }
             }
         }
