@@ -60,7 +60,7 @@ public class GachaNotice : MonoBehaviour {
 			case State.NOTICE_IN:
 				unitMoveObject.SetMoveValueForGameObjectScaleAndPositionZero(
 					SE.Utility.MovePosition.MoveState.MoveLinier,
-					subObj[0],
+					subObj[SUB_OBJ_MINE],
 					new Vector2(0.0f, 0.0f),
 					new Vector2(1.0f, 1.0f),
 					MOVE_TIME);
@@ -92,7 +92,7 @@ public class GachaNotice : MonoBehaviour {
 			case State.NOTICE_OUT:
 				unitMoveObject.SetMoveValueForGameObjectScale(
 					SE.Utility.MovePosition.MoveState.MoveLinier,
-					subObj[0],
+					subObj[SUB_OBJ_MINE],
 					new Vector2(1.0f, 1.0f),
 					new Vector2(0.0f, 0.0f),
 					MOVE_TIME);
@@ -127,13 +127,13 @@ public class GachaNotice : MonoBehaviour {
 		}
 		if(mode == 0)
 		{
-			subObj[1].SetActive(true);
-			subObj[2].SetActive(false);
+			subObj[SUB_OBJ_MATERIAL].SetActive(true);
+			subObj[SUB_OBJ_JEWEL].SetActive(false);
 		}
 		else
 		{
-			subObj[1].SetActive(false);
-			subObj[2].SetActive(true);
+			subObj[SUB_OBJ_MATERIAL].SetActive(false);
+			subObj[SUB_OBJ_JEWEL].SetActive(true);
 		}
 	}
 
