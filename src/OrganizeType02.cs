@@ -83,7 +83,7 @@ public class OrganizeType02 : MonoBehaviour {
             DispParam(CONTAINER_OBJ_TEMO_FONT, 5, 18, font_color:0);
             // Shows current/capacity, where capacity is work plus work_offset truncated to int;
             // for example, 3 and 2.0 give "3/5".
-            FMobject[1].SetFigureString(string.Empty + usrPlayer.temo_count + "/" + (int)(mstForgeParam.work + usrPlayer.work_offset));
+            FMobject[CONTAINER_OBJ_TEMO_FONT].SetFigureString(string.Empty + usrPlayer.temo_count + "/" + (int)(mstForgeParam.work + usrPlayer.work_offset));
 
             DispParam(CONTAINER_OBJ_NEXT_LEVEL_FONT, 2, 18, 0, FontManager.DispState.LEFT);
             FMobject[CONTAINER_OBJ_NEXT_LEVEL_FONT].SetFontColor(1);
