@@ -826,12 +826,12 @@ public class TemotteManager {
 					distance = Mathf.Abs( base_place_idx - prio_array[i]);
 				}
 
-				if( 1 <= distance && distance <= 3) {
+				if( 1 <= distance && distance <= DISTANCE_NEAR) {
 					if( msc.prio_dist == 2) {
 						mine_idx = prio_array[i];
 						break;
 					}
-				} else if( 3 < distance && distance <= 5) {
+				} else if( DISTANCE_NEAR < distance && distance <= DISTANCE_MIDDLE) {
 					if( msc.prio_dist == 1) {
 						mine_idx = prio_array[i];
 						break;
