@@ -174,7 +174,7 @@ public class MineManager
 		// keep a free slot available, so the loop can end.
 		do
 		{
-            i_idx = UnityEngine.Random.Range(0, (16));
+            i_idx = UnityEngine.Random.Range(0, ((int)HaremMapObject.ID.MAX));
         }
 		while ((i_idx == (int)HaremMapObject.ID.NORMAL1)
 			|| (i_idx == (int)HaremMapObject.ID.NORMAL2)
@@ -350,7 +350,7 @@ public class MineManager
 	{
 		MineObject mo;
 		
-		for (int i = 0; i < 16; i++)
+		for (int i = 0; i < (int)HaremMapObject.ID.MAX; i++)
 		{
 			mo = MineManager.FindMineObject(i);
 			if (mo == null)
@@ -411,7 +411,7 @@ public class MineManager
 		MineManager.RemoveAll();
 
 		SuspendParam param = UserParameter.Instance.GetSuspendParameter();
-		for (int i = 0; i < 16; i++)
+		for (int i = 0; i < (int)HaremMapObject.ID.MAX; i++)
 		{
 			if (param.AppearMineIds[i] > 0)
 			{
