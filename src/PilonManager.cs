@@ -159,7 +159,7 @@ public class PilonManager {
 
         //　繰り返し同じ処理で従者パイロンの生成を行う
         //　引数は従者ID、左右どちら方面の背景画風にして、生成位置は何番か、引数はいるか
-        for (int i = 0; i < 6; ++i) {
+        for (int i = 0; i < PILON_AREA_MAX; ++i) {
             // Positions 0-2 (left) and 3-5 (right) read the same three slots.
             stay_serv_idx = i % 3;
             // Helper ids 18, 19 and 20 map to animation ids 31, 32 and 33 and to art 0, 1 and 2.
