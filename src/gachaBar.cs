@@ -572,7 +572,7 @@ public class gachaBar : MonoBehaviour
 			Vector3 ea = ButtonObj [0].transform.eulerAngles;
 			// Releasing before the pull completes snaps the handle back, so the pull must be held
 			// the whole way.
-			ButtonObj [0].transform.eulerAngles = new Vector3(ea.x, ea.y, 188f);
+			ButtonObj [0].transform.eulerAngles = new Vector3(ea.x, ea.y, StartHandlePos);
 		}
 	}
 
