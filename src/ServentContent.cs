@@ -49,15 +49,15 @@ public class ServentContent : MonoBehaviour {
 	/// </summary>
 	public void setStatus(int status){
 		switch (status) {
-		case 0:
+		case (int)State.NORMAL:
 			statusObj [0].SetActive (false);
 			statusObj [1].SetActive (false);
 			break;
-		case 1:
+		case (int)State.TIRED:
 			statusObj [0].SetActive (true);
 			statusObj [1].SetActive (false);
 			break;
-		case 2:
+		case (int)State.MATCH:
 			statusObj [0].SetActive (false);
 			statusObj [1].SetActive (true);
 			break;
