@@ -16,7 +16,7 @@ public class ServentImage2: MonoBehaviour
 	private const int IMG_MOVE_TIME2 = 8;
 	private const int IMG_MOVE_TIME4 = 36;
 
-	private int ImgMoveTime3 = 10;
+	private int ImgMoveTime3 = IMG_MOVE_TIME3;
 
 	private const int IMG_MOVE_TIME3 = 10;
 	public GameObject[]	myObj = new GameObject[2];
