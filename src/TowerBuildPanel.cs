@@ -259,7 +259,7 @@ public class TowerBuildPanel : MonoBehaviour
       tower_mask[0] = TowerManager.Instance.MakeTower(1, true);
       tower_mask[0].ChangeImage(Tower.ImageType.MASK);
       Vector2 pos = top_tower.GetPos();
-      pos.y = 746.4f;
+      pos.y = TowerManager.TOWER_ADD_BASE_Y;
       tower_mask[0].SetPos(pos);
     }
     else
