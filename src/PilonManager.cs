@@ -486,11 +486,11 @@ public class PilonManager {
         else if (side_img_no == 1) path = "images/MainMap/obj_line_light";
         else if (side_img_no == 2) path = "images/MainMap/obj_line_const";
         // Any other art number leaves path empty.
-        Sprite www = Resources.Load<Sprite>(path);
+        Sprite line_sprite = Resources.Load<Sprite>(path);
 
         for (int j=0; j<obj_guard.Length; j++) {
             if (obj_guard[j] != null) {
-                obj_guard[j].GetComponent<Image>().sprite = www;
+                obj_guard[j].GetComponent<Image>().sprite = line_sprite;
             }
         }
 
