@@ -1450,7 +1450,7 @@ public class ServentChara : TemotteBase
     public int CalcLimitTemotteNum()
     {
         int lv = 1;
-        int att = 0;
+        int max_temotte = 0;
         while (true)
         {
             DataBase.MstForgeParam mstF = Parameter.Instance.GetForgeParamByCharIdAndLevelAndType(id, lv);
@@ -1459,15 +1459,15 @@ public class ServentChara : TemotteBase
                 break;
             }
 
-            if (att < mstF.temotte)
+            if (max_temotte < mstF.temotte)
             {
-                att = mstF.temotte;
+                max_temotte = mstF.temotte;
             }
 
             lv++;
         }
 
-        return att;
+        return max_temotte;
     }
 
     public void ReloadMaxParam()
