@@ -162,7 +162,7 @@ public class PolicyWin : MonoBehaviour {
 		switch(state) {
 		case State.POLICY_IN:			// ボックスOPEN中
 			// 表示初期化
-			rectBox = policyObj[(int)OBJ_MINE].GetComponent<RectTransform>();
+			rectBox = policyObj[OBJ_MINE].GetComponent<RectTransform>();
 			// Scale starts at zero so the window grows from nothing; resetting the position undoes
 			// any earlier offset.
 			rectBox.anchoredPosition = new Vector2(0.0f,0.0f);
@@ -186,14 +186,14 @@ public class PolicyWin : MonoBehaviour {
 			else
 			{
 				nowVec = unitMoveObject.CalcMoveValue();
-				rectBox = policyObj[(int)OBJ_MINE].GetComponent<RectTransform>();			// 初期設定
+				rectBox = policyObj[OBJ_MINE].GetComponent<RectTransform>();			// 初期設定
 				rectBox.localScale = new Vector2(nowVec.x,nowVec.y);
 			}
 			break;
 			
 		case State.POLICY_OUT:			// ボックスCLOSE中
 			// 表示初期化
-			rectBox = policyObj[(int)OBJ_MINE].GetComponent<RectTransform>();
+			rectBox = policyObj[OBJ_MINE].GetComponent<RectTransform>();
 			rectBox.anchoredPosition = new Vector2(0.0f,0.0f);
 			rectBox.localScale = new Vector2(1.0f,1.0f);
 
@@ -214,13 +214,13 @@ public class PolicyWin : MonoBehaviour {
 			else
 			{
 				nowVec = unitMoveObject.CalcMoveValue();
-				rectBox = policyObj[(int)OBJ_MINE].GetComponent<RectTransform>();			// 初期設定
+				rectBox = policyObj[OBJ_MINE].GetComponent<RectTransform>();			// 初期設定
 				rectBox.localScale = new Vector2(nowVec.x,nowVec.y);
 			}
 			break;
 
 		case State.PRIVACY2_IN:			// プライバシーOPEN中
-			privacyObject = policyObj[(int)PRIVACY2_OBJ].GetComponent<PrivacyWin>();
+			privacyObject = policyObj[PRIVACY2_OBJ].GetComponent<PrivacyWin>();
 			privacyObject.Initialize();
 			state = State.PRIVACY2_IN_WAIT;
 			break;
@@ -235,7 +235,7 @@ public class PolicyWin : MonoBehaviour {
 			break;
 
 		case State.POLICY2_IN:			// 利用規約OPEN中
-			policyObject = policyObj[(int)POLYCY2_OBJ].GetComponent<Policy2Win>();
+			policyObject = policyObj[POLYCY2_OBJ].GetComponent<Policy2Win>();
 			policyObject.Initialize();
 			state = State.POLICY2_IN_WAIT;
 			break;
