@@ -93,7 +93,7 @@ public class LoginWin : MonoBehaviour {
                 popupObject = PopupWindow.MakePopupWindow(loginObj[OBJ_MINE].transform);
                 ///< パラメータ初期化.
                 popupObject.Initialize(string.Format("{0}", irregularLoginCount+1)+"日目のログインボーナスとして\n『"+getItemName+"』を\n"+getItemNum+"個を\n入手しました",
-                    (int)PopupWindow.PopupType.OK,
+                    PopupWindow.PopupType.OK,
                     (int)PopupWindow.Direction.VERTICAL,
                     (int)PopupWindow.Sentence.LEFT);
                 Button backButton = loginObj[BACK_BUTTON].GetComponent<Button>();
