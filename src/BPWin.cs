@@ -283,7 +283,7 @@ public class BPWin : MonoBehaviour {
 				err_result			= new DataBase.DB_Result();
 				err_result.rc		= -1;
 			}else{
-				Debug.Log(this.ToString() + " : rc" + ((int)res.rc).ToString() + " " + res.err);
+				Debug.Log(this.ToString() + " : rc" + res.rc.ToString() + " " + res.err);
 				// On a server error the state goes back to execution, but Update returns early
 				// while err_result is set, so nothing is resent until ClearConnect.
 				state				= State.BPRECOVERY_EXEC;
