@@ -507,7 +507,7 @@ public class FormationWin : MonoBehaviour {
             else {
                 typeIdx = 0;
             }
-            Sprite sprite = (Sprite)CommonObject.Instance.temoMarkSprite[typeIdx];
+            Sprite sprite = CommonObject.Instance.temoMarkSprite[typeIdx];
 
             gameObject.GetComponent<UnityEngine.UI.Image>().sprite = sprite;
 
@@ -564,7 +564,7 @@ public class FormationWin : MonoBehaviour {
             if(typeIdx < 0) {
                 typeIdx = 0;
             }
-            sprite = (Sprite)CommonObject.Instance.temoMarkSprite[typeIdx];
+            sprite = CommonObject.Instance.temoMarkSprite[typeIdx];
 
             gameObject.GetComponent<UnityEngine.UI.Image>().sprite = sprite;
 
