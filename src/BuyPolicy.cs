@@ -131,7 +131,7 @@ public class BuyPolicy : MonoBehaviour {
 		this.state = State.BUY_POLICY_IN;
 		
 		//!< ポリシーに出力するメッセージの取得
-		DataBase.MstPolicy tmp = Parameter.Instance.GetPolicy(2) as DataBase.MstPolicy;
+		DataBase.MstPolicy tmp = Parameter.Instance.GetPolicy(2);
 		this.buyPolicyText[0].text = tmp.message_content;
 
 		//!< 表示位置修正
