@@ -84,7 +84,7 @@ public class RouletteWin : MonoBehaviour {
             img.enabled = true;
         }
 
-        prefab = ( GameObject )Resources.Load( "Prefab/RouletteWin" ) as GameObject;
+        prefab = ( GameObject )Resources.Load( "Prefab/RouletteWin" );
 
         obj = Instantiate( prefab );
         RouletteWin script = obj.GetComponent<RouletteWin>();
@@ -309,7 +309,7 @@ public class RouletteWin : MonoBehaviour {
         GameObject        obj;
  
         if ( prefab_font_resource == null ) {
-            prefab_font_resource = ( GameObject )Resources.Load( PREFAB_FONT_PATH ) as GameObject;
+            prefab_font_resource = ( GameObject )Resources.Load( PREFAB_FONT_PATH );
         }
 
 
