@@ -38,9 +38,7 @@ public class InformationWindow : MonoBehaviour {
   {
     GameObject resource = Resources.Load("Prefab/InformationWindow") as GameObject;
     var new_obj = Instantiate(resource);
-    var new_window = new_obj.GetComponent<InformationWindow>();
-
-    return new_window;
+    return new_obj.GetComponent<InformationWindow>();
   }
 
 	/// <summary>
