@@ -161,7 +161,7 @@ public class Download : MonoBehaviour
 		case State.DOWNLOAD_FIN:
 			// The popup is parented under this window, so it scales out with it when DOWNLOAD_OUT
 			// runs.
-			popupObject = PopupWindow.MakePopupWindow(downloadObj[0].transform);
+			popupObject = PopupWindow.MakePopupWindow(downloadObj[DOWNLOAD_MINE].transform);
 			popupObject.Initialize("ボイスインストール終了しました", PopupWindow.PopupType.OK, PopupWindow.PopupButtonType.Arrow, 0);
 			state = State.DOWNLOAD_FIN_WAIT;
 			break;
