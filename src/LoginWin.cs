@@ -112,7 +112,7 @@ public class LoginWin : MonoBehaviour {
                 }
                 break;
             case State.LOGIN_OUT:
-                var login_transform0 = loginObj[0].GetComponent<RectTransform>();
+                var login_transform0 = loginObj[OBJ_MINE].GetComponent<RectTransform>();
                 login_transform0.anchoredPosition = new Vector2(0, 0);
                 login_transform0.localScale = new Vector2(1.0f, 1.0f);
                 val = new Vector2(1.0f, 1.0f);
