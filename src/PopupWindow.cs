@@ -102,7 +102,7 @@ public class PopupWindow : MonoBehaviour {
         case State.POPUP_IN:
             // クラスの初期化
             unitMoveObject.SetMoveValueForGameObjectScale(SE.Utility.MovePosition.MoveState.MoveLinier,
-                popupObj[0],
+                popupObj[OBJ_MINE],
                 new Vector2(0.0f,0.0f),
                 new Vector2(1.0f,1.0f),
                 MOVE_TIME);
@@ -126,7 +126,7 @@ public class PopupWindow : MonoBehaviour {
             break;
         case State.POPUP_OUT:
             unitMoveObject.SetMoveValueForGameObjectScale(SE.Utility.MovePosition.MoveState.MoveLinier,
-                popupObj[0],
+                popupObj[OBJ_MINE],
                 new Vector2(1.0f,1.0f),
                 new Vector2(0.0f,0.0f),
                 MOVE_TIME);
@@ -142,7 +142,7 @@ public class PopupWindow : MonoBehaviour {
             }
             break;
         case State.USR_ERASE_OUT:
-            RectTransform rt = popupObj[0].GetComponent<RectTransform>();
+            RectTransform rt = popupObj[OBJ_MINE].GetComponent<RectTransform>();
             rt.anchoredPosition = new Vector2(0.0f,0.0f);
             (rt as Transform).localScale = new Vector2(0.0f,0.0f);
 
@@ -354,7 +354,7 @@ public class PopupWindow : MonoBehaviour {
             break;
         }        
 
-       (popupObj[0].GetComponent<RectTransform>() as Transform).localScale = new Vector2(0.0f,0.0f);
+       (popupObj[OBJ_MINE].GetComponent<RectTransform>() as Transform).localScale = new Vector2(0.0f,0.0f);
     }
 
     /// <summary>
