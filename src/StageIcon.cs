@@ -87,7 +87,7 @@ public class StageIcon : MonoBehaviour
 			int		stage_clear = usrBattleMap.stage_clear;
 			// Three cleared stages roll over to stage 0 of the next map. For example, map 2 with 3
 			// clears unlocks every icon on map 2 and index 0 on map 3.
-			if (stage_clear >= 3) {
+			if (stage_clear >= (int)BattleStageClear.ALL_CLEAR) {
 				map_id++;
 				stage_clear = 0;
 			}
