@@ -247,24 +247,24 @@ public class RouletteWin : MonoBehaviour {
             // Prize names come from item type and id. A combination not listed here leaves the
             // name empty.
             switch( mstGachaItem.item_type ) {
-            case 1:
-                if ( mstGachaItem.item_id == 1 ) {
+            case Define.ITEM_TYPE_ITEM:
+                if ( mstGachaItem.item_id == Define.ITEM.EXP_POTION ) {
                     itemName = ( "回復薬" );
-                } else if ( mstGachaItem.item_id == 2 ) {
+                } else if ( mstGachaItem.item_id == Define.ITEM.SPIN ) {
                     itemName = "ルーレットチケット";
-                } else if ( mstGachaItem.item_id == 3 ) {
+                } else if ( mstGachaItem.item_id == Define.ITEM.AP_POTION ) {
                     itemName = "AP回復薬";
                 } else {
                     itemName = string.Empty;
                 }
                 break;
-            case 14:
+            case Define.ITEM_TYPE_GAME_JEWEL:
                 itemName = "ジュエル";
                 break;
-            case 15:
+            case Define.ITEM_TYPE_MATERIAL:
                 itemName = "資材";
                 break;
-            case 16:
+            case Define.ITEM_TYPE_ORB:
                 itemName = "成長のカギ";
                 break;
             }
