@@ -280,7 +280,7 @@ public class RouletteWin : MonoBehaviour {
                 Destroy( popupObject.gameObject );
                 partsObj[PARTS_BACK].GetComponent<Button>().interactable = true;
                 // チケットチェック
-                DataBase.UsrItem ticket = UserParameter.Instance.GetItemId( 2 );
+                DataBase.UsrItem ticket = UserParameter.Instance.GetItemId( Define.ITEM.SPIN );
                 if ( ticket.item_num != 0 ) {
                     partsObj[PARTS_START_ON].SetActive( false );
                     partsObj[PARTS_START_OFF].SetActive( true );
@@ -302,7 +302,7 @@ public class RouletteWin : MonoBehaviour {
         // The root starts at zero scale so that the ROULETTE_IN state can grow it to full size.
         rt.localScale = new Vector2( 0.0f, 0.0f );
 
-        DataBase.UsrItem ticket = UserParameter.Instance.GetItemId( 2 );
+        DataBase.UsrItem ticket = UserParameter.Instance.GetItemId( Define.ITEM.SPIN );
 
         const FontManager.DispState dispPos = FontManager.DispState.RIGHT;
         // フォントマネージャーの読み込みおよびセット
@@ -436,7 +436,7 @@ public class RouletteWin : MonoBehaviour {
                     effectEndAngle += 45;
                 }
 
-                UsrItem ticket = UserParameter.Instance.GetItemId( 2 );
+                UsrItem ticket = UserParameter.Instance.GetItemId( Define.ITEM.SPIN );
                 if ( ticket != null ) {
                     FMobject.SetFigureLong( ticket.item_num );
                 } else {
