@@ -125,7 +125,7 @@ public class FormationWin : MonoBehaviour {
                         partsObj[PARTS_RC2].SetActive(true);
                         
                         //２つくらいしか回復薬が出ないので、切り替えはなしにします
-                        DataBase.UsrItem getItem = UserParameter.Instance.GetItemId(1);
+                        DataBase.UsrItem getItem = UserParameter.Instance.GetItemId(Define.ITEM.EXP_POTION);
                         if(getItem != null) {
                             partsObj[PARTS_RC2].GetComponent<RecoveryButton>().Initialize(getItem.item_num, 4);
                             if(getItem.item_num != 0) {
@@ -281,7 +281,7 @@ public class FormationWin : MonoBehaviour {
             // send it again while the reply is pending.
             this.state = State.USE_ITEM_WAIT;
 
-            SE.NetClient.ServerControl.Instance.useItem(1 ,this.usrPlayer.player_id, 1, null, (string jsonStr) => {
+            SE.NetClient.ServerControl.Instance.useItem(Define.ITEM.EXP_POTION ,this.usrPlayer.player_id, 1, null, (string jsonStr) => {
                 Debug.Log("jsonStrGetItem" + jsonStr);
                 this.purchase_item_res = SE.Utility.Json.Deserialize<DataBase.DB_Result>(jsonStr);
                 if(!this.purchase_item_res.IsError) {
@@ -296,7 +296,7 @@ public class FormationWin : MonoBehaviour {
 
                     RecoveryPlayer(8000);
 
-                    DataBase.UsrItem getItem = UserParameter.Instance.GetItemId(1);
+                    DataBase.UsrItem getItem = UserParameter.Instance.GetItemId(Define.ITEM.EXP_POTION);
                     if(getItem != null) {
                         partsObj[PARTS_RC2].GetComponent<RecoveryButton>().Initialize(getItem.item_num, 4);
                     }
@@ -383,7 +383,7 @@ public class FormationWin : MonoBehaviour {
                     partsObj[PARTS_RC2].SetActive(true);
                     
                     //２つくらいしか回復薬が出ないので、切り替えはなしにします
-                    DataBase.UsrItem getItem = UserParameter.Instance.GetItemId(1);
+                    DataBase.UsrItem getItem = UserParameter.Instance.GetItemId(Define.ITEM.EXP_POTION);
                     if(getItem != null) {
                         partsObj[PARTS_RC2].GetComponent<RecoveryButton>().Initialize(getItem.item_num, 4);
                         if(getItem.item_num != 0) {
@@ -415,7 +415,7 @@ public class FormationWin : MonoBehaviour {
                         partsObj[PARTS_RC2].SetActive(true);
                         
                         //２つくらいしか回復薬が出ないので、切り替えはなしにします
-                        DataBase.UsrItem getItem = UserParameter.Instance.GetItemId(1);
+                        DataBase.UsrItem getItem = UserParameter.Instance.GetItemId(Define.ITEM.EXP_POTION);
                         if(getItem != null) {
                             partsObj[PARTS_RC2].GetComponent<RecoveryButton>().Initialize(getItem.item_num, 4);
                             if(getItem.item_num != 0) {
@@ -823,7 +823,7 @@ public class FormationWin : MonoBehaviour {
                         partsObj[PARTS_RC2].SetActive(false);
                     }
                     else {
-                        DataBase.UsrItem getItem = UserParameter.Instance.GetItemId(1);
+                        DataBase.UsrItem getItem = UserParameter.Instance.GetItemId(Define.ITEM.EXP_POTION);
                         if(getItem == null) {
                             this.button[BUTTON_RECOVERY2].interactable = false;
                         }
