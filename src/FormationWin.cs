@@ -294,7 +294,7 @@ public class FormationWin : MonoBehaviour {
                         UserParameter.Instance.SetItem(item_list.item_list);
                     }
 
-                    RecoveryPlayer(8000);
+                    RecoveryPlayer(Define.RECOVERY_ITEM);
 
                     DataBase.UsrItem getItem = UserParameter.Instance.GetItemId(Define.ITEM.EXP_POTION);
                     if(getItem != null) {
