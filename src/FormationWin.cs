@@ -357,7 +357,7 @@ public class FormationWin : MonoBehaviour {
             MakeSDChara(usrPlayer.character_id, true);
         }
         else {
-            partsObj[0].SetActive(false);
+            partsObj[CHAR_IMG].SetActive(false);
         }
         if(usrPlayer != null) {
             MakeFace(usrPlayer);
