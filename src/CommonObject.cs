@@ -74,7 +74,7 @@ public class CommonObject : MonoBehaviour {
 	public void OpenConnectErrorPopup( string url , int api_no , int rc , string mes1 , string mes2 , DateTime server_time , UnityAction callBack = null )
 	{
 		PopupManager.PopupType popupType;
-		string popType = string.Empty;
+		string popupTitle = string.Empty;
 
 		// Debug fields are filled only in debug mode; otherwise the labels keep whatever text they
 		// last held.
@@ -102,7 +102,7 @@ public class CommonObject : MonoBehaviour {
 			else 
 				popupType = PopupManager.PopupType.Network;
 
-			popType = ErrorCodeInfo2.GetTitle("rc-" + rc.ToString());
+			popupTitle = ErrorCodeInfo2.GetTitle("rc-" + rc.ToString());
 			m_Info.text = ErrorCodeInfo2.GetMessage("rc-" + rc.ToString());
 		}
 		else
@@ -112,7 +112,7 @@ public class CommonObject : MonoBehaviour {
 			else
 				popupType = PopupManager.PopupType.Network;
 			
-			popType = ErrorCodeInfo2.GetTitle(mes1);
+			popupTitle = ErrorCodeInfo2.GetTitle(mes1);
 			m_Info.text = ErrorCodeInfo2.GetMessage(mes1);
 		}
 
@@ -122,7 +122,7 @@ public class CommonObject : MonoBehaviour {
 			popupType = PopupManager.PopupType.OKOnly;
 		}
 
-		this.Popup.Open( this , popupType , popType , true , Define.error_dialog_dir_is_debug , (string result) => 
+		this.Popup.Open( this , popupType , popupTitle , true , Define.error_dialog_dir_is_debug , (string result) => 
 		{
 			// The result is kept in a static field so callers can read which button was pressed
 			// after the callback runs.
