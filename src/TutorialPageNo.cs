@@ -23,11 +23,11 @@ public class TutorialPageNo : MonoBehaviour {
 		// keeps local layout because worldPositionStays is false.
 		GameObject resourceObj = Resources.Load ("Prefab/TutorialPageNo") as GameObject;
 		GameObject tempObj = (GameObject)Instantiate(resourceObj);
-		TutorialPageNo temotteObj = tempObj.GetComponent<TutorialPageNo> ();
+		TutorialPageNo pageNoObj = tempObj.GetComponent<TutorialPageNo> ();
 		
 		tempObj.transform.SetParent (t_parent, false);
-		temotteObj.Initialize (page_no, active_flag, dispPos);
-		return temotteObj;
+		pageNoObj.Initialize (page_no, active_flag, dispPos);
+		return pageNoObj;
 	}
 	
 	// Use this for initialization
