@@ -110,7 +110,7 @@ public class MainSceneTests : IDisposable
 	[Fact]
 	public void TiredWorkersDrinkButtonUsesADrinkAndRefillsHim()
 	{
-		User u = StartHome(s => { Hire(s, 1)["hp"] = 5; Give(1, 1, 2); });
+		User u = StartHome(s => { Hire(s, 1)["hp"] = 5; Give(Define.ITEM_TYPE_ITEM, 1, 2); });
 		Transform drink = null;
 		Assert.True(Host.RunUntil(() => (drink = main.temotte_obj.transform.Find("Servent_001/balloon/DrinkButton")) != null
 			&& drink.gameObject.activeInHierarchy, 100));
@@ -130,7 +130,7 @@ public class MainSceneTests : IDisposable
 	[Fact]
 	public void FormationCardRecoversFreeAndWithADrink()
 	{
-		User u = StartHome(s => { Hire(s, 1)["hp"] = 5; Give(1, 1, 1); });
+		User u = StartHome(s => { Hire(s, 1)["hp"] = 5; Give(Define.ITEM_TYPE_ITEM, 1, 1); });
 		DataBase.UsrPlayer p = UserParameter.Instance.GetPlayerFromCharacterID(1);
 		FormationWin card = main.SubObj[0].GetComponent<FormationWin>();
 		card.Initialize(p, 1, null);	// as the unit menu shows formation slot 1 on its card
@@ -214,7 +214,7 @@ public class MainSceneTests : IDisposable
 	[Fact]
 	public void RouletteSpinUsesTicketAndGivesPrize()
 	{
-		User u = StartHome(s => Give(1, 2, 1));
+		User u = StartHome(s => Give(Define.ITEM_TYPE_ITEM, 2, 1));
 		main.HeadderObj[3].GetComponent<Button>().onClick.Invoke();
 		RouletteWin win = null;
 		Assert.True(Host.RunUntil(() => (win = main.rootObj.GetComponentInChildren<RouletteWin>()) != null, 60));
@@ -227,16 +227,16 @@ public class MainSceneTests : IDisposable
 		DataBase.MstGachaItem prize = (DataBase.MstGachaItem)Get(win, "mstGachaItem");
 		Assert.EndsWith("\n" + prize.gacha_output_num + "個を入手しました", popup.popupText[0].text);
 		// The user had no item but the ticket, which the spin took.
-		int got = prize.item_type == 1 ? u.ItemNum(prize.item_id)
+		int got = prize.item_type == Define.ITEM_TYPE_ITEM ? u.ItemNum(prize.item_id)
 			: (int)double.Parse((string)u.Entry[Amounts[prize.item_type]]) - (int)double.Parse((string)before[Amounts[prize.item_type]]);
 		Assert.Equal(prize.gacha_output_num, got);
-		Assert.Equal(prize.item_type == 1 && prize.item_id == 2 ? 1 : 0, u.ItemNum(2));
+		Assert.Equal(prize.item_type == Define.ITEM_TYPE_ITEM && prize.item_id == 2 ? 1 : 0, u.ItemNum(2));
 		Assert.Equal(u.ItemNum(2), UserParameter.Instance.GetItemId(2).item_num);
 	}
 
 	// Where the server keeps each kind of prize (Define.ITEM_TYPE_*) other than items.
 	static readonly Dictionary<int, string> Amounts = new Dictionary<int, string> {
-		{ 14, "game_jewel" }, { 15, "game_material_" }, { 16, "game_orb" } };
+		{ Define.ITEM_TYPE_GAME_JEWEL, "game_jewel" }, { Define.ITEM_TYPE_MATERIAL, "game_material_" }, { Define.ITEM_TYPE_ORB, "game_orb" } };
 
 	// The header's jewel button opens the shop; a pack's buy button, confirmed, goes to billing.
 	// As billing answers by default (not paid) nothing is bought and the shop is back; paid, the

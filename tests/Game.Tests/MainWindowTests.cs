@@ -71,7 +71,7 @@ public class MainWindowTests
 	[Fact]
 	public void UnitMenuDragChangesFormationAndSendsTheWorker()
 	{
-		StartHome(u => { Hire(u, 1); Give(2, 2, 1); });
+		StartHome(u => { Hire(u, 1); Give(Define.ITEM_TYPE_CHAR, 2, 1); });
 		main.unitMenuButton();
 		Host.RunFrames(20);
 		ServentContent[] icons = main.ssv[0].content_obj.GetComponentsInChildren<ServentContent>();
@@ -98,7 +98,7 @@ public class MainWindowTests
 	public void UserInfoShowsTheUserAndInquiryMailsSupport()
 	{
 		User user = StartHome(u => {
-			Give(2, 1, 1);
+			Give(Define.ITEM_TYPE_CHAR, 1, 1);
 			u.Entry["game_material_"] = "12345";
 			foreach (int[] it in new[] { new[] { 1, 3 }, new[] { 3, 2 } }) {
 				u.Items.Add(new JObject { ["user_id"] = u.Id, ["item_id"] = it[0], ["item_num"] = it[1] });
@@ -193,12 +193,12 @@ public class MainWindowTests
 	[Fact]
 	public void ExepisodeUnlocksByCollectionAndItsIconHandsItOn()
 	{
-		Boot(u => Give(2, 2, 1));
+		Boot(u => Give(Define.ITEM_TYPE_CHAR, 2, 1));
 		SE.Utility.Exepisode ex = new SE.Utility.Exepisode();
 		UserParameter up = UserParameter.Instance;
 		ex.Initialize(Parameter.Instance.GetExepisodeAll(), up.GetPlayerAll(), null, up.GetCollectionAll(), new DataBase.UsrExepisode[0]);
 		Assert.Empty(ex.GetEnableExepisode());
-		DataBase.UsrCollection pick = new DataBase.UsrCollection { item_type = 2, item_id = 1 };
+		DataBase.UsrCollection pick = new DataBase.UsrCollection { item_type = Define.ITEM_TYPE_CHAR, item_id = 1 };
 		ex.Initialize(Parameter.Instance.GetExepisodeAll(), up.GetPlayerAll(), null, new[] { pick }, new DataBase.UsrExepisode[0]);
 		DataBase.MstExepisode[] open = ex.GetEnableExepisode();
 		Assert.Equal(new[] { 101 }, Array.ConvertAll(open, e => e.episode_id));
