@@ -110,16 +110,16 @@ public class MainSceneTests : IDisposable
 	[Fact]
 	public void TiredWorkersDrinkButtonUsesADrinkAndRefillsHim()
 	{
-		User u = StartHome(s => { Hire(s, 1)["hp"] = 5; Give(Define.ITEM_TYPE_ITEM, 1, 2); });
+		User u = StartHome(s => { Hire(s, 1)["hp"] = 5; Give(Define.ITEM_TYPE_ITEM, Define.ITEM.EXP_POTION, 2); });
 		Transform drink = null;
 		Assert.True(Host.RunUntil(() => (drink = main.temotte_obj.transform.Find("Servent_001/balloon/DrinkButton")) != null
 			&& drink.gameObject.activeInHierarchy, 100));
 		ServentChara sc = drink.parent.parent.GetComponent<ServentChara>();
 
 		drink.GetComponent<Button>().onClick.Invoke();
-		Assert.True(Host.RunUntil(() => u.ItemNum(1) == 1, 60));
+		Assert.True(Host.RunUntil(() => u.ItemNum(Define.ITEM.EXP_POTION) == 1, 60));
 		Host.RunFrame();
-		Assert.Equal(1, UserParameter.Instance.GetItemId(1).item_num);
+		Assert.Equal(1, UserParameter.Instance.GetItemId(Define.ITEM.EXP_POTION).item_num);
 		Assert.Equal(100, sc.GetUsrPlayer().hp);
 		Assert.Equal(100, UserParameter.Instance.GetPlayerFromCharacterID(1).hp);
 		Assert.False(drink.gameObject.activeInHierarchy);
@@ -130,7 +130,7 @@ public class MainSceneTests : IDisposable
 	[Fact]
 	public void FormationCardRecoversFreeAndWithADrink()
 	{
-		User u = StartHome(s => { Hire(s, 1)["hp"] = 5; Give(Define.ITEM_TYPE_ITEM, 1, 1); });
+		User u = StartHome(s => { Hire(s, 1)["hp"] = 5; Give(Define.ITEM_TYPE_ITEM, Define.ITEM.EXP_POTION, 1); });
 		DataBase.UsrPlayer p = UserParameter.Instance.GetPlayerFromCharacterID(1);
 		FormationWin card = main.SubObj[0].GetComponent<FormationWin>();
 		card.Initialize(p, 1, null);	// as the unit menu shows formation slot 1 on its card
@@ -149,9 +149,9 @@ public class MainSceneTests : IDisposable
 		Assert.True(Host.RunUntil(() => (confirm = card.root_obj.GetComponentInChildren<PopupWindow>()) != null, 5));
 		Host.RunFrames(12);
 		confirm.popupObj[PopupWindow.OK_BUTTONL].GetComponent<Button>().onClick.Invoke();
-		Assert.True(Host.RunUntil(() => card.GetStatus() == FormationWin.State.NONE && u.ItemNum(1) == 0, 60));
+		Assert.True(Host.RunUntil(() => card.GetStatus() == FormationWin.State.NONE && u.ItemNum(Define.ITEM.EXP_POTION) == 0, 60));
 		Assert.Equal(100, p.hp);
-		Assert.Equal(0, UserParameter.Instance.GetItemId(1).item_num);
+		Assert.Equal(0, UserParameter.Instance.GetItemId(Define.ITEM.EXP_POTION).item_num);
 	}
 
 	// The silver crane: one draw on its bar's handle costs 100 material at the server, and the
@@ -214,7 +214,7 @@ public class MainSceneTests : IDisposable
 	[Fact]
 	public void RouletteSpinUsesTicketAndGivesPrize()
 	{
-		User u = StartHome(s => Give(Define.ITEM_TYPE_ITEM, 2, 1));
+		User u = StartHome(s => Give(Define.ITEM_TYPE_ITEM, Define.ITEM.SPIN, 1));
 		main.HeadderObj[3].GetComponent<Button>().onClick.Invoke();
 		RouletteWin win = null;
 		Assert.True(Host.RunUntil(() => (win = main.rootObj.GetComponentInChildren<RouletteWin>()) != null, 60));
@@ -230,8 +230,8 @@ public class MainSceneTests : IDisposable
 		int got = prize.item_type == Define.ITEM_TYPE_ITEM ? u.ItemNum(prize.item_id)
 			: (int)double.Parse((string)u.Entry[Amounts[prize.item_type]]) - (int)double.Parse((string)before[Amounts[prize.item_type]]);
 		Assert.Equal(prize.gacha_output_num, got);
-		Assert.Equal(prize.item_type == Define.ITEM_TYPE_ITEM && prize.item_id == 2 ? 1 : 0, u.ItemNum(2));
-		Assert.Equal(u.ItemNum(2), UserParameter.Instance.GetItemId(2).item_num);
+		Assert.Equal(prize.item_type == Define.ITEM_TYPE_ITEM && prize.item_id == Define.ITEM.SPIN ? 1 : 0, u.ItemNum(Define.ITEM.SPIN));
+		Assert.Equal(u.ItemNum(Define.ITEM.SPIN), UserParameter.Instance.GetItemId(Define.ITEM.SPIN).item_num);
 	}
 
 	// Where the server keeps each kind of prize (Define.ITEM_TYPE_*) other than items.

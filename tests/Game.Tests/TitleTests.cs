@@ -157,8 +157,8 @@ public class TitleTests
 
 		title.TapStart();
 		Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == "home", 300));
-		Assert.Equal(1, TestEnv.Server.Users[uid].ItemNum(2));
-		Assert.Equal(1, UserParameter.Instance.GetItemId(2).item_num);
+		Assert.Equal(1, TestEnv.Server.Users[uid].ItemNum(Define.ITEM.SPIN));
+		Assert.Equal(1, UserParameter.Instance.GetItemId(Define.ITEM.SPIN).item_num);
 		Assert.Equal(0, Load<SuspendParam>(SVFileName.SUSPENDPARAM_NAME).build_tower_connect_status);
 	}
 
