@@ -173,14 +173,14 @@ public class MainWindowTests
 		DataBase.GetLoginBonus_Res res = new DataBase.GetLoginBonus_Res();
 		res.login_item_list = new[] { new DataBase.item_list { item_type = (int)Define.ITEM_TYPE.ORB, item_num = 10 } };
 		w.Initialize(res, 1);
-		string[] cells = Array.ConvertAll(w.loginObj[0].GetComponentsInChildren<RectTransform>(), t => t.name);
+		string[] cells = Array.ConvertAll(w.loginObj[LoginWin.OBJ_MINE].GetComponentsInChildren<RectTransform>(), t => t.name);
 		Assert.Equal(new[] { "Mine", "Mat(Clone)", "Check(Clone)", "Orb(Clone)", "Check2(Clone)", "Item(Clone)", "Item(Clone)", "Mat(Clone)", "Orb(Clone)", "Jewel(Clone)" }, cells);
 		Assert.Equal("2", Digits(w.loginObj[2]));
 		Assert.True(w.partsObj[LoginWin.PARTS_OBJ_ORBS].activeSelf);
 		Host.RunFrames(12);
 		w.OnGetButtonClick();
 		Host.RunFrames(2);
-		PopupWindow popup = w.loginObj[0].GetComponentInChildren<PopupWindow>();
+		PopupWindow popup = w.loginObj[LoginWin.OBJ_MINE].GetComponentInChildren<PopupWindow>();
 		Assert.Equal("2日目のログインボーナスとして\n『成長のカギ』を\n10個を\n入手しました", popup.popupText[0].text);
 		Host.RunFrames(12);
 		popup.OnBackButtonClick();

@@ -255,7 +255,7 @@ public class TitleTests
 		title.rootObj = canvas.gameObject;
 		PolicyWin policy = Ui<PolicyWin>("PolicyWin", canvas);
 		policy.policyObj = new GameObject[PolicyWin.PRIVACY2_OBJ + 1];
-		policy.policyObj[0] = policy.gameObject;
+		policy.policyObj[PolicyWin.OBJ_MINE] = policy.gameObject;
 		policy.policyObj[PolicyWin.POLYCY2_OBJ] = Policy2(canvas).gameObject;
 		policy.policyObj[PolicyWin.PRIVACY2_OBJ] = Privacy(canvas).gameObject;
 		UsrIdSuccess success = Ui<UsrIdSuccess>("UsrIdSuccess", canvas);
