@@ -2217,7 +2217,7 @@ public class SceneMain : SceneBase {
 		 || state3 == State3.MENU_WAIT
 		) {
 			if (!is_open_config) {
-				SoundManager.Instance.playSE(5);
+				SoundManager.Instance.playSE(SoundDefine.SE_OK);
 				state2 = State2.CONFIG_IN;
 				is_open_config = true;
 				MapScrollLock();
@@ -2230,7 +2230,7 @@ public class SceneMain : SceneBase {
 		 || state3 == State3.UNIT_MENU_WAIT
 		 || state3 == State3.MENU_WAIT
 		) {
-			SoundManager.Instance.playSE(5);
+			SoundManager.Instance.playSE(SoundDefine.SE_OK);
 			state2 = State2.JEWEL_SHOP_IN;
 			is_open_config = true;
 			MapScrollLock();
@@ -3217,7 +3217,7 @@ public class SceneMain : SceneBase {
 			return ;
 		}
 
-		SoundManager.Instance.playSE(5);
+		SoundManager.Instance.playSE(SoundDefine.SE_OK);
 		is_next_scene = true;
 		next_scene_name = "map";
 		SuspendParam sp = UserParameter.Instance.GetSuspendParameter();
@@ -3366,7 +3366,7 @@ public class SceneMain : SceneBase {
 
 	public void homeButton() {
 		if (!is_next_scene) {
-			SoundManager.Instance.playSE(5);
+			SoundManager.Instance.playSE(SoundDefine.SE_OK);
 			//< ゲーム情報のバックアップ
 			string ScenaName = this.GetMySceneName();
 			SuspendParam sp = UserParameter.Instance.GetSuspendParameter();
@@ -3393,7 +3393,7 @@ public class SceneMain : SceneBase {
 
 	public void CaptureButton() {
 		if (state == State.NONE) {
-			SoundManager.Instance.playSE(5);
+			SoundManager.Instance.playSE(SoundDefine.SE_OK);
 
 			// Without storage-write permission the popup path is taken, and it rejoins CAPTURE_IN
 			// afterward.
@@ -3411,7 +3411,7 @@ public class SceneMain : SceneBase {
 		if (state == State.NONE
 		 && state2 == State2.NONE
 		) {
-			SoundManager.Instance.playSE(5);
+			SoundManager.Instance.playSE(SoundDefine.SE_OK);
 
 			backup_state = state;
 			state = State.ADMOVIE_START;
@@ -3422,7 +3422,7 @@ public class SceneMain : SceneBase {
 		if (state == State.NONE 
 		 && state2 == State2.NONE
 		) {
-			SoundManager.Instance.playSE(5);
+			SoundManager.Instance.playSE(SoundDefine.SE_OK);
 
 			backup_state = state;
 			state = State.ROULETTE_BEFORE;
@@ -3440,7 +3440,7 @@ public class SceneMain : SceneBase {
 		 || state3 == State3.UNIT_MENU_WAIT
 		 || state3 == State3.MENU_WAIT
 		) {
-			SoundManager.Instance.playSE(5);
+			SoundManager.Instance.playSE(SoundDefine.SE_OK);
 			
 			if (state3 == State3.UNIT_MENU || state3 == State3.UNIT_MENU_WAIT) {
 				state3 = State3.MENU_CLOSE;
@@ -3472,7 +3472,7 @@ public class SceneMain : SceneBase {
 			 || state3 == State3.MENU_WAIT
 			 || state3 == State3.UNIT_MENU_WAIT
 			) {
-				SoundManager.Instance.playSE(5);
+				SoundManager.Instance.playSE(SoundDefine.SE_OK);
 				
 				if (state3 == State3.MENU || state3 == State3.MENU_WAIT) {
 					state3 = State3.MENU_CLOSE;
