@@ -471,7 +471,7 @@ public class CraneObject : MonoBehaviour
 		// Taps are ignored while a draw flow is already running.
 		if (state == State.NONE)
 		{
-			SoundManager.Instance.playSE(5);
+			SoundManager.Instance.playSE(SoundDefine.SE_OK);
 			// ガチャ移動用の処理
 			if (SceneMain.GetInstance() != null)
 			{

@@ -560,7 +560,7 @@ public class gachaBar : MonoBehaviour
 		if (is_tap == false) {
 			is_tap = true;
 			SeCount = 0;
-			SoundManager.Instance.playSE(92);
+			SoundManager.Instance.playSE(SoundDefine.SE_GACHA_TAP);
 		}
 	}
 	
@@ -584,7 +584,7 @@ public class gachaBar : MonoBehaviour
 		// Cancel works only while idle in GACHA with the handle not held, so it can't race a pull
 		// that is in progress.
 		if ((state == State.GACHA) && (is_tap == false)) {
-			SoundManager.Instance.playSE (2);
+			SoundManager.Instance.playSE (SoundDefine.SE_CANCEL);
 			GachaContentFlag = false;
 			state = State.GACHA_OUT;
 		}
@@ -593,7 +593,7 @@ public class gachaBar : MonoBehaviour
 	// 単発
 	public void onBtn1Button()
 	{
-		SoundManager.Instance.playSE(5);
+		SoundManager.Instance.playSE(SoundDefine.SE_OK);
 		ButtonObj [1].SetActive (true);
 		ButtonObj [2].SetActive (false);
 		ButtonObj [5].SetActive (false);
@@ -605,7 +605,7 @@ public class gachaBar : MonoBehaviour
 	// １０回
 	public void onBtn10Button()
 	{
-		SoundManager.Instance.playSE(5);
+		SoundManager.Instance.playSE(SoundDefine.SE_OK);
 		ButtonObj [1].SetActive (false);
 		ButtonObj [2].SetActive (true);
 		ButtonObj [5].SetActive (false);
@@ -619,7 +619,7 @@ public class gachaBar : MonoBehaviour
 	{
 		// Ignored when the unit cost is 0.
 		if(maxValue != 0) {
-			SoundManager.Instance.playSE(5);
+			SoundManager.Instance.playSE(SoundDefine.SE_OK);
 			ButtonObj [1].SetActive (false);
 			ButtonObj [2].SetActive (true);
 			ButtonObj [5].SetActive (true);
@@ -632,7 +632,7 @@ public class gachaBar : MonoBehaviour
 	// コンテンツ
 	public void onBtnContentButton()
 	{
-		SoundManager.Instance.playSE(5);
+		SoundManager.Instance.playSE(SoundDefine.SE_OK);
 		GachaContentFlag = true;
 		state = State.GACHA_OUT;
 	}
