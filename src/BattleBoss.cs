@@ -157,7 +157,7 @@ public class BattleBoss : BattleCharaBase
 				SetPos(GetPos() + new Vector2(0, -100));
 			if (pos.y <= start_pos.y + ofsPos.y)
 			{
-				SoundManager.Instance.playSE( 34 );
+				SoundManager.Instance.playSE( SoundDefine.SE_BOSS_JUMP );
 				is_appear_landing = true;
 				attribute_mark.SetDontYset(false);
 				SetPos(start_pos + ofsPos);
@@ -342,7 +342,7 @@ public class BattleBoss : BattleCharaBase
 			return;
 		}
 
-		SoundManager.Instance.playSE( 28 );
+		SoundManager.Instance.playSE( SoundDefine.SE_BATTLE_DAMAGE );
 
 		float damage;
 		// Same attribute as the attacker ignores defence; otherwise defence is subtracted and the
@@ -411,7 +411,7 @@ public class BattleBoss : BattleCharaBase
 					for (int i = 0; i < mst_boss.weak_num; i++) {
 						barrierStatus[(weakPoint + i) % 4] = 0;
 					}
-					SoundManager.Instance.playSE( 34 );
+					SoundManager.Instance.playSE( SoundDefine.SE_BOSS_JUMP );
 				}
 				nextBossAction();
 			}

@@ -322,10 +322,10 @@ public class BattleEnemy : BattleCharaBase
                     // キャラクターの攻撃SE（対象範囲）
                     SoundManager.Instance.playVOICE(0, (SoundManager.Instance.GetVoiceClipId(this.battle_target.GetId())+5), 0);
                     // エネミー撃破（対象範囲）
-                    SoundManager.Instance.playSE(43);
+                    SoundManager.Instance.playSE(SoundDefine.SE_BATTLE_FINAL_ATTACK);
 				} else {
 					// ダメージSE
-					SoundManager.Instance.playSE(21);
+					SoundManager.Instance.playSE(SoundDefine.SE_BATTLE_ATTACK);
 				}
 
 				this.seq = 99;

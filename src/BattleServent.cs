@@ -97,7 +97,7 @@ public class BattleServent : BattleCharaBase {
 
                 SoundManager.Instance.playVOICE(0, SoundManager.Instance.GetVoiceClipId(id) + 1, 0);    // 挨拶時ボイス再生
 
-                SoundManager.Instance.playSE(52);
+                SoundManager.Instance.playSE(SoundDefine.SE_BATTLE_APPEAR);
                 seq++;
                 break;
             case 1:    // 挨拶中 //
@@ -373,7 +373,7 @@ public class BattleServent : BattleCharaBase {
                     if (hp <= 0) {
                         hp = 0;
                     }
-                    SoundManager.Instance.playSE(28);    // 効果音再生
+                    SoundManager.Instance.playSE(SoundDefine.SE_BATTLE_DAMAGE);    // 効果音再生
                     if (SceneDefence.IsDebug() && GetIdx() == 0) {
                         SceneDefence.DebugAddText(string.Format("Damage : hp {0} → {1} ", hp + 1f, hp));
                     }

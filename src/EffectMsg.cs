@@ -200,7 +200,7 @@ public class EffectMsg : MonoBehaviour
 			break;
 		case State.BOSS_WAIT:
 			if (unitMoveObject.IsMoveEnd()) {
-				SoundManager.Instance.playSE (20);
+				SoundManager.Instance.playSE (SoundDefine.SE_BOSS_WARNING);
 				// Warning runs 120 frames: the countdown from 119 ends when it drops below zero.
 				waitTime = 113 + 6;
 				// Starts at -1 so the first increment makes the first frame count 0, with no bar
