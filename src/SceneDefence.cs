@@ -1889,7 +1889,7 @@ public class SceneDefence : SceneBase
 		}
 		
 		if ( state2 == State2.NONE ) {
-			SoundManager.Instance.playSE( 5 );
+			SoundManager.Instance.playSE( SoundDefine.SE_OK );
 			
 			// nextState2 holds NONE here, so closing the config window returns the submenu to
 			// idle.
@@ -1904,7 +1904,7 @@ public class SceneDefence : SceneBase
 		}
 		
 		if ( state2 == State2.NONE ) {
-			SoundManager.Instance.playSE( 5 );
+			SoundManager.Instance.playSE( SoundDefine.SE_OK );
 			
 			nextState2 = state2;
 			state2 = State2.JEWEL_SHOP_IN;
@@ -1919,7 +1919,7 @@ public class SceneDefence : SceneBase
 		// Capture may be pressed again while the menus are still sliding back in, so the player
 		// can chain screenshots.
 		if ( state2 == State2.NONE || state2 == State2.CAPTURE_IN_WAIT ) {
-			SoundManager.Instance.playSE( 5 );
+			SoundManager.Instance.playSE( SoundDefine.SE_OK );
 			
 			// Without storage permission, a popup is shown instead and the menus are not moved.
 			if( false == PermissionUtility.Check( PermissionUtility.EnumPermission.WRITE_EXTERNAL_STORAGE )){
