@@ -349,7 +349,7 @@ public class SceneDefence : SceneBase
 		winFlag = true;
 		
 		SoundManager.Instance.KillAllBGM();
-		SoundManager.Instance.playBGM(18);
+		SoundManager.Instance.playBGM(SoundDefine.BATTLE_BGM_NO);
 
 		isGageMove = false;
 		
@@ -810,10 +810,10 @@ public class SceneDefence : SceneBase
 				resultMsg.Initialize( winFlag, mapId, stageId, firstFlag );
 				if( true == winFlag ){
 					SoundManager.Instance.KillAllBGM();
-					SoundManager.Instance.playBGM(10);
+					SoundManager.Instance.playBGM(SoundDefine.BATTLE_WIN_BGM_NO);
 				}else{
 					SoundManager.Instance.KillAllBGM();
-					SoundManager.Instance.playBGM(30);
+					SoundManager.Instance.playBGM(SoundDefine.BATTLE_LOSE_BGM_NO);
 				}
 				state = State.RESULT_WAIT;
 			
@@ -881,7 +881,7 @@ public class SceneDefence : SceneBase
 						SoundManager.Instance.KillAllBGM();
 					}else{
 						SoundManager.Instance.KillAllBGM();
-						SoundManager.Instance.playBGM(18);
+						SoundManager.Instance.playBGM(SoundDefine.BATTLE_BGM_NO);
 					}
 					Fade.FadeIn();
 					state = State.NONE;
@@ -968,7 +968,7 @@ public class SceneDefence : SceneBase
 			case 2:
 				if( true == is_boss_battle )
 				{
-					SoundManager.Instance.playBGM(13);
+					SoundManager.Instance.playBGM(SoundDefine.BATTLE_BOSS_BGM_NO);
 					action_seq = 20;
 				}else{
 					defence_manager.StartCameraMoveToEnemyLine();
