@@ -159,7 +159,7 @@ public class TowerBuildPanel : MonoBehaviour
               // as the gauge is filling.
               if (se_assign_id == 0 || !SoundManager.Instance.isPlayingSe(se_assign_id))
               {
-                se_assign_id = SoundManager.Instance.playSE(202);
+                se_assign_id = SoundManager.Instance.playSE(SoundDefine.SE_TOWER_CHARGE);
               }
               if (next_build_num <= 0)
               {

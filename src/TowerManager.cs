@@ -557,7 +557,7 @@ public class TowerManager
                     // The panel slides from y 850 down to 450 at 10 units per frame (40 frames).
                     // It holds for 31 frames, then slides back up at the same speed.
                     leave_panel_rt.anchoredPosition = new Vector2(0, 850);
-                    SoundManager.Instance.playSE(64);
+                    SoundManager.Instance.playSE(SoundDefine.SE_TOWER_LEAVE_INFO);
                     build_wait = 0;
                     state = State.LEAVE_FLOOR;
                 }
@@ -942,7 +942,7 @@ public class TowerManager
                         // The flags stop it from repeating.
                         if (is_effect_sound_play[i] == false && effect_fire_work[i].GetPlayTime(0) > 2.0f)
                         {
-                            SoundManager.Instance.playSE(200);
+                            SoundManager.Instance.playSE(SoundDefine.SE_FIRE_WORK_A);
                             is_effect_sound_play[i] = true;
                         }
                     }
@@ -951,7 +951,7 @@ public class TowerManager
                     if (build_wait >= 60)
                     {
                         build_wait = 0;
-                        SoundManager.Instance.playSE(201, 3.0f);
+                        SoundManager.Instance.playSE(SoundDefine.SE_FIRE_WORK_B, 3.0f);
                         clear_grats_rt.gameObject.SetActive(true);
                         state = State.FIRE_WORK_END;
                     }
