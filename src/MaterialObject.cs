@@ -272,7 +272,7 @@ public class MaterialObject : MonoBehaviour
             // The target is 30 units above the counter's anchored position.
             end_pos             = collect_rt.anchoredPosition;
             end_pos.y          += 30.0f;
-            SoundManager.Instance.playSE(16);
+            SoundManager.Instance.playSE(SoundDefine.SE_SIZAI_COLLECT);
             int consume_stamina = 0;
             int multiplier      = 5;
             // Id 6 gives 1500, id 7 gives 500000, and any other id gives 50.

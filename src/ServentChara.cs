@@ -560,19 +560,19 @@ public class ServentChara : TemotteBase
                                 switch (attribute)
                                 {
                                     case (int)MineObject.Attribute.FIRE:
-                                        SoundManager.Instance.playSE(32, 0.25f);
+                                        SoundManager.Instance.playSE(SoundDefine.SE_SIZAI_APPEAR_BLUE, 0.25f);
                                         break;
                                     case (int)MineObject.Attribute.WATER:
-                                        SoundManager.Instance.playSE(12, 0.25f);
+                                        SoundManager.Instance.playSE(SoundDefine.SE_SIZAI_APPEAR_GRAY, 0.25f);
                                         break;
                                     case (int)MineObject.Attribute.EARTH:
-                                        SoundManager.Instance.playSE(29, 0.25f);
+                                        SoundManager.Instance.playSE(SoundDefine.SE_SIZAI_APPEAR_GREEN, 0.25f);
                                         break;
                                     case (int)MineObject.Attribute.WIND:
-                                        SoundManager.Instance.playSE(01, 0.25f);
+                                        SoundManager.Instance.playSE(SoundDefine.SE_SIZAI_APPEAR_RED, 0.25f);
                                         break;
                                     case (int)MineObject.Attribute.LIGHT:
-                                        SoundManager.Instance.playSE(02, 0.25f);
+                                        SoundManager.Instance.playSE(SoundDefine.SE_SIZAI_APPEAR_VIOLET, 0.25f);
                                         break;
                                     default:
                                         break;
