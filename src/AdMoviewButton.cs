@@ -115,7 +115,7 @@ public class AdMoviewButton : MonoBehaviour {
     void OnAdMovieButtonClick() {
         if (state == State.MAIN)
         {
-            SoundManager.Instance.playSE(5);
+            SoundManager.Instance.playSE(SoundDefine.SE_OK);
             if (AMC != null)
             {
                 AMC();

@@ -52,7 +52,7 @@ public class EpisodeItemIcon : MonoBehaviour {
 	}
 	private void OnButtonClick()
 	{
-		SoundManager.Instance.playSE(5);
+		SoundManager.Instance.playSE(SoundDefine.SE_OK);
 		if(EI != null){
 			EI(episodeId, newFlag);
 		}

@@ -787,7 +787,7 @@ public class FormationWin : MonoBehaviour {
 
 	// 通常回復
 	public void OnRecoveryButtonClick() {
-        SoundManager.Instance.playSE(5);
+        SoundManager.Instance.playSE(SoundDefine.SE_OK);
 
         this.RecoveryPlayer(4000);
 	}
@@ -856,7 +856,7 @@ public class FormationWin : MonoBehaviour {
 
     // チャージ回復
     public void OnRecovery2ButtonClick() {
-        SoundManager.Instance.playSE(5);
+        SoundManager.Instance.playSE(SoundDefine.SE_OK);
 
         // Only the state changes here. The confirmation popup is built on the next Update.
         this.state = State.CONFIRM;

@@ -267,7 +267,7 @@ public class GetItemList : MonoBehaviour
 	{
 		// Acts only while idle and open, so repeated taps during animation are ignored.
 		if( state == State.GET_ITEM ) {
-			SoundManager.Instance.playSE (5);
+			SoundManager.Instance.playSE (SoundDefine.SE_OK);
 			state = State.GET_ITEM_LIST_OUT;
 			nextState = State.END;
 		}

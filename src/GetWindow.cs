@@ -245,7 +245,7 @@ public class GetWindow : MonoBehaviour
 			// Any click or tap anywhere closes the window, not just one on the button.
 			if (Input.GetMouseButtonDown(0))
 			{
-				SoundManager.Instance.playSE(5);
+				SoundManager.Instance.playSE(SoundDefine.SE_OK);
 				this.state = State.CLOSE_START;
 			}
 			break;

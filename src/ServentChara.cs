@@ -1127,7 +1127,7 @@ public class ServentChara : TemotteBase
 
     private void BalloonDrinkButton()
     {
-		SoundManager.Instance.playSE(5);
+		SoundManager.Instance.playSE(SoundDefine.SE_OK);
 		SceneMain.use_drink_player = usr_player;
 		SceneMain.is_use_drink_connect = true;
     }
@@ -1142,7 +1142,7 @@ public class ServentChara : TemotteBase
 
     private void BalloonADButton()
     {
-		SoundManager.Instance.playSE(5);
+		SoundManager.Instance.playSE(SoundDefine.SE_OK);
 
 		RecoveryTemotte(4000f);
 		TemotteManager.UpdateRecoveryPanelAll();

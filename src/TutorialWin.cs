@@ -503,7 +503,7 @@ public class TutorialWin : MonoBehaviour
     /// </summary>
     private void nextPage()
     {
-        SoundManager.Instance.playSE(5);
+        SoundManager.Instance.playSE(SoundDefine.SE_OK);
 
         pageNoOld = pageNo;
         pageNo++;
