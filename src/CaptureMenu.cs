@@ -337,7 +337,7 @@ public class CaptureMenu : MonoBehaviour
     //***********************************
     public void OnFacebookButtonClick()
     {
-        SoundManager.Instance.playSE(5);            // SE再生
+        SoundManager.Instance.playSE(SoundDefine.SE_OK);            // SE再生
 
         state = State.FACEBOOK;
     }
@@ -347,7 +347,7 @@ public class CaptureMenu : MonoBehaviour
     //***********************************
     public void OnTwitterkButtonClick()     
     {
-        SoundManager.Instance.playSE(5);            // SE再生
+        SoundManager.Instance.playSE(SoundDefine.SE_OK);            // SE再生
 
         state = State.TWITTER;
     }
@@ -357,7 +357,7 @@ public class CaptureMenu : MonoBehaviour
     //***********************************
     public void OnPictureButtonClick()  
     {
-        SoundManager.Instance.playSE(5);            // SE再生
+        SoundManager.Instance.playSE(SoundDefine.SE_OK);            // SE再生
 
         state = State.SAVE;
     }
@@ -367,7 +367,7 @@ public class CaptureMenu : MonoBehaviour
     //***********************************
     public void OnBackButtonClick()  
     {
-        SoundManager.Instance.playSE(2);            // SE再生
+        SoundManager.Instance.playSE(SoundDefine.SE_CANCEL);            // SE再生
 
         state = State.UNIT_OUT;
     }

@@ -126,7 +126,7 @@ public class PolicyWin : MonoBehaviour {
 	/// </summary>
 	public void OnAgreeButtonClick()
 	{
-		SoundManager.Instance.playSE(5);
+		SoundManager.Instance.playSE(SoundDefine.SE_OK);
 		state = State.POLICY_OUT;
 		nextState = State.SCENE_END;
 		agreeFlag = true;
@@ -137,7 +137,7 @@ public class PolicyWin : MonoBehaviour {
 	/// </summary>
 	public void OnPrivacyButtonClick()
 	{
-		SoundManager.Instance.playSE(5);
+		SoundManager.Instance.playSE(SoundDefine.SE_OK);
 		state = State.POLICY_OUT;
 		nextState = State.PRIVACY2_IN;
 	}
@@ -147,7 +147,7 @@ public class PolicyWin : MonoBehaviour {
 	/// </summary>
 	public void OnPolicyButtonClick()
 	{
-		SoundManager.Instance.playSE(5);
+		SoundManager.Instance.playSE(SoundDefine.SE_OK);
 		state = State.POLICY_OUT;
 		nextState = State.POLICY2_IN;
 	}

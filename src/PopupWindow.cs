@@ -154,7 +154,7 @@ public class PopupWindow : MonoBehaviour {
             // Button mode 4 also closes on any left click.
             if (buttonMode == 4) {
                 if (Input.GetMouseButtonDown(0)) {
-                    SoundManager.Instance.playSE(5);
+                    SoundManager.Instance.playSE(SoundDefine.SE_OK);
                     state = State.POPUP_OUT_BEFORE;
                 }
             }
@@ -382,7 +382,7 @@ public class PopupWindow : MonoBehaviour {
     /// </summary>
     public void OnBackButton2Click(){
         if(state != State.POPUP_OUT && state != State.POPUP_OUT_BEFORE && state != State.POPUP_OUT_WAIT){
-            SoundManager.Instance.playSE(2);
+            SoundManager.Instance.playSE(SoundDefine.SE_CANCEL);
             state = State.POPUP_OUT_BEFORE;
             ExecStatus = 0;
         }
@@ -393,8 +393,8 @@ public class PopupWindow : MonoBehaviour {
     /// </summary>
     public void OnBackButtonExec(){
         if(state != State.POPUP_OUT && state != State.POPUP_OUT_BEFORE && state != State.POPUP_OUT_WAIT){
-            if (buttonMode == 2) SoundManager.Instance.playSE(57);
-            else SoundManager.Instance.playSE(5);
+            if (buttonMode == 2) SoundManager.Instance.playSE(SoundDefine.SE_BUY);
+            else SoundManager.Instance.playSE(SoundDefine.SE_OK);
 
             state = State.POPUP_OUT_BEFORE;
             ExecStatus = 1;

@@ -338,7 +338,7 @@ public class RouletteWin : MonoBehaviour {
         // Spin and back buttons act only in the idle ROULETTE state, which keeps a second spin
         // from starting while one is still running.
         if ( state == State.ROULETTE ) {
-            SoundManager.Instance.playSE( 5 );
+            SoundManager.Instance.playSE( SoundDefine.SE_OK );
             state = State.ROULETTE_COM;
             // The back button stays disabled until the prize popup is closed.
             partsObj[PARTS_BACK].GetComponent<Button>().interactable = false;
@@ -348,7 +348,7 @@ public class RouletteWin : MonoBehaviour {
     // もどるボタンを押下
     public void onBackButtonClick() {
         if ( state == State.ROULETTE ) {
-            SoundManager.Instance.playSE( 2 );
+            SoundManager.Instance.playSE( SoundDefine.SE_CANCEL );
             state = State.ROULETTE_OUT;
         }
     }
