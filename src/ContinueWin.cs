@@ -347,7 +347,7 @@ public class ContinueWin : MonoBehaviour {
 		// The buttons act only in the idle CONTINUE state, so repeated taps during an animation or
 		// request are ignored.
 		if (state == State.CONTINUE) {
-			SoundManager.Instance.playSE(57);
+			SoundManager.Instance.playSE(SoundDefine.SE_BUY);
 			execStatus = 0;
 			state = State.CONTINUE_OUT;
 			this.nextState = State.END;
@@ -369,7 +369,7 @@ public class ContinueWin : MonoBehaviour {
 	//外部から押した時の処理
 	public void JewelButton() {
 		if (state == State.CONTINUE) {
-			SoundManager.Instance.playSE(5);
+			SoundManager.Instance.playSE(SoundDefine.SE_OK);
 			state = State.JEWEL_SHOP_IN;
 		}
 	}
