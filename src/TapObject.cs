@@ -105,8 +105,8 @@ public class TapObject{
 				this.hit_dot_objects [0].anchoredPosition = this.hit_dot [0];
 				this.hit_dot_objects [1].anchoredPosition = this.hit_dot [1];
 			}else{
-				// Mirroring X swaps which dot is leftmost, so the hit test no longer matches until
-				// the initial direction is restored.
+				// The parent is mirrored too (ChangeDirection flips its x scale), so negated x keeps
+				// dot 0 at the lower left in world space.
 				this.hit_dot_objects [0].anchoredPosition = new Vector2( -this.hit_dot [0].x, this.hit_dot [0].y);
 				this.hit_dot_objects [1].anchoredPosition = new Vector2( -this.hit_dot [1].x, this.hit_dot [1].y);
 			}
