@@ -408,12 +408,7 @@ public class DefenceTests
 		sd.resultGetItem = Ui("ResultGetItem", canvas);
 		sd.configMask = Ui("ConfigMask", canvas);
 		sd.shopGameObject = Kids(canvas, "Shop0", "JewelShop");
-		CaptureMenu cm = Ui<CaptureMenu>("CaptureMenu", canvas);
-		cm.material_text_obj = Ui("Material", cm.transform);
-		cm.back_obj = Ui("Back", cm.transform, typeof(Button));
-		cm.root_obj = sd.rootObj;
-		cm.gameObject.SetActive(false);
-		sd.CaptureMenuObj = cm.gameObject;
+		sd.CaptureMenuObj = CaptureMenu(canvas, sd.rootObj);
 		sd.CaptureMaskObj = Ui("CaptureMask", canvas);
 		return sd;
 	}

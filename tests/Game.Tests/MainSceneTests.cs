@@ -427,12 +427,7 @@ public class MainSceneTests : IDisposable
 		m.configMask = Ui("ConfigMask", canvas);
 		m.scrollButtonObj = new GameObject[] { ScrollButton("ScrollL", canvas, true), ScrollButton("ScrollR", canvas, false) };
 		m.BPWinObj = Ui("BPWinParent", canvas);
-		CaptureMenu cm = Ui<CaptureMenu>("CaptureMenu", canvas);
-		cm.material_text_obj = Ui("Material", cm.transform);
-		cm.back_obj = Ui("Back", cm.transform, typeof(Button));
-		cm.root_obj = m.rootObj;
-		cm.gameObject.SetActive(false);
-		m.CaptureMenuObj = cm.gameObject;
+		m.CaptureMenuObj = CaptureMenu(canvas, m.rootObj);
 		m.CaptureMenuMask = Ui("CaptureMask", canvas);
 		m.CaptureMenuMask.SetActive(false);
 		m.NotCaptureObj = Ui("NotCapture", canvas);
