@@ -362,7 +362,7 @@ public class BattleEnemy : BattleCharaBase
 			case 1:
 				// エネミーは右にノックバック
 				this.pos.x	+= 12.8f;
-				if(this.pos.x >= this.knock_back_start_pos.x + 128.0f){
+				if(this.pos.x < this.knock_back_start_pos.x + 128.0f){
 					this.seq++;
 				}else{
 					SetPos(this.pos);

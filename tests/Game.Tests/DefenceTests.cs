@@ -248,6 +248,22 @@ public class DefenceTests
 		Assert.True(Host.RunUntil(() => Get(sd, "state2").ToString() == "NONE", 60));
 	}
 
+	// Stage 201: the worker meets the first wave's enemy just short of the wall, which holds the
+	// enemy there while it is knocked back. It still dies, and the wave ends.
+	[Fact]
+	public void EnemyKnockedBackAtTheWallDiesAndTheWaveEnds()
+	{
+		Resident("1111111111", 0);
+		SceneDefence sd = LoadDefence(201);
+		Assert.True(Host.RunUntil(() => Units(sd) != null, 10));
+		RectTransform wall = (RectTransform)Get(Units(sd), "wall_rt");
+		BattleEnemy enemy = null;
+		Assert.True(Play(sd, true, null, () => (enemy = Units(sd).FindEnemyFromIdx(0)) != null && enemy.GetState() == BattleCharaBase.State.KNOCK_BACK
+			&& wall.anchoredPosition.x - wall.sizeDelta.x / 2 - enemy.GetPos().x < 128f, 900));
+		Assert.True(Play(sd, true, null, () => Manager(sd).IsWaveClear(), 300));
+		Assert.Equal(0f, enemy.GetHp());
+	}
+
 	// With the battle flags 4-9 unset, each battle tutorial opens once in its turn (start, gauge,
 	// first unit out, first unit sent, first fight, win) and the flags are saved on the server.
 	[Fact]
