@@ -1264,8 +1264,7 @@ public class DefenceManager
 
 	public void SetCameraPosOffsetY(int idx, float y)
 	{
-		// This calls the X offset setter with the value given in y.
-		split_camera.SetPosOffsetX(idx, y);
+		split_camera.SetPosOffsetY(idx, y);
 	}
 
 	public void WallInit(int img_idx)

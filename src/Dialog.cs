@@ -32,7 +32,9 @@ public class Dialog : MonoBehaviour
     private RectTransform rt;
     private RectTransform txt_rt;
     private State state;
+    [SerializeField]
     private Text title_text = null;
+    [SerializeField]
     private Text message_text = null;
     private Vector3 init_positive_button_pos;
     private Vector3 init_negative_button_pos;
